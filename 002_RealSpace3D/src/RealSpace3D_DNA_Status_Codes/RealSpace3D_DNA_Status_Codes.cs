@@ -1,0 +1,70 @@
+namespace RealSpace3D_DNA_Status_Codes
+{
+	public enum vsMODE
+	{
+		EDITOR = 0,
+		BUILT = 1
+	}
+
+	/// <summary>
+	/// Values are powers of two so platforms can be combined as bit flags, e.g. PC | MAC = 3; NONE
+	/// is 0.
+	/// </summary>
+	public enum vsPLATFORMS
+	{
+		NONE = 0,
+		PC = 1,
+		MAC = 2,
+		LINUX = 4,
+		ANDROID = 8,
+		IOS = 16
+	}
+
+	/// <summary>
+	/// Negative values are local failures, 0 is success, small positives are activation results,
+	/// 1000 upward report setup and platform checks.
+	/// </summary>
+	public enum vsSTATUS_DNA
+	{
+		kSTATUS_FAILED_CREATE_DIR = -6000,
+		kSTATUS_INTERNAL_FILE_NONE = -5000,
+		kSTATUS_SIXTYDAY_EVAL_SET = -4000,
+		kSTATUS_INCORRECT_MD5_HASH = -3000,
+		kSTATUS_LOADDLL_ERROR = -2000,
+		kSTATUS_INTERNAL_ERROR = -1000,
+		kSTATUS_ACTIVATIONS_EXCEEDED = -3,
+		kSTATUS_DNA_DISABLE = -2,
+		kSTATUS_VALIDATION_WARNING = -1,
+		kSUCCESS = 0,
+		kSTATUS_NO_CONNECTION = 1,
+		kSTATUS_CONNECTION_LOST = 2,
+		kSTATUS_LOCKOUT = 3,
+		kSTATUS_INVALID_CDM = 4,
+		kSTATUS_INVALID_PRODUCT_KEY = 5,
+		kSTATUS_INVALID_ACTIVATION_CODE = 6,
+		kSTATUS_INVALID_PASSWORD = 7,
+		kSTATUS_ACTIVATION_EXPECTED = 8,
+		kSTATUS_REACTIVATION_EXPECTED = 9,
+		kSTATUS_BANNED_ACTIVATION_CODE = 10,
+		kSTATUS_NO_EMAIL_PROVIDED = 11,
+		kSTATUS_INVALID_BUILD_NO = 12,
+		kSTATUS_EVAL_CODE_ALREADY_SENT = 13,
+		kSTATUS_EVAL_CODE_UNAVAILABLE = 14,
+		kSTATUS_CDM_HAS_EXPIRED = 15,
+		kSTATUS_CODE_HAS_EXPIRED = 16,
+		kSTATUS_INVALID_NEW_PASSWORD = 17,
+		kSTATUS_CDM_WRITE_PROTECTED = 18,
+		kSTATUS_ACTIVATION_EXPECTED_MU = 19,
+		kSTATUS_REACTIVATION_EXPECTED_MU = 20,
+		kSTATUS_ACTIVATIONS_EXCEEDED_MU = 21,
+		kSTATUS_CANCELLED_BY_USER = 98,
+		kSTATUS_OPERATION_FAILED = 99,
+		kSTATUS_ALREADY_SETUP = 1000,
+		kSTATUS_VALID_PLATFORM = 1001,
+		kSTATUS_INVALID_PLATFORM = 1002,
+		/// <summary>
+		/// Sits far outside the other ranges so it cannot collide with any of them.
+		/// </summary>
+		kSTATUS_NON_EXPIRING_LICENSE = 10000
+	}
+}
