@@ -71,15 +71,15 @@ namespace RealSpace3DEditor
 
 			if (EditorUserBuildSettings.activeBuildTarget == BuildTarget.Android)
 			{
-				_theTarget.theBuildTarget = BUILD_TARGETS.BT_Android;
+				_theTarget.theBuildTarget = BUILD_TARGETS._ANDROID;
 			}
 			else if (EditorUserBuildSettings.activeBuildTarget == BuildTarget.iOS)
 			{
-				_theTarget.theBuildTarget = BUILD_TARGETS.BT_iOS;
+				_theTarget.theBuildTarget = BUILD_TARGETS._IOS;
 			}
 			else
 			{
-				_theTarget.theBuildTarget = BUILD_TARGETS.BT_PC;
+				_theTarget.theBuildTarget = BUILD_TARGETS._DESKTOP;
 			}
 
 			//allocate the size of the spat fast flag

@@ -36,15 +36,15 @@ namespace RealSpace3DEditor
 			string name = "";
 			RealSpace3D_MiscDrone MD = RealSpace3D_MiscDrone.Instance;
 			// Each occluder is parented to the room so it moves and deletes with it.
-			name = "_backwall"; MD.CreateOccluder(roomVerts[5], roomVerts[4], roomVerts[6], roomVerts[7], name, eWALL_ID.BACKWALL).transform.parent = room.transform;
-			name = "_frontwall"; MD.CreateOccluder(roomVerts[0], roomVerts[1], roomVerts[3], roomVerts[2], name, eWALL_ID.FRONTWALL).transform.parent = room.transform;
-			name = "_leftwall"; MD.CreateOccluder(roomVerts[1], roomVerts[5], roomVerts[7], roomVerts[3], name, eWALL_ID.LEFTWALL).transform.parent = room.transform;
-			name = "_rightwall"; MD.CreateOccluder(roomVerts[4], roomVerts[0], roomVerts[2], roomVerts[6], name, eWALL_ID.RIGHTWALL).transform.parent = room.transform;
-			name = "_ceiling"; MD.CreateOccluder(roomVerts[1], roomVerts[0], roomVerts[4], roomVerts[5], name, eWALL_ID.CEILING).transform.parent = room.transform;
-			name = "_floor"; MD.CreateOccluder(roomVerts[2], roomVerts[3], roomVerts[7], roomVerts[6], name, eWALL_ID.FLOOR).transform.parent = room.transform;
+			name = "_backwall"; MD.CreateOccluder(roomVerts[5], roomVerts[4], roomVerts[6], roomVerts[7], name, eWALL_ID.eBACK).transform.parent = room.transform;
+			name = "_frontwall"; MD.CreateOccluder(roomVerts[0], roomVerts[1], roomVerts[3], roomVerts[2], name, eWALL_ID.eFRONT).transform.parent = room.transform;
+			name = "_leftwall"; MD.CreateOccluder(roomVerts[1], roomVerts[5], roomVerts[7], roomVerts[3], name, eWALL_ID.eLEFT).transform.parent = room.transform;
+			name = "_rightwall"; MD.CreateOccluder(roomVerts[4], roomVerts[0], roomVerts[2], roomVerts[6], name, eWALL_ID.eRIGHT).transform.parent = room.transform;
+			name = "_ceiling"; MD.CreateOccluder(roomVerts[1], roomVerts[0], roomVerts[4], roomVerts[5], name, eWALL_ID.eCEILING).transform.parent = room.transform;
+			name = "_floor"; MD.CreateOccluder(roomVerts[2], roomVerts[3], roomVerts[7], roomVerts[6], name, eWALL_ID.eFLOOR).transform.parent = room.transform;
 			// Runs after all six walls exist and are parented, so the room can find them.
 			rs3dVR.SetupOccluders();
-			rs3dVR.rs3d_SetRoomColor(RealSpace3D_VirtualRoom.eRS3DCOLOR.COUNT);
+			rs3dVR.rs3d_SetRoomColor((RealSpace3D_VirtualRoom.eRS3DCOLOR)rs3dVR.GetVirtualRoomColor());
 			// Marking the scene dirty in edit mode makes the added room count as an unsaved
 			// change.
 			if (!Application.isPlaying)

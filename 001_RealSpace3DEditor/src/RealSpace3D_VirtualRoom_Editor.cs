@@ -203,7 +203,7 @@ namespace RealSpace3DEditor
 			bPrevShowOccluders = _theTarget.bShowOccluders;
 			nPrevVirtualRoomColor = _theTarget.nVirtualRoomColor;
 			bPrevShowOccludersOptions = _theTarget.bShowOccludersOptions;
-			bPrevCeilingOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEIL);
+			bPrevCeilingOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING);
 			bPrevFloorOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFLOOR);
 			bPrevFrontOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFRONT);
 			bPrevBackOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eBACK);
@@ -406,7 +406,7 @@ namespace RealSpace3DEditor
 				
 				// Ceiling Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eCEIL, (bool)EditorGUILayout.Toggle (new GUIContent("Ceiling Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEIL)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eCEILING, (bool)EditorGUILayout.Toggle (new GUIContent("Ceiling Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING)));
 				EditorGUILayout.Space();
 				_theTarget.nCeilingTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nCeilingTransmissionStrength, 25, 100) / 25));
 				EditorGUILayout.EndHorizontal ();
@@ -534,11 +534,11 @@ namespace RealSpace3DEditor
 					bPrevBackOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eBACK);
 				}
 				
-				if (bPrevCeilingOccluderEnabled != _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEIL)) {
+				if (bPrevCeilingOccluderEnabled != _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING)) {
 					if(!Application.isPlaying)
 						UnityEditor.SceneManagement.EditorSceneManager.MarkSceneDirty(UnityEngine.SceneManagement.SceneManager.GetActiveScene());
-					_theTarget.ToggleOccluder(RealSpace3D.eWALL_ID.eCEIL, _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEIL));
-					bPrevCeilingOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEIL);
+					_theTarget.ToggleOccluder(RealSpace3D.eWALL_ID.eCEILING, _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING));
+					bPrevCeilingOccluderEnabled = _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING);
 				}
 				
 				if (bPrevFloorOccluderEnabled != _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFLOOR)) {
@@ -588,7 +588,7 @@ namespace RealSpace3DEditor
 				if (prev_nCeilingTransmissionStrength != _theTarget.nCeilingTransmissionStrength) {
 					if(!Application.isPlaying)
 						UnityEditor.SceneManagement.EditorSceneManager.MarkSceneDirty(UnityEngine.SceneManagement.SceneManager.GetActiveScene());
-					_theTarget.UpdateOccluderTransmissionStrength (RealSpace3D.eWALL_ID.eCEIL, _theTarget.nCeilingTransmissionStrength);
+					_theTarget.UpdateOccluderTransmissionStrength (RealSpace3D.eWALL_ID.eCEILING, _theTarget.nCeilingTransmissionStrength);
 					prev_nCeilingTransmissionStrength = _theTarget.nCeilingTransmissionStrength;
 				}
 				

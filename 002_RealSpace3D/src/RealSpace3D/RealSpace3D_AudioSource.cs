@@ -1800,6 +1800,12 @@ namespace RealSpace3D
         rs3dSoundProcessor[nIndex].SetRealSpace3DRunning(bFlag);
     }
 
+    unsafe void SetSoundSourcePtr(int nIndex)
+    {
+      rs3dSoundProcessor[nIndex].SetSoundSourcePtr(rs3dSoundProcessor[nIndex].GetSoundSourceID(),
+        rs3dSoundProcessor[nIndex].GetSoundSourcePtr());
+    }
+
     void SetRealSpace3DComboRunning(bool bFlag, int nIndex)
     {
       if ( bSoundSourceStarted )

@@ -3754,6 +3754,11 @@ namespace RealSpace3D
                 this.rs3dSoundProcessor[0].SetRealSpace3DRunning(bFlag);
         }
 
+        private unsafe void SetSoundSourcePtr(int nIndex)
+        {
+            this.rs3dSoundProcessor[nIndex].SetSoundSourcePtr(this.rs3dSoundProcessor[nIndex].GetSoundSourceID(), this.rs3dSoundProcessor[nIndex].GetSoundSourcePtr());
+        }
+
         private void SetRealSpace3DComboRunning(bool bFlag, int nIndex)
         {
             if (this.bSoundSourceStarted == true)

@@ -28,5 +28,27 @@ namespace RealSpace3D {
 		SOUNDSOURCE_AMBISONICS_COMBO_TYPE		= 7,// (int32, COMBOAMBISONICSTYPE, 0, 1, 2)
 		SOUNDSOURCE_OBJECT_COMBO_PLAYBACK		= 8,// (bool, 0 or 1)
 	}
+
+	public enum RealSpaceProcessParams
+	{
+		RealSpaceIndex                   = SpatializerPluginParam.SOUNDSOURCE_ID,
+		Bypass                           = SpatializerPluginParam.SOUNDSOURCE_READY,
+		RealSpaceIsRunning               = SpatializerPluginParam.SOUNDSOURCE_3D,
+		Play3DSound                      = SpatializerPluginParam.SOUNDSOURCE_AMBISONICS_REG_PLAYBACK,
+		RealSpaceIsAmbisonicComboRunning = SpatializerPluginParam.SOUNDSOURCE_AMBISONICS_COMBO_PLAYBACK,
+		RealSpaceComboMode               = SpatializerPluginParam.SOUNDSOURCE_AMBISONICS_COMBO_TYPE,
+		RealSpaceIsComboRunning          = SpatializerPluginParam.SOUNDSOURCE_OBJECT_COMBO_PLAYBACK,
+	}
+
+	public enum RealSpaceAmbisonicsProcessParams
+	{
+		RealSpaceAmbisonicsIndex         = SpatializerPluginParam.SOUNDSOURCE_ID,
+		Bypass                           = SpatializerPluginParam.SOUNDSOURCE_READY,
+		RealSpace3DIsRunning             = SpatializerPluginParam.SOUNDSOURCE_3D,
+		RealSpaceAmbisonicsIsRunning     = SpatializerPluginParam.SOUNDSOURCE_AMBISONICS_REG_PLAYBACK,
+		RealSpaceComboIsRunning          = SpatializerPluginParam.SOUNDSOURCE_AMBISONICS_COMBO_PLAYBACK,
+		RealSpaceAmbisonicsComboMode     = SpatializerPluginParam.SOUNDSOURCE_AMBISONICS_COMBO_TYPE,
+		Play3DSound                      = SpatializerPluginParam.SOUNDSOURCE_OBJECT_COMBO_PLAYBACK,
+	}
     #endregion ENUMS
 }

@@ -1,6 +1,4 @@
 using vsLogger = RealSpace3DLoggerHandler;
-using RealSpace3DOBJ;
-using vsDebug = RealSpace3DDebug;
 
 namespace RealSpace3DAudioSourceErrDisplayMgr {
    public class RealSpace3D_AudioSource_ErrDisplayMgr {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
-using RealSpace3DOBJ;
 using vsPlaformSwitcher = RealSpace3DPlatformSwitcher;
 using vsRS3D = RealSpace3D;
 using RealSpace3DXMLDrone;
