@@ -134,6 +134,13 @@ namespace UnityEngine
 
         internal static void EndFrame() => _bInFrame = false;
 
+        internal static void Reset()
+        {
+            _theShownBefore.Clear();
+            _theShownNow.Clear();
+            _theAnswers.Clear();
+        }
+
         // Printed when it first appears or changes during a frame's OnGUI.
         internal static void Show(string sKind, string sText)
         {

@@ -5,6 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
 
 namespace UnityEngine
 {
@@ -28,6 +31,7 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Unload();
             Resources.Unload();
+            GUI.Reset();
             _theEditScene = null;
             sProjectPath = Path.GetFullPath(sPath);
             Application.dataPath = sProjectPath + "/Assets";
@@ -38,6 +42,43 @@ namespace UnityEngine
             TagManager.EnsureFile();
             World.bEditor = bEditor;
             World.bPlaying = !bEditor;
+            ReloadScripts();
+        }
+
+        // A script domain reload, as Unity does when a project opens and when play mode starts:
+        // the static fields of the script assemblies (those defining Unity objects) return to
+        // their initial values, read from a fresh copy of the assembly. Explicit static
+        // constructors ([InitializeOnLoad]) are the editor's to run.
+        private static void ReloadScripts()
+        {
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (a == typeof(Object).Assembly || a.GetName().Name == "UnityEditor" || a.IsDynamic || a.Location == "") continue;
+                Type[] theTypes = Types(a);
+                if (!theTypes.Any(t => typeof(Object).IsAssignableFrom(t))) continue;
+                AssemblyLoadContext theFresh = new AssemblyLoadContext(null, true);
+                Assembly theCopy = theFresh.LoadFromAssemblyPath(a.Location);
+                foreach (Type t in theTypes.Where(t => !t.ContainsGenericParameters))
+                {
+                    Type theCopyType = theCopy.GetType(t.FullName);
+                    bool bInitializers = (t.Attributes & TypeAttributes.BeforeFieldInit) != 0 && theCopyType != null;
+                    if (bInitializers) RuntimeHelpers.RunClassConstructor(theCopyType.TypeHandle);
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly))
+                    {
+                        object theInitial = bInitializers ? theCopyType.GetField(f.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(null) : null;
+                        bool bPlain = theInitial != null && (theInitial is string || theInitial.GetType().IsPrimitive || theInitial.GetType().IsEnum);
+                        if (bPlain && f.FieldType.IsEnum) theInitial = Enum.ToObject(f.FieldType, Convert.ToInt64(theInitial));
+                        f.SetValue(null, bPlain ? theInitial : f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    }
+                }
+                theFresh.Unload();
+            }
+        }
+
+        private static Type[] Types(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
         }
 
         // The host's scene list (the build settings): a name and the steps that build it.
@@ -54,6 +95,7 @@ namespace UnityEngine
             foreach (GameObject g in World.SceneObjects().Where(g => g.transform.parent == null)) World.DestroyNow(g);
             World.bPlaying = true;
             Time.Reset();
+            ReloadScripts();
             LoadCopy(_theEditScene);
         }
 
@@ -110,19 +152,21 @@ namespace UnityEngine
         // The user's answer for the GUI control with this label; the control returns it once.
         public static void AnswerControl(string sLabel, object theValue) => GUI.Answer(sLabel, theValue);
 
-        // Quit: OnApplicationQuit, then every object's OnDisable and OnDestroy. In the editor this
-        // leaves play mode and the edit scene comes back.
+        // Quit: OnApplicationQuit in play mode, then every object's OnDisable and OnDestroy. In
+        // the editor, quitting play mode brings the edit scene back; quitting edit mode closes
+        // the editor.
         public static void Quit()
         {
             Application._bQuitRequested = false;
-            if (!World.bPlaying) return;
-            foreach (MonoBehaviour mb in World.SceneObjects().SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
-                if (mb._bAwoken) World.Send(mb, "OnApplicationQuit");
+            bool bWasPlaying = World.bPlaying;
+            if (bWasPlaying)
+                foreach (MonoBehaviour mb in World.SceneObjects().SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
+                    if (mb._bAwoken) World.Send(mb, "OnApplicationQuit");
             foreach (GameObject g in World.SceneObjects().Where(g => g.transform.parent == null)) World.DestroyNow(g);
             World.Reset();
             PlayerPrefs.Save();
             World.bPlaying = false;
-            if (World.bEditor && _theEditScene != null) LoadCopy(_theEditScene);
+            if (World.bEditor && bWasPlaying && _theEditScene != null) LoadCopy(_theEditScene);
             _theEditScene = null;
         }
 

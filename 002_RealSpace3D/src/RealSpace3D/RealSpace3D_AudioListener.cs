@@ -285,8 +285,9 @@ namespace RealSpace3D
 			{
 				if (bLoggingOn) theLogHandler.rs3d_Log( RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioListener: OnDestroy has completed");
 
-				// The engine is shut down only when the cached source array exists but is empty
-				// and the logger counts no RS3D sources. Otherwise sources may still rely on it.
+				// The engine is shut down only when no audio source is left in the scene and the
+				// logger counts no RS3D sources. Otherwise sources may still rely on it.
+				theAudioSources = FindObjectsOfType<AudioSource>();
 				if (theAudioSources != null && theAudioSources.Length == 0)
 				{
 					if (theLogHandler.GetRS3DAudioSourceCounter() == 0)

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using RealSpace3DPlatformSwitcher;
+using UnityEngine;
+
+namespace RealSpace3D.Tests
+{
+    // A fresh Unity project with the plug-in imported (its Resources and the editor assembly
+    // under Assets/RealSpace3D), opened as the editor or as a player, with the engine stopped.
+    internal static class TestProject
+    {
+        internal static string Open(bool bEditor = true)
+        {
+            string sHere = AppContext.BaseDirectory;
+            string sProject = Path.Combine(Path.GetTempPath(), "rs3d-test-" + Path.GetRandomFileName());
+            foreach (string sFile in Directory.GetFiles(Path.Combine(sHere, "Plugin/Resources"), "*", SearchOption.AllDirectories))
+            {
+                string sTarget = Path.Combine(sProject, "Assets/RealSpace3D/Resources", Path.GetRelativePath(Path.Combine(sHere, "Plugin/Resources"), sFile));
+                Directory.CreateDirectory(Path.GetDirectoryName(sTarget));
+                File.Copy(sFile, sTarget);
+            }
+            Directory.CreateDirectory(sProject + "/Assets/RealSpace3D/Editor");
+            File.Copy(Path.Combine(sHere, "RealSpace3DEditor.dll"), sProject + "/Assets/RealSpace3D/Editor/RealSpace3DEditor.dll");
+
+            UnityHost.bEchoLog = false;
+            UnityHost.theLog.Clear();
+            UnityHost.OpenProject(sProject, bEditor);
+            RealSpace3D_PlatformSwitcher.Instance.Shutdown3DSoundEngine();
+            return sProject;
+        }
+
+        internal static bool Logged(string sStart) => UnityHost.theLog.Exists(l => l.StartsWith(sStart));
+    }
+}
