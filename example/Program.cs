@@ -2,8 +2,10 @@
 // opens the editor, builds the scene as a user would, presses Play, steps frames and quits.
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using RealSpace3D;
+using UnityEditor;
 using UnityEngine;
 
 namespace Example
@@ -26,10 +28,20 @@ namespace Example
 
             Console.WriteLine("== Editor: opening " + sProject);
             UnityHost.OpenProject(sProject, true);
+            EditorHost.Open();
+            Console.WriteLine("== Layers: " + string.Join(", ", new[] { "RS3D_Audio", "RS3D_Occluders", "RS3D_VirtualRoom" }.Select(s => s + "=" + LayerMask.NameToLayer(s))));
 
             Console.WriteLine("== Editor: a camera with the RealSpace3D AudioListener");
             GameObject theCamera = new GameObject("Main Camera");
             theCamera.AddComponent<RealSpace3D_AudioListener>();
+            UnityHost.Step();
+
+            foreach (string sMenu in new[] { "AudioSource", "AudioSource_SpatialParameters", "Virtual Room", "Occluder", "AmbisonicConvolver" })
+            {
+                Console.WriteLine("== Menu GameObject/RealSpace3D/" + sMenu);
+                EditorApplication.ExecuteMenuItem("GameObject/RealSpace3D/" + sMenu);
+                Console.WriteLine("   selected: " + Selection.activeObject);
+            }
             UnityHost.Step();
 
             Console.WriteLine("== Play (with the RS3D_LogOn pref at 1: the plug-in logs its session)");

@@ -125,7 +125,7 @@ namespace UnityEditor
         // A MonoScript per MonoBehaviour class of the loaded scripts, named after it.
         public static MonoScript[] GetAllRuntimeMonoScripts() =>
             AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine") && !a.GetReferencedAssemblies().Any(r => r.Name == "UnityEditor") && a.GetName().Name != "UnityEditor")
+                .Where(a => System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(a) == System.Runtime.Loader.AssemblyLoadContext.Default && a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine") && !a.GetReferencedAssemblies().Any(r => r.Name == "UnityEditor") && a.GetName().Name != "UnityEditor")
                 .SelectMany(a => a.GetTypes()).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract)
                 .Select(t => new MonoScript { name = t.Name, theClass = t }).ToArray();
 

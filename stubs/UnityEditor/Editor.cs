@@ -2,8 +2,11 @@
 // host's side of the editor (opening it, clicking a menu, answering dialogs). Kept plain.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -62,17 +65,25 @@ namespace UnityEditor
         private static readonly Queue<int> _theDialogAnswers = new Queue<int>();
 
         internal static IEnumerable<Type> EditorTypes() =>
-            AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEditor"))
+            AppDomain.CurrentDomain.GetAssemblies().Where(a => AssemblyLoadContext.GetLoadContext(a) == AssemblyLoadContext.Default && a.GetReferencedAssemblies().Any(r => r.Name == "UnityEditor"))
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } });
 
-        // Opening the editor (and every script reload) runs the [InitializeOnLoad] static
-        // constructors.
+        // Opening the editor loads the project's editor assemblies and runs their
+        // [InitializeOnLoad] static constructors, each time in a fresh copy of the assembly, as
+        // Unity does in a freshly loaded script domain.
         public static void Open()
         {
-            foreach (Type t in EditorTypes().Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)))
+            foreach (string sFile in Directory.GetFiles(Application.dataPath, "*.dll", SearchOption.AllDirectories).Where(f => f.Replace('\\', '/').Contains("/Editor/")))
+                Assembly.LoadFrom(sFile);
+            foreach (Assembly a in EditorTypes().Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)).Select(t => t.Assembly).Distinct().ToList())
             {
-                try { t.TypeInitializer?.Invoke(null, null); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                AssemblyLoadContext theFresh = new AssemblyLoadContext(null, true);
+                foreach (Type t in theFresh.LoadFromAssemblyPath(a.Location).GetTypes().Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)))
+                {
+                    try { RuntimeHelpers.RunClassConstructor(t.TypeHandle); }
+                    catch (TypeInitializationException e) { Debug.LogException(e.InnerException); }
+                }
+                theFresh.Unload();
             }
         }
 

@@ -152,6 +152,7 @@ namespace UnityEngine
             }
             if (theAsset == null) return null;
             theAsset.name = sName;
+            theAsset._bIsFileAsset = true;
             theAssetPaths[theAsset] = "Assets" + Path.GetFullPath(sFile).Substring(Application.dataPath.Length).Replace('\\', '/');
             return _theLoaded[sFile] = theAsset;
         }

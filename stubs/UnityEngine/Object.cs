@@ -26,6 +26,7 @@ namespace UnityEngine
         private readonly int _nInstanceID = System.Threading.Interlocked.Increment(ref _nNextInstanceID);
         private string _sName = "";
         internal bool _bDestroyed;
+        internal bool _bIsFileAsset;
 
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => _sName;

@@ -78,9 +78,38 @@ namespace UnityEngine
                     if (theGO._theComponents.Any(x => x.GetType() == theType)) continue;
                     Component theComponent = theGO.AddComponent(theType);
                     if (theComponent is Behaviour b && c["m_Enabled"] == "0") b.enabled = false;
+                    Mesh theMesh = BuiltInMesh(FileID(c["m_Mesh"]));
+                    if (theComponent is MeshFilter theFilter) theFilter.sharedMesh = theMesh;
+                    if (theComponent is MeshCollider theCollider && theMesh != null) theCollider.sharedMesh = theMesh;
                 }
             }
             return theRoot;
+        }
+
+        // Unity's built-in meshes, by file id: the quad (10210) and the cube (10202).
+        private static readonly Dictionary<string, Mesh> _theBuiltInMeshes = new Dictionary<string, Mesh>();
+
+        private static Mesh BuiltInMesh(string sFileID)
+        {
+            if (sFileID == null) return null;
+            if (_theBuiltInMeshes.TryGetValue(sFileID, out Mesh theMesh)) return theMesh;
+            theMesh = new Mesh();
+            if (sFileID == "10210")
+            {
+                theMesh.name = "Quad";
+                theMesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
+                theMesh.triangles = new[] { 0, 3, 1, 3, 0, 2 };
+            }
+            else if (sFileID == "10202")
+            {
+                theMesh.name = "Cube";
+                theMesh.vertices = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f)).ToArray();
+                theMesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+            }
+            else return null;
+            theMesh.RecalculateNormals();
+            theMesh._bIsFileAsset = true;
+            return _theBuiltInMeshes[sFileID] = theMesh;
         }
 
         private static List<Document> Parse(string[] theLines)

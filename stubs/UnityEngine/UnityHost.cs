@@ -53,7 +53,7 @@ namespace UnityEngine
         {
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (a == typeof(Object).Assembly || a.GetName().Name == "UnityEditor" || a.IsDynamic || a.Location == "") continue;
+                if (a == typeof(Object).Assembly || a.GetName().Name == "UnityEditor" || a.IsDynamic || a.Location == "" || AssemblyLoadContext.GetLoadContext(a) != AssemblyLoadContext.Default) continue;
                 Type[] theTypes = Types(a);
                 if (!theTypes.Any(t => typeof(Object).IsAssignableFrom(t))) continue;
                 AssemblyLoadContext theFresh = new AssemblyLoadContext(null, true);
@@ -103,7 +103,9 @@ namespace UnityEngine
         {
             List<(Component, Component)> thePairs = new List<(Component, Component)>();
             List<GameObject> theCopies = theRoots.Select(g => World.CloneObjects(g, null, theMap, true, thePairs)).ToList();
+            World.bCopySceneAssets = true;
             World.CopyFields(thePairs, theMap);
+            World.bCopySceneAssets = false;
             return theCopies;
         }
 

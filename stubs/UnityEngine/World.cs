@@ -415,6 +415,8 @@ namespace UnityEngine
             return theClone;
         }
 
+        internal static bool bCopySceneAssets;
+
         internal static void CopyFields(List<(Component, Component)> thePairs, Dictionary<object, object> theMap)
         {
             foreach ((Component theFrom, Component theTo) in thePairs)
@@ -454,16 +456,24 @@ namespace UnityEngine
                     if (IsSerializedField(f)) f.SetValue(theTo, CopyValue(f.GetValue(theFrom), f.FieldType, theMap, nDepth));
         }
 
-        // Unity's rules: no nulls for strings, arrays, lists and plain serializable classes.
+        // A deep copy of the value; references to Unity objects in the copied tree are remapped.
         private static object CopyValue(object theValue, Type t, Dictionary<object, object> theMap, int nDepth)
         {
+            if (theValue == null) return null;
             if (typeof(Object).IsAssignableFrom(t))
-                return theValue != null && theMap.TryGetValue(theValue, out object theMapped) ? theMapped : theValue;
-            if (t == typeof(string)) return theValue ?? "";
-            if (t.IsValueType) return theValue;
+            {
+                if (theMap.TryGetValue(theValue, out object theMapped)) return theMapped;
+                // A scene copy takes along the meshes, materials and clips that the scene made
+                // itself, as Unity saves them with the scene; file assets stay shared.
+                if (!bCopySceneAssets || theValue is GameObject || theValue is Component || ((Object)theValue)._bIsFileAsset || Object.IsNull((Object)theValue)) return theValue;
+                Object theAssetCopy = ((Object)theValue).CloneAsset();
+                theAssetCopy.name = ((Object)theValue).name;
+                return theMap[theValue] = theAssetCopy;
+            }
+            if (t == typeof(string) || t.IsValueType) return theValue;
             if (t.IsArray)
             {
-                Array theFrom = (Array)theValue ?? Array.CreateInstance(t.GetElementType(), 0);
+                Array theFrom = (Array)theValue;
                 Array theTo = Array.CreateInstance(t.GetElementType(), theFrom.Length);
                 for (int i = 0; i < theFrom.Length; i++) theTo.SetValue(CopyValue(theFrom.GetValue(i), t.GetElementType(), theMap, nDepth), i);
                 return theTo;
@@ -471,12 +481,12 @@ namespace UnityEngine
             if (t.IsGenericType)
             {
                 IList theTo = (IList)Activator.CreateInstance(t);
-                if (theValue != null) foreach (object o in (IList)theValue) theTo.Add(CopyValue(o, t.GetGenericArguments()[0], theMap, nDepth));
+                foreach (object o in (IList)theValue) theTo.Add(CopyValue(o, t.GetGenericArguments()[0], theMap, nDepth));
                 return theTo;
             }
             if (nDepth > 7) return null;
             object theCopy = Activator.CreateInstance(t, true);
-            if (theValue != null) CopySerialized(theValue, theCopy, theMap, nDepth + 1);
+            CopySerialized(theValue, theCopy, theMap, nDepth + 1);
             return theCopy;
         }
 

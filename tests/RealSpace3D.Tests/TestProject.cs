@@ -29,6 +29,14 @@ namespace RealSpace3D.Tests
             return sProject;
         }
 
+        // The same project opened in the editor, which loads the editor assemblies.
+        internal static string OpenEditor()
+        {
+            string sProject = Open();
+            UnityEditor.EditorHost.Open();
+            return sProject;
+        }
+
         internal static bool Logged(string sStart) => UnityHost.theLog.Exists(l => l.StartsWith(sStart));
     }
 }

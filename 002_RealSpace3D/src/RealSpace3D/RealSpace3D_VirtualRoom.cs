@@ -190,9 +190,9 @@ namespace RealSpace3D
 				if (Application.isEditor && !Application.isLoadingLevel && _theVirtualRoom == null)
 					_theVirtualRoom = transform.gameObject;
 
-				// Equals(null) uses Unity's overloaded equality, so a destroyed collider also
-				// counts as missing.
-				if (theBoxCollider.Equals(null))
+				// Unity's overloaded equality makes an unassigned or destroyed collider count as
+				// missing.
+				if (theBoxCollider == null)
 				{
 					if (bLoggingOn && theLogHandler != null)
 						theLogHandler.rs3d_Log(vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_VirtualRoom: ", sRoomName, " Adding box collider.");
