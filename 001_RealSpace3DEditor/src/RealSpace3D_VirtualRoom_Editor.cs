@@ -613,7 +613,7 @@ namespace RealSpace3DEditor
 			roomSize[2] *= _theTarget.fAdvanceUnitScaleFactor;
 			if (eMode == eADVANCE_ELEMENTS_MODE.eREGULAR) {
 				// The slot order is left, right, front, back, ceiling, floor. ComputeSabineRT60
-				// pairs slots 0/1 with the y·z faces, 2/3 with x·z and 4/5 with x·y.
+				// pairs slots 0/1 with the y·z faces, 2/3 with x·y and 4/5 with x·z.
 				_theWallReflections [0] = _theTarget.fLeftWall;
 				_theWallReflections [1] = _theTarget.fRightWall;
 				_theWallReflections [2] = _theTarget.fFrontWall;
@@ -656,10 +656,10 @@ namespace RealSpace3DEditor
 			double dSumNumeratorFactor =
 				(dRoomDims[1] * dRoomDims[2])  *	(1.0 - dAlfaC[0]) +
 					(dRoomDims[1] * dRoomDims[2])  *    (1.0 - dAlfaC[1]) +
-					(dRoomDims[0] * dRoomDims[2])  *    (1.0 - dAlfaC[2]) +
-					(dRoomDims[0] * dRoomDims[2])  *    (1.0 - dAlfaC[3]) +
-					(dRoomDims[0] * dRoomDims[1])  *    (1.0 - dAlfaC[4]) +
-					(dRoomDims[0] * dRoomDims[1])  *    (1.0 - dAlfaC[5]);
+					(dRoomDims[0] * dRoomDims[1])  *    (1.0 - dAlfaC[2]) +
+					(dRoomDims[0] * dRoomDims[1])  *    (1.0 - dAlfaC[3]) +
+					(dRoomDims[0] * dRoomDims[2])  *    (1.0 - dAlfaC[4]) +
+					(dRoomDims[0] * dRoomDims[2])  *    (1.0 - dAlfaC[5]);
 				
 			double dRoomVolume = dRoomDims[0] * dRoomDims[1] * dRoomDims[2];
 					

@@ -158,14 +158,14 @@ static double absd(double v) { return v < 0 ? -v : v; }
 
 /* Sabine, as RealSpace3D_VirtualRoom.ComputeSabineRT60 has it: the wall values are
    reflection coefficients r, absorption is 1 - r; left/right walls span y*z,
-   front/back x*z, ceiling/floor x*y; sizes are divided by the unit scale factor. */
+   front/back x*y, ceiling/floor x*z; sizes are divided by the unit scale factor. */
 static double sabine_rt60(const Room *r)
 {
     double k = E.unitScale > 0 ? E.unitScale : 1.0;
     double x = absd(r->size[0]) / k, y = absd(r->size[1]) / k, z = absd(r->size[2]) / k;
     const double *w = r->walls;
-    double absorption = y * z * ((1 - w[0]) + (1 - w[1])) + x * z * ((1 - w[2]) + (1 - w[3]))
-                      + x * y * ((1 - w[4]) + (1 - w[5]));
+    double absorption = y * z * ((1 - w[0]) + (1 - w[1])) + x * y * ((1 - w[2]) + (1 - w[3]))
+                      + x * z * ((1 - w[4]) + (1 - w[5]));
     return absorption > 0 ? 0.16 * x * y * z / absorption : 0.0;
 }
 
@@ -548,4 +548,38 @@ EXPORT int _rs3dDoDeactivation(const char *sAppDataPath) { UNUSED(sAppDataPath);
 EXPORT void _rs3dDoSetup(const char *sPlatform, const char *sAppDataPath, int nOSBitSize)
 {
     UNUSED(sPlatform); UNUSED(sAppDataPath); UNUSED(nOSBitSize);
+}
+
+/* ---- inspection: what the engine holds, read by the host and the tests (no engine entry point) ---- */
+EXPORT int vsInspectOccluder(const char *sTag, const char *sOccluderTag, float *pVerts, double *pStrength, int *pActive)
+{
+    LocalOccluder *o = local_occ(sTag, sOccluderTag, 0);
+    if (!o) return -1;
+    memcpy(pVerts, o->verts, (size_t)(o->nverts < 4 ? o->nverts : 4) * 3 * sizeof(float));
+    *pStrength = o->strength;
+    *pActive = o->active;
+    return o->nverts;
+}
+
+EXPORT void *vsInspectPointer(float fSoundSourceID)
+{
+    NapEntry *e = nap_entry(fSoundSourceID, 0);
+    return e ? e->ptr : NULL;
+}
+
+EXPORT const char *vsInspectSourceRoom(const char *sTag, double *pRoomCentre)
+{
+    Source *s = source(sTag);
+    if (!s) return NULL;
+    memcpy(pRoomCentre, s->roomCentre, sizeof s->roomCentre);
+    return s->room;
+}
+
+EXPORT int vsInspectRoom(const char *sTag, double *pCentre, double *pSize)
+{
+    Room *r = tab_get(&rooms, sTag);
+    if (!r) return 0;
+    memcpy(pCentre, r->centre, sizeof r->centre);
+    memcpy(pSize, r->size, sizeof r->size);
+    return 1;
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using RealSpace3DPlatformSwitcher;
 using UnityEngine;
 
@@ -38,5 +39,16 @@ namespace RealSpace3D.Tests
         }
 
         internal static bool Logged(string sStart) => UnityHost.theLog.Exists(l => l.StartsWith(sStart));
+    }
+
+    // What the native engine stand-in holds, read as a debugger would.
+    internal static class Engine
+    {
+        [DllImport("__Internal")] internal static extern int vsInspectOccluder(string sTag, string sOccluderTag, float[] theVertices, out double lfStrength, out int nActive);
+        [DllImport("__Internal")] internal static extern IntPtr vsInspectPointer(float fSoundSourceID);
+        [DllImport("__Internal")] private static extern IntPtr vsInspectSourceRoom(string sTag, double[] theRoomCentre);
+        [DllImport("__Internal")] internal static extern int vsInspectRoom(string sTag, double[] theCentre, double[] theSize);
+
+        internal static string SourceRoom(string sTag) => Marshal.PtrToStringUTF8(vsInspectSourceRoom(sTag, new double[3]));
     }
 }

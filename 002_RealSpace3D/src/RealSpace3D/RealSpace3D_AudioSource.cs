@@ -605,7 +605,7 @@ namespace RealSpace3D
                 SetRealSpace3DComboRunning(false, i);
               }
               else
-                SetRealSpaceAmbisonicsRunning(false, i);
+                SetRealSpace3DRunning(false, i);
             }
           }
           else
@@ -1104,8 +1104,8 @@ namespace RealSpace3D
     }
 
     /// <summary>
-    /// Returns the first clip with that name. An unknown name returns 0, so name-based calls then
-    /// act on the first clip.
+    /// Returns the first clip with that name. An unknown name returns -1, which the name-based
+    /// calls report as a bad index.
     /// </summary>
     int FindClipIndex(string sFilename)
     {
@@ -1127,7 +1127,7 @@ namespace RealSpace3D
         return iControlIndex;
       }
       else
-        return 0;
+        return -1;
     }
 
     string GenerateTagName()
@@ -2016,8 +2016,7 @@ namespace RealSpace3D
 
       while ( !bAllDone )
       {
-        // This loop spins in one frame until the engine reports the reset done, and does not yield
-        // inside the loop.
+        // The loop polls once a frame until the engine reports the reset done.
         if ( (bOptimize && GetListenerInSourceRange()) || !bOptimize )
         {
           if ( _theSwitcher.QuerySoundSourceResetComplete(_sSoundSourceTag) == 1 )
@@ -2025,9 +2024,9 @@ namespace RealSpace3D
         }
         else
           bAllDone = false;
-      }
 
-      yield return null;
+        yield return null;
+      }
     }
 
     #endregion
@@ -2884,6 +2883,8 @@ namespace RealSpace3D
     {
       int iSortIn = 0;
 
+      fVirtualRoomLength = fLength;
+
       for ( int z = 0; z < vroomList.Count; z++ )
       {
         if ( vroomList[z].bSortIn )
@@ -2943,9 +2944,8 @@ namespace RealSpace3D
       virtualroomData _virtRoom =
         vroomList.Find(CheckIDDelegate);
 
-      // Find returns a default struct when no ID matches. A null sID therefore means the room is
-      // unknown and nothing changes.
-      if ( _virtRoom.sID == null )
+      // Find returns null when no ID matches: the room is unknown and nothing changes.
+      if ( _virtRoom == null || _virtRoom.sID == null )
         return;
 
       _virtRoom.bCurrent = false;

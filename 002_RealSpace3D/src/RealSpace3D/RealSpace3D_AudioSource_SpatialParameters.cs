@@ -2741,6 +2741,7 @@ namespace RealSpace3D
         /// </summary>
         internal void HandleInVirtualRoom(string sID, string sName, float fLength, Vector3 vCenter, GameObject roomDisplay, bool bResetFlag)
         {
+            this.fVirtualRoomLength = fLength;
 			int nSortedInRoom = 0;
 			for (int n = 0; n < vroomList.Count; n++)
 			{
@@ -2792,13 +2793,13 @@ namespace RealSpace3D
         }
 
         /// <summary>
-        /// Find returns a default entry when no room matches, and a null sID marks that case.
+        /// Find returns null when no room matches, and then nothing changes.
         /// </summary>
         internal void HandleOutVirtualRoom(string sID)
         {
             sCheckID = sID;
             virtualroomData theRoom = vroomList.Find(CheckIDDelegate);
-            if (theRoom.sID == null)
+            if (theRoom == null || theRoom.sID == null)
                 return;
 
             theRoom.bCurrent = false;

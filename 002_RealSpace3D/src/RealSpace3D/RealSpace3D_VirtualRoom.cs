@@ -1125,8 +1125,7 @@ namespace RealSpace3D
 			{
 				bool bAllDone = false;
 
-				// The loop does not yield between polls. If any source never reports complete,
-				// this spins forever on the calling frame.
+				// The loop polls once a frame until every source reports complete.
 				while(!bAllDone)
 				{
 					int nNotCompleteCount = 0;
@@ -1153,9 +1152,9 @@ namespace RealSpace3D
 
 					if (nNotCompleteCount == 0)
 						bAllDone = true;
-				}
 
-				yield return null;
+					yield return null;
+				}
 			}
 
 
@@ -1165,8 +1164,6 @@ namespace RealSpace3D
 			/// <returns></returns>
 			IEnumerator QuerySoundSourceResetComplete()
 			{
-				// Note that WaitForResetCompleteReady busy-loops without yielding inside its
-				// while, so this blocks the main thread until every source reports complete.
 				yield return StartCoroutine(WaitForResetCompleteReady());
 			}
 
@@ -1752,9 +1749,7 @@ namespace RealSpace3D
 
 				nRoomType = nIndex;
 
-				// The upper test uses >, so nIndex equal to the preset count passes through as a
-				// valid index.
-				if (nIndex < 0 || nIndex > theXMLDrone.GetVirtualRoom_NumPresets())
+				if (nIndex < 0 || nIndex >= theXMLDrone.GetVirtualRoom_NumPresets())
 				{
 					Debug.LogWarning("Warning - RS3D_VirtualRoom: " + sRoomName + "The room preset requested does not exist. Please check the spelling or make sure you have created the room preset. The Default room preset will be used.");
 					nRoomType = 1;
@@ -2034,14 +2029,14 @@ namespace RealSpace3D
 				// compute Sabine's rt60 time
 				double[] r = { room_wall_reflections_coefficients[0], room_wall_reflections_coefficients[1], room_wall_reflections_coefficients[2], room_wall_reflections_coefficients[3], room_wall_reflections_coefficients[4], room_wall_reflections_coefficients[5] };
 				// The divisor is total absorption: each wall's area times (1 - reflection).
-				// Left/right use y·z, front/back use x·z, and ceiling/floor use x·y, matching the
-				// order _theWallReflections is filled in.
+				// Left/right use y·z, front/back use x·y, and ceiling/floor use x·z, as the
+				// room's corners place them, in the order _theWallReflections is filled in.
 				double divisor = (room_dims[1] * room_dims[2] * (1 - r[0])) +
 								 (room_dims[1] * room_dims[2] * (1 - r[1])) +
-								 (room_dims[0] * room_dims[2] * (1 - r[2])) +
-								 (room_dims[0] * room_dims[2] * (1 - r[3])) +
-								 (room_dims[0] * room_dims[1] * (1 - r[4])) +
-								 (room_dims[0] * room_dims[1] * (1 - r[5]));
+								 (room_dims[0] * room_dims[1] * (1 - r[2])) +
+								 (room_dims[0] * room_dims[1] * (1 - r[3])) +
+								 (room_dims[0] * room_dims[2] * (1 - r[4])) +
+								 (room_dims[0] * room_dims[2] * (1 - r[5]));
 				double numerator = room_dims[0] * room_dims[1] * room_dims[2];
 
 				// A divisor of zero means all six walls fully reflect (or a dimension is zero). A
