@@ -435,7 +435,7 @@ namespace RealSpace3DXMLDrone
         private static int ReturnSearchArray(string sIn, out string[] sOut)
         {
             // Use StringBuilder to efficiently accumulate characters.
-            sOut = new string[8];
+            sOut = new string[sIn.Length + 1];
             // Letters are collected. A digit, '.', '_' or space ends a token. Any other character
             // is dropped without ending one. "Brick Wall2" gives "Brick", "Wall", "" and returns
             // 3, and "Wall 12" gives "Wall", "", "", "" and returns 4.
@@ -452,8 +452,6 @@ namespace RealSpace3DXMLDrone
                 }
                 if ((('0' <= c && c <= '9') || c == '.' || c == '_' || c == ' '))
                 {
-                    // Only eight slots exist, so input with more than seven separator characters
-                    // overflows the array.
                     sOut[nNumStrings++] = sb.ToString();
                     sb.Length = 0;
                 }
