@@ -945,7 +945,7 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
             for (int i = 0; i < num_room; i++) {
                 float vol = BVH.computeVolumeFromBounds(room_Cluster.max_bounds[i], room_Cluster.min_bounds[i]);
 
-                if (min_room_volume > vol) {
+                if (vol > 0 && min_room_volume > vol) {
                     min_room_volume = vol;
                 }
             }
