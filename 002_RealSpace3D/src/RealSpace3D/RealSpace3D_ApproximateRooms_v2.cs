@@ -544,15 +544,18 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                         }
                     }
                 }
+                GameObject theChildsFirstVroom = null;
                 if ( left_child != null )
 					num_rooms = left_child.exportBVH2RS3DRooms(depth+1, min_depth, max_depth, leaves_only, 
 						transform, num_rooms,
-						HSV_low, HSV_avg, materials_reflection_manager, out theFirstVroomPrefab);
+						HSV_low, HSV_avg, materials_reflection_manager, out theChildsFirstVroom);
+				if (theFirstVroomPrefab == null) theFirstVroomPrefab = theChildsFirstVroom;
 
 				if ( right_child != null )
 					num_rooms = right_child.exportBVH2RS3DRooms(depth+1, min_depth, max_depth, leaves_only, 
 						transform, num_rooms,
-						HSV_avg, HSV_high, materials_reflection_manager, out theFirstVroomPrefab);
+						HSV_avg, HSV_high, materials_reflection_manager, out theChildsFirstVroom);
+				if (theFirstVroomPrefab == null) theFirstVroomPrefab = theChildsFirstVroom;
 
 				return num_rooms;
 			}
