@@ -532,7 +532,8 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                             }
 
                             string newPresetName = activeLevel.name + "_"+wallNameStr + num_rooms.ToString();
-                            xt.AddPreset(newPresetName, leftStr, rightStr, frontStr, backStr, ceilingStr, floorStr, false);
+                            xt.AddPreset(newPresetName, leftStr, rightStr, frontStr, backStr, ceilingStr, floorStr, true);
+                            newPresetName = xt.GetVirtualRoom_Name(xt.GetVirtualRoom_NumPresets() - 1);
                             virtRoom.SetRoomPreset(newPresetName);
 
 							// save this preset for when we re-init the occluders
