@@ -532,7 +532,8 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                             }
 
                             string newPresetName = activeLevel.name + "_"+wallNameStr + num_rooms.ToString();
-                            xt.AddPreset(newPresetName, leftStr, rightStr, frontStr, backStr, ceilingStr, floorStr, false);
+                            xt.AddPreset(newPresetName, leftStr, rightStr, frontStr, backStr, ceilingStr, floorStr, true);
+                            newPresetName = xt.GetVirtualRoom_Name(xt.GetVirtualRoom_NumPresets() - 1);
                             virtRoom.SetRoomPreset(newPresetName);
 
 							// save this preset for when we re-init the occluders
@@ -544,15 +545,18 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                         }
                     }
                 }
+                GameObject theChildsFirstVroom = null;
                 if ( left_child != null )
 					num_rooms = left_child.exportBVH2RS3DRooms(depth+1, min_depth, max_depth, leaves_only, 
 						transform, num_rooms,
-						HSV_low, HSV_avg, materials_reflection_manager, out theFirstVroomPrefab);
+						HSV_low, HSV_avg, materials_reflection_manager, out theChildsFirstVroom);
+				if (theFirstVroomPrefab == null) theFirstVroomPrefab = theChildsFirstVroom;
 
 				if ( right_child != null )
 					num_rooms = right_child.exportBVH2RS3DRooms(depth+1, min_depth, max_depth, leaves_only, 
 						transform, num_rooms,
-						HSV_avg, HSV_high, materials_reflection_manager, out theFirstVroomPrefab);
+						HSV_avg, HSV_high, materials_reflection_manager, out theChildsFirstVroom);
+				if (theFirstVroomPrefab == null) theFirstVroomPrefab = theChildsFirstVroom;
 
 				return num_rooms;
 			}
@@ -945,7 +949,7 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
             for (int i = 0; i < num_room; i++) {
                 float vol = BVH.computeVolumeFromBounds(room_Cluster.max_bounds[i], room_Cluster.min_bounds[i]);
 
-                if (min_room_volume > vol) {
+                if (vol > 0 && min_room_volume > vol) {
                     min_room_volume = vol;
                 }
             }
