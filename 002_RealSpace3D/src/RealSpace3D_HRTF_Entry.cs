@@ -227,9 +227,7 @@ public class RealSpace3D_HRTF_Entry : MonoBehaviour
     {
         // there is no error no matter if the HRTF has been changed or not
         _xmlDrone.WriteExposedHRTF(!showMenuToggle.isOn, true, hrtfList[nHRTFSelected]);
-        // This loads the next scene itself; HandleAcceptButton also calls DoFinish afterwards,
-        // because eTheError stays eNO_ERROR on this path.
-        DoFinish();
+        // HandleAcceptButton loads the next scene, because eTheError stays eNO_ERROR on this path.
     }
 
     //----------------------------------------

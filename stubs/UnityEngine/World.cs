@@ -493,7 +493,7 @@ namespace UnityEngine
         // ------------------------------------------------------------------ levels
         internal static readonly List<(string sName, Action theBuild)> theLevels = new List<(string, Action)>();
         internal static int nLoadedLevel;
-        private static int _nPendingLevel = -1;
+        private static readonly Queue<int> _thePendingLevels = new Queue<int>();
 
         internal static string LevelName(int n) => n >= 0 && n < theLevels.Count ? theLevels[n].sName : "";
 
@@ -504,24 +504,25 @@ namespace UnityEngine
                 Debug.LogError("Scene with build index: " + nLevel + " couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
-            _nPendingLevel = nLevel;
+            _thePendingLevels.Enqueue(nLevel);
         }
 
         internal static void RequestLevel(string sName) => RequestLevel(theLevels.FindIndex(l => l.sName == sName));
 
         // A requested level is loaded at the end of the frame: the old scene's objects go (but
         // those kept by DontDestroyOnLoad), the host builds the new one, sceneLoaded is raised.
+        // Each request of the frame is loaded in turn, as Unity queues them.
         internal static void LoadPendingLevel()
         {
-            if (_nPendingLevel < 0) return;
-            int nLevel = _nPendingLevel;
-            _nPendingLevel = -1;
+            if (_thePendingLevels.Count == 0) return;
+            int nLevel = _thePendingLevels.Dequeue();
             bLoadingLevel = true;
             foreach (GameObject g in SceneObjects().Where(g => g.transform.parent == null && !g._bDontDestroyOnLoad)) DestroyNow(g);
             nLoadedLevel = nLevel;
             theLevels[nLevel].theBuild?.Invoke();
             bLoadingLevel = false;
             SceneManager.RaiseSceneLoaded(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+            LoadPendingLevel();
         }
     }
 
