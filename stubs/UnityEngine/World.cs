@@ -60,10 +60,11 @@ namespace UnityEngine
             return _theMethods[(t, sName, nArgs)] = theFound;
         }
 
-        // Sends one message; an exception is logged and the engine goes on, as in Unity.
+        // Sends one message; an exception is logged and the engine goes on, as in Unity. The
+        // editor draws every script's gizmos, in edit mode too.
         internal static void Send(MonoBehaviour mb, string sMessage, params object[] theArgs)
         {
-            if (IsDead(mb) || !Receives(mb)) return;
+            if (IsDead(mb) || !Receives(mb) && !(bEditor && sMessage == "OnDrawGizmos")) return;
             MethodInfo theMethod = FindMethod(mb.GetType(), sMessage, theArgs.Length);
             if (theMethod == null) return;
             try
