@@ -770,7 +770,7 @@ namespace RealSpace3DEditor
 						//update the doppler damper
 						if (_theTarget.theSoundOptions[i].bDopplerDamper != bPrevDopplerDamper[i])
 						{
-							_theTarget.rs3d_SetDopplerDamper(_theTarget.theSoundOptions[i].bDopplerDamper, 0);
+							_theTarget.rs3d_SetDopplerDamper(_theTarget.theSoundOptions[i].bDopplerDamper, i);
 
 							bPrevDopplerDamper[i] = _theTarget.theSoundOptions[i].bDopplerDamper;
 						}
@@ -814,7 +814,7 @@ namespace RealSpace3DEditor
 						//fast spatialization option
 						if (_theTarget.theSoundOptions[i].bFastSpatialization != bPrevFastSpatialization[i])
 						{
-							_theTarget.rs3d_SetFastSpatialization(_theTarget.theSoundOptions[i].bFastSpatialization, 0);
+							_theTarget.rs3d_SetFastSpatialization(_theTarget.theSoundOptions[i].bFastSpatialization, i);
 
 							bPrevFastSpatialization[i] = _theTarget.theSoundOptions[i].bFastSpatialization;
                             
@@ -879,7 +879,7 @@ namespace RealSpace3DEditor
 						//fast spatialization option
 						if (_theTarget.theSoundOptions[i].bFastSpatialization != bPrevFastSpatialization[i])
 						{
-							_theTarget.rs3d_SetFastSpatialization(_theTarget.theSoundOptions[i].bFastSpatialization, 0);
+							_theTarget.rs3d_SetFastSpatialization(_theTarget.theSoundOptions[i].bFastSpatialization, i);
 
                             bPrevFastSpatialization[i] = _theTarget.theSoundOptions[i].bFastSpatialization;
 

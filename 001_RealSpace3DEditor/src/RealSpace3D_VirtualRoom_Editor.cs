@@ -282,9 +282,9 @@ namespace RealSpace3DEditor
 			// A new room type loads that preset's wall materials and coefficients. bInitialShowing
 			// marks the change as programmatic, so no wall is flagged as edited.
 			if (nPrevRoomType != _theTarget.nRoomType) {
-				UpdateRCWallSelections();
-				HandleAWallRCChanged (false);
 				SetRCWallsMaterial ();
+				HandleAWallRCChanged (false);
+				UpdateRCWallSelections();
 				bInitialShowing = true;
 				// Index 0 is the Custom entry. Creating a preset is refused in play mode and falls
 				// back to index 1, the default room.
@@ -292,9 +292,9 @@ namespace RealSpace3DEditor
 					if(Application.isPlaying) {
 						Debug.LogWarning("Warning: RS3D Audio - You cannot select Custom while editor is playing. Choosing Default.");
 						_theTarget.nRoomType = (int)eROOMTYPES.eDEFAULT;
-						UpdateRCWallSelections();
-						HandleAWallRCChanged (false);
 						SetRCWallsMaterial ();
+						HandleAWallRCChanged (false);
+						UpdateRCWallSelections();
 					}
 					else {
 						eCurrentRCState = eRCSTATES.eCUSTOM;
@@ -992,9 +992,9 @@ namespace RealSpace3DEditor
 			// reload from being flagged as a user edit.
 			if(GUILayout.Button(new GUIContent("Reset", "Reset room to last saved version"), GUILayout.Width (50)))
 			{
-				UpdateRCWallSelections();
-				HandleAWallRCChanged (false);
 				SetRCWallsMaterial ();
+				HandleAWallRCChanged (false);
+				UpdateRCWallSelections();
 				bInitialShowing = true;
 			}
 			
@@ -1126,11 +1126,14 @@ namespace RealSpace3DEditor
 				_theTarget.fLeftWall = fLeftWall_EditMode = fReflectionCoefficients [nLeftWall_Selected_EditMode];
 				sLeftWall = EditorGUILayout.TextField (sLeftWall, GUILayout.Width (150));
 				// Built-in materials get a locked slider and are saved with eDISABLED, so their
-				// coefficients cannot be changed through a custom preset.
+				// coefficients cannot be changed through a custom preset; others are saved with
+				// their coefficient.
 				if(IsMaterialRS3DCreated(_theTarget.nLeftWall_Selected)) {
 					DisableEntry_WhenEditMode();
 					eLeftWall = eRCSELECTION.eDISABLED;
 				}
+				else
+					eLeftWall = eRCSELECTION.eENABLED;
 				fLeftWall_EditMode = EditorGUILayout.Slider("", fLeftWall_EditMode, 0.0f, 1.0f, GUILayout.Width (45));
 				if(IsMaterialRS3DCreated(_theTarget.nLeftWall_Selected)) {
 					EnableEntry_WhenEditMode();
@@ -1181,6 +1184,8 @@ namespace RealSpace3DEditor
 					DisableEntry_WhenEditMode();
 					eRightWall = eRCSELECTION.eDISABLED;
 				}
+				else
+					eRightWall = eRCSELECTION.eENABLED;
 				fRightWall_EditMode = EditorGUILayout.Slider("", fRightWall_EditMode, 0.0f, 1.0f, GUILayout.Width (45));
 				if(IsMaterialRS3DCreated(_theTarget.nRightWall_Selected)) {
 					EnableEntry_WhenEditMode();
@@ -1228,6 +1233,8 @@ namespace RealSpace3DEditor
 					DisableEntry_WhenEditMode();
 					eFrontWall = eRCSELECTION.eDISABLED;
 				}
+				else
+					eFrontWall = eRCSELECTION.eENABLED;
 				fFrontWall_EditMode = EditorGUILayout.Slider("", fFrontWall_EditMode, 0.0f, 1.0f, GUILayout.Width (45));
 				if(IsMaterialRS3DCreated(_theTarget.nFrontWall_Selected)) {
 					EnableEntry_WhenEditMode();
@@ -1275,6 +1282,8 @@ namespace RealSpace3DEditor
 					DisableEntry_WhenEditMode();
 					eBackWall = eRCSELECTION.eDISABLED;
 				}
+				else
+					eBackWall = eRCSELECTION.eENABLED;
 				fBackWall_EditMode = EditorGUILayout.Slider("", fBackWall_EditMode, 0.0f, 1.0f, GUILayout.Width (45));
 				if(IsMaterialRS3DCreated(_theTarget.nBackWall_Selected)) {
 					EnableEntry_WhenEditMode();
@@ -1322,6 +1331,8 @@ namespace RealSpace3DEditor
 					DisableEntry_WhenEditMode();
 					eCeiling = eRCSELECTION.eDISABLED;
 				}
+				else
+					eCeiling = eRCSELECTION.eENABLED;
 				fCeiling_EditMode = EditorGUILayout.Slider("", fCeiling_EditMode, 0.0f, 1.0f, GUILayout.Width (45));
 				if(IsMaterialRS3DCreated(_theTarget.nCeiling_Selected)) {
 					EnableEntry_WhenEditMode();
@@ -1371,6 +1382,8 @@ namespace RealSpace3DEditor
 					DisableEntry_WhenEditMode();
 					eFloor = eRCSELECTION.eDISABLED;
 				}
+				else
+					eFloor = eRCSELECTION.eENABLED;
 				fFloor_EditMode = EditorGUILayout.Slider("", fFloor_EditMode, 0.0f, 1.0f, GUILayout.Width (45));
 				if(IsMaterialRS3DCreated(_theTarget.nFloor_Selected)) {
 					EnableEntry_WhenEditMode();

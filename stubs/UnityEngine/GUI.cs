@@ -96,11 +96,11 @@ namespace UnityEngine
         }
 
         // The host's answer for this label, if any: "label#n" answers the n-th control with that
-        // label since the last repaint began, "label" the next one.
+        // label since the last repaint began, "label" the next one. A disabled control takes none.
         internal static bool TakeAnswer(string sLabel, out object theAnswer)
         {
             theAnswer = null;
-            if (sLabel == null) return false;
+            if (sLabel == null || !enabled) return false;
             int n = _theOccurrences.TryGetValue(sLabel, out int k) ? k : 0;
             _theOccurrences[sLabel] = n + 1;
             foreach (string sKey in new[] { sLabel + "#" + n, sLabel })

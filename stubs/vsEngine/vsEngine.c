@@ -575,11 +575,12 @@ EXPORT const char *vsInspectSourceRoom(const char *sTag, double *pRoomCentre)
     return s->room;
 }
 
-EXPORT int vsInspectRoom(const char *sTag, double *pCentre, double *pSize)
+EXPORT int vsInspectRoom(const char *sTag, double *pCentre, double *pSize, double *pWalls)
 {
     Room *r = tab_get(&rooms, sTag);
     if (!r) return 0;
     memcpy(pCentre, r->centre, sizeof r->centre);
     memcpy(pSize, r->size, sizeof r->size);
+    memcpy(pWalls, r->walls, sizeof r->walls);
     return 1;
 }

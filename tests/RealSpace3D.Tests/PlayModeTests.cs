@@ -170,7 +170,7 @@ namespace RealSpace3D.Tests
             UnityHost.Step(15);
             string sRoomTag = theSource.GetVirtualRoomInUse();
             Assert.Equal(sRoomTag, Engine.SourceRoom(sTag));
-            Assert.Equal(1, Engine.vsInspectRoom(sRoomTag, theCentre, theSize));
+            Assert.Equal(1, Engine.vsInspectRoom(sRoomTag, theCentre, theSize, new double[6]));
             Assert.Equal(new[] { 0.0, 0.0, 12.0, 10.0, 5.0, 10.0 }, theCentre.Concat(theSize));
 
             theRoom.transform.position = new Vector3(0f, 0f, 13f);
@@ -178,7 +178,7 @@ namespace RealSpace3D.Tests
             UnityHost.Step();
             double lfRT60 = theSource.rs3d_QuerySoundSourceRT60Value();
             theRoom.rs3d_SetRoomPreset("Cathedral");
-            Engine.vsInspectRoom(sRoomTag, theCentre, theSize);
+            Engine.vsInspectRoom(sRoomTag, theCentre, theSize, new double[6]);
             Assert.Equal(new[] { 0.0, 0.0, 13.0, 12.0, 5.0, 10.0 }, theCentre.Concat(theSize));
             Assert.True(theSource.rs3d_QuerySoundSourceRT60Value() > lfRT60);
 

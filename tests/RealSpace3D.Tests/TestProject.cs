@@ -47,7 +47,7 @@ namespace RealSpace3D.Tests
         [DllImport("__Internal")] internal static extern int vsInspectOccluder(string sTag, string sOccluderTag, float[] theVertices, out double lfStrength, out int nActive);
         [DllImport("__Internal")] internal static extern IntPtr vsInspectPointer(float fSoundSourceID);
         [DllImport("__Internal")] private static extern IntPtr vsInspectSourceRoom(string sTag, double[] theRoomCentre);
-        [DllImport("__Internal")] internal static extern int vsInspectRoom(string sTag, double[] theCentre, double[] theSize);
+        [DllImport("__Internal")] internal static extern int vsInspectRoom(string sTag, double[] theCentre, double[] theSize, double[] theWalls);
 
         internal static string SourceRoom(string sTag) => Marshal.PtrToStringUTF8(vsInspectSourceRoom(sTag, new double[3]));
     }

@@ -2717,6 +2717,7 @@ namespace RealSpace3D
 
     internal void DoSmoothSlidersUpdate()
     {
+      StartCoroutine(QuerySoundSourceResetComplete());
     }
 
     //Rescale the sound range by the unit scale factor
