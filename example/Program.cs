@@ -21,9 +21,10 @@ namespace Example
             string sHere = AppContext.BaseDirectory;
             string sProject = Path.Combine(sHere, "UnityProject");
 
-            // Importing the plug-in: its Resources and the editor assembly under Assets/RealSpace3D.
+            // Importing the plug-in: its Resources, the editor's images and the editor assembly
+            // under Assets/RealSpace3D.
             CopyFolder(Path.Combine(sHere, "Plugin/Resources"), sProject + "/Assets/RealSpace3D/Resources");
-            Directory.CreateDirectory(sProject + "/Assets/RealSpace3D/Editor");
+            CopyFolder(Path.Combine(sHere, "Plugin/Editor"), sProject + "/Assets/RealSpace3D/Editor");
             File.Copy(Path.Combine(sHere, "RealSpace3DEditor.dll"), sProject + "/Assets/RealSpace3D/Editor/RealSpace3DEditor.dll", true);
 
             Console.WriteLine("== Editor: opening " + sProject);
@@ -41,8 +42,14 @@ namespace Example
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<RealSpace3D_AudioSource>().rsAudioClips.Add(Tone("Tone", 2f));
 
-            Console.WriteLine("== Menu GameObject/RealSpace3D/Virtual Room, centred 12 m ahead");
-            Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
+            Console.WriteLine("== Menu GameObject/RealSpace3D/Virtual Room, centred 12 m ahead; its inspector: preset Office");
+            GameObject theRoom = Menu("Virtual Room");
+            theRoom.transform.position = new Vector3(0f, 0f, 12f);
+            Editor theInspector = Editor.CreateEditor(theRoom.GetComponent<RealSpace3D_VirtualRoom>());
+            UnityHost.AnswerControl("Virtual Room", "Office");
+            EditorHost.InspectorGUI(theInspector);
+            UnityHost.Step();
+            Console.WriteLine("   preset " + theRoom.GetComponent<RealSpace3D_VirtualRoom>().rs3d_GetPresetName() + ", left wall " + theRoom.GetComponent<RealSpace3D_VirtualRoom>().rs3d_GetLeftWall());
 
             Console.WriteLine("== Menu GameObject/RealSpace3D/Occluder, beside the source");
             Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);

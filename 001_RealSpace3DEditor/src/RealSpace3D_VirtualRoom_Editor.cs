@@ -215,6 +215,15 @@ namespace RealSpace3DEditor
 			prev_nBackTransmissionStrength = _theTarget.nBackTransmissionStrength;
 			prev_nCeilingTransmissionStrength = _theTarget.nCeilingTransmissionStrength;
 			prev_nFloorTransmissionStrength = _theTarget.nFloorTransmissionStrength;
+			// Taken before the room popup and the coefficient controls, so a preset change and
+			// slider or popup edits in this pass show up as differences.
+			nPrevPopupRCDeletedSel = nPopupRCDeletedSel;
+			fPrevLeftWall = _theTarget.fLeftWall;
+			fPrevRightWall = _theTarget.fRightWall;
+			fPrevFrontWall = _theTarget.fFrontWall;
+			fPrevBackWall = _theTarget.fBackWall;
+			fPrevCeiling = _theTarget.fCeiling;
+			fPrevFloor = _theTarget.fFloor;
 			
 			// Cleared on every pass. Only a room-type switch or the Reset button sets it, and that
 			// stops HandleAWallRCChanged from flagging walls the code itself just overwrote.
@@ -303,15 +312,6 @@ namespace RealSpace3DEditor
 					MarkDirty();
 				}
 			}
-			// Taken after the room popup but before the coefficient controls, so slider and popup
-			// edits in this pass show up as differences.
-			nPrevPopupRCDeletedSel = nPopupRCDeletedSel;
-			fPrevLeftWall = _theTarget.fLeftWall;
-			fPrevRightWall = _theTarget.fRightWall;
-			fPrevFrontWall = _theTarget.fFrontWall;
-			fPrevBackWall = _theTarget.fBackWall;
-			fPrevCeiling = _theTarget.fCeiling;
-			fPrevFloor = _theTarget.fFloor;
 			
 			//show presets
 			EditorGUILayout.Space();
@@ -1090,10 +1090,13 @@ namespace RealSpace3DEditor
 					// A new change flag is added so the flags stay one per user preset.
 					_theTarget.bAWallRCChanged.Add(false);
 					eCurrentRCState = eRCSTATES.eDEFAULT;
-					// The old length is the index the new preset will take. The modified-preset
-					// branch at the top of OnInspectorGUI then rebuilds the arrays and selects
-					// Length−1, the same entry.
+					// The old length is the index the new preset takes. Its walls are loaded here,
+					// since the modified-preset branch at the top of OnInspectorGUI selects
+					// Length−1, the same entry, which is no room-type change.
 					_theTarget.nRoomType = sVirtualRoomTypes.Length; //force update to newest selection
+					SetRCArrays();
+					SetRCWallsMaterial();
+					UpdateRCWallSelections();
 				}
 			}
 		}

@@ -100,9 +100,10 @@ namespace UnityEngine
         internal static bool TakeAnswer(string sLabel, out object theAnswer)
         {
             theAnswer = null;
-            if (sLabel == null || !enabled) return false;
+            if (sLabel == null) return false;
             int n = _theOccurrences.TryGetValue(sLabel, out int k) ? k : 0;
             _theOccurrences[sLabel] = n + 1;
+            if (!enabled) return false;
             foreach (string sKey in new[] { sLabel + "#" + n, sLabel })
             {
                 if (!_theAnswers.TryGetValue(sKey, out Queue<object> q)) continue;

@@ -58,5 +58,121 @@ namespace RealSpace3D.Tests
             Assert.Equal((false, true), (theSource.rs3d_GetFastSpatialization(0), theSource.rs3d_GetFastSpatialization(1)));
             Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
         }
+
+        [Fact]
+        public void OccluderInspector_ColoursShowsMovesAndSendsItsStrengthToEverySource()
+        {
+            EditScene();
+            RealSpace3D_Occluder theOccluder = Place<RealSpace3D_Occluder>("Occluder");
+            Editor theInspector = Inspect(theOccluder);
+            Answer(theInspector, ("Occluder Color", "Blue"), ("Reveal Occluder:", false), ("Moveable", true));
+            Assert.Equal((1, false, true), (theOccluder.nOccluderColor, theOccluder.GetComponent<MeshRenderer>().enabled, theOccluder.bMoveable));
+            Assert.All(theOccluder.GetComponent<MeshFilter>().sharedMesh.colors, c => Assert.Equal(1f, c.b));
+
+            Place<RealSpace3D_AudioSource>("AudioSource").transform.position = new Vector3(0f, 0f, -3f);
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(3);
+            theOccluder = Object.FindObjectOfType<RealSpace3D_Occluder>();
+            string sSource = Object.FindObjectOfType<RealSpace3D_AudioSource>().GetSoundSourceTag();
+            theInspector = Inspect(theOccluder);
+            Answer(theInspector, ("Percent Absorbed", 50));
+            Engine.vsInspectOccluder(sSource, theOccluder.GetTag(), new float[12], out double lfStrength, out int nActive);
+            Assert.Equal((50, theOccluder.GetStrength()), (theOccluder.nTransmissionStrength, lfStrength));
+        }
+
+        [Fact]
+        public void RoomInspector_ChoosesPresetsColoursAndWallOccluders()
+        {
+            EditScene();
+            RealSpace3D_VirtualRoom theRoom = Place<RealSpace3D_VirtualRoom>("Virtual Room");
+            Editor theInspector = Inspect(theRoom);
+            RealSpace3D_XMLDrone theDrone = RealSpace3D_XMLDrone.Instance;
+            Answer(theInspector, ("Virtual Room", "Office"), ("Virtual Room Color", "Blue"), ("Manage Occluders", true));
+            theDrone.GetVirtualRoom_WallPresets(out int[] theWalls, theDrone.GetVirtualRoom_Index("Office"));
+            Assert.Equal(theDrone.GetVirtualRoom_Index("Office"), theRoom.nRoomType);
+            Assert.Equal(theDrone.GetRCCoefficient(theWalls[0]), theRoom.fLeftWall);
+            Assert.Equal(theDrone.GetRCCoefficient(theWalls[5]), theRoom.fFloor);
+            Assert.All(theRoom.GetComponentsInChildren<RealSpace3D_Occluder>(), w => Assert.Equal(1, w.nOccluderColor));
+
+            Answer(theInspector, ("Left Occluder Enabled", false), ("Percent Absorbed#1", 50), ("Advanced", true));
+            Assert.False(theRoom.GetComponentsInChildren<RealSpace3D_Occluder>(true).Single(w => w._wallID == eWALL_ID.eLEFT).gameObject.activeSelf);
+            Assert.Equal(50, theRoom.GetComponentsInChildren<RealSpace3D_Occluder>().Single(w => w._wallID == eWALL_ID.eRIGHT).nTransmissionStrength);
+
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(3);
+            theRoom = Object.FindObjectOfType<RealSpace3D_VirtualRoom>();
+            theInspector = Inspect(theRoom);
+            Answer(theInspector, ("Virtual Room", "Cathedral"));
+            double[] theEngineWalls = new double[6];
+            Engine.vsInspectRoom((string)typeof(RealSpace3D_VirtualRoom).GetField("sVirtualRoomTag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(theRoom), new double[3], new double[3], theEngineWalls);
+            Assert.Equal(new double[] { theRoom.fLeftWall, theRoom.fRightWall, theRoom.fFrontWall, theRoom.fBackWall, theRoom.fCeiling, theRoom.fFloor }, theEngineWalls);
+            Assert.Equal((double)theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Marble")), theEngineWalls[0], 5);
+        }
+
+        // Custom: a new preset named in the text field, five walls from the list and a floor of a
+        // new material typed in with its coefficient, then Add.
+        private static void AddCustomPreset(Editor theInspector, string sName)
+        {
+            Answer(theInspector, ("Room Reflection Coefficients", true));
+            Answer(theInspector, ("Virtual Room", "Custom"));
+            Answer(theInspector, ("#0", sName), ("Left Wall", "Glass"), ("Right Wall", "Glass"), ("Front Wall", "Glass"), ("Back Wall", "Glass"), ("Ceiling", "Glass"), ("#11", "Felt"));
+            Answer(theInspector, ("#12", 0.3f));
+            Answer(theInspector, ("Add", true));
+        }
+
+        private static string[] Walls(RealSpace3D_XMLDrone theDrone, string sPreset)
+        {
+            theDrone.GetReflectionMaterialsArray(out string[] theMaterials);
+            theDrone.GetVirtualRoom_WallPresets(out int[] theWalls, theDrone.GetVirtualRoom_Index(sPreset));
+            return theWalls.Select(n => n < 0 ? null : theMaterials[n]).ToArray();
+        }
+
+        [Fact]
+        public void RoomInspector_AddsEditsAndDeletesUserPresetsAndMaterials()
+        {
+            EditScene();
+            RealSpace3D_VirtualRoom theRoom = Place<RealSpace3D_VirtualRoom>("Virtual Room");
+            Editor theInspector = Inspect(theRoom);
+            RealSpace3D_XMLDrone theDrone = RealSpace3D_XMLDrone.Instance;
+
+            AddCustomPreset(theInspector, "Studio");
+            Assert.Equal(new[] { "Glass", "Glass", "Glass", "Glass", "Glass", "Felt" }, Walls(theDrone, "Studio"));
+            Assert.Equal(0.3f, theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Felt")));
+            EditorHost.InspectorGUI(theInspector);
+            Assert.Equal(theDrone.GetVirtualRoom_Index("Studio"), theRoom.nRoomType);
+
+            Answer(theInspector, ("Edit", true));
+            Answer(theInspector, ("Left Wall", "Marble"));
+            Answer(theInspector, ("Add", true));
+            Assert.Equal("Marble", Walls(theDrone, "Studio")[0]);
+
+            EditorHost.QueueDialogAnswer(0);
+            Answer(theInspector, ("Delete", true));
+            Assert.Equal(-1, theDrone.GetVirtualRoom_Index("Studio"));
+            Assert.True(TestProject.Logged("Dialog: Notice: You have choosen to delete the current custom preset."));
+
+            AddCustomPreset(theInspector, "Booth");
+            EditorHost.QueueDialogAnswer(0);
+            Answer(theInspector, ("Delete Reflection Coefficient", "Felt"));
+            Assert.Equal(-1, theDrone.GetMaterialIndex("Felt"));
+            Assert.Equal("Custom", Walls(theDrone, "Booth")[5]);
+
+            UnityHost.Quit();
+            string sUserPresets = System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes");
+            Assert.Contains("<Type>Booth</Type>", sUserPresets);
+            Assert.Contains("<Floor>Custom</Floor>", sUserPresets);
+        }
+
+        [Fact]
+        public void RoomInspector_AddingATakenNameGetsASuffix()
+        {
+            EditScene();
+            Editor theInspector = Inspect(Place<RealSpace3D_VirtualRoom>("Virtual Room"));
+            AddCustomPreset(theInspector, "Studio");
+            EditorHost.InspectorGUI(theInspector);
+            AddCustomPreset(theInspector, "Studio");
+            RealSpace3D_XMLDrone.Instance.GetVirtualRoom_Types(out string[] theTypes);
+            Assert.Equal(new[] { "Studio", "Studio_1" }, theTypes.Skip(RealSpace3D_XMLDrone.Instance.GetNumRS3DPresets()));
+        }
     }
 }
