@@ -584,3 +584,24 @@ EXPORT int vsInspectRoom(const char *sTag, double *pCentre, double *pSize, doubl
     memcpy(pWalls, r->walls, sizeof r->walls);
     return 1;
 }
+
+/* The centre sent with a source's occluder; 0 when the pair is unknown. */
+EXPORT int vsInspectOccluderCentre(const char *sTag, const char *sOccluderTag, double *pCentre)
+{
+    LocalOccluder *o = local_occ(sTag, sOccluderTag, 0);
+    if (!o) return 0;
+    memcpy(pCentre, o->centre, sizeof o->centre);
+    return 1;
+}
+
+/* A source's kind (-1 for an unknown tag), its volume and its last reset: the doppler-damper
+   and fast-spatialisation flags, the direct, early and late gains. */
+EXPORT int vsInspectSource(const char *sTag, float *pVolume, int *pResetFlags, double *pResetGains)
+{
+    Source *s = source(sTag);
+    if (!s) return -1;
+    *pVolume = s->volume;
+    pResetFlags[0] = s->resetDoppler; pResetFlags[1] = s->resetFast;
+    pResetGains[0] = s->direct; pResetGains[1] = s->early; pResetGains[2] = s->late;
+    return s->kind;
+}

@@ -790,7 +790,7 @@ namespace RealSpace3D
                                 this.SetRealSpace3DComboRunning(false, 0);
                             }
                             else
-                                this.SetRealSpaceAmbisonicsRunning(false, 0);
+                                this.SetRealSpace3DRunning(false, 0);
 
                         }
                     }
@@ -1107,7 +1107,7 @@ namespace RealSpace3D
             else
             {
                 // Default microphone, looping, 10 second buffer at 44100 Hz.
-                this.rs3dSoundProcessor[nIndex].spAudio.clip = Microphone.Start(null, true, 10, 44100);
+                this.rsAudioClip = this.rs3dSoundProcessor[nIndex].spAudio.clip = Microphone.Start(null, true, 10, 44100);
             }
 
             // Carry over the Unity AudioSource settings
@@ -1174,9 +1174,8 @@ namespace RealSpace3D
                     this.rs3dSoundProcessor[0] = null;
                 }
             }
-            // Clears the hit buffer and the started flag, so later raycasts and the FixedUpdate
-            // work stop until setup runs again.
-            this._hitInfo = null;
+            // Clears the started flag, so the FixedUpdate work stops until the source is started
+            // again.
             this.bSoundSourceStarted = false;
         }
 
@@ -1294,8 +1293,8 @@ namespace RealSpace3D
 		}
 
 		/// <summary>
-		/// Rejected outside 0 to 10. The Unity source gets the value as given; the stored option
-		/// and the native engine get ten times it, for example 0.5 becomes 5.
+		/// Rejected outside 0 to 10. The Unity source and the stored option get the value as given;
+		/// the native engine gets ten times it, for example 0.5 becomes 5.
 		/// </summary>
 		public void rs3d_AdjustVolume(float _fVolume, int nIndex=0)
 	    {
@@ -1311,8 +1310,8 @@ namespace RealSpace3D
             if (this.IsIndexGood(nIndex, "rs3d_AdjustVolume") == true)
                 {
                     this.rs3dSoundProcessor[0].spAudio.volume = _fVolume;
-                    this.theSoundOptions[0].fVolume =  _fVolume * 10.0f;
-                    this._theSwitcher.SetVolume(this.rs3dSoundProcessor[0].GetSoundSourceTag(), this.theSoundOptions[0].fVolume);
+                    this.theSoundOptions[0].fVolume =  _fVolume;
+                    this._theSwitcher.SetVolume(this.rs3dSoundProcessor[0].GetSoundSourceTag(), this.theSoundOptions[0].fVolume * 10.0f);
                 }
             }
 
@@ -1784,7 +1783,7 @@ namespace RealSpace3D
 	   	    this.CreateSoundOptions ();
 			for( int n=0; n < sTheAudioClips.Length; n++ )
 			{
-				this.rsAudioClip = theAudioClips[0];
+				this.unityAS.clip = theAudioClips[0];
 				this.CreateSoundProcessors (0);
 			}
             // nNodeCount becomes 1 whenever a clip is present, regardless of how many were passed.
@@ -1824,7 +1823,7 @@ namespace RealSpace3D
             this.CreateSoundOptions();
             for (int n = 0; n < theAudioClips.Count; n++)
             {
-                this.rsAudioClip = theAudioClips[0];
+                this.unityAS.clip = theAudioClips[0];
                 this.CreateSoundProcessors(0);
             }
             if (this.rsAudioClip != null) // Is there a clip?
@@ -1863,7 +1862,7 @@ namespace RealSpace3D
             this.CreateSoundOptions();
             for (int n = 0; n < theAudioClips.Length; n++)
             {
-                this.rsAudioClip = theAudioClips[0];
+                this.unityAS.clip = theAudioClips[0];
                 this.CreateSoundProcessors(0);
             }
             if (this.rsAudioClip != null) // Is there a clip?
@@ -2388,6 +2387,7 @@ namespace RealSpace3D
 				return;
 			if( this.IsIndexGood(nIndex, "rs3d_SetPlay3DSound") == true )
 			{
+				this.theSoundOptions[0].bPlay3DSound = bFlag;
 				if(bFlag == true)
 					this.UnitySoundOn (false, 0);
 				else
@@ -2562,7 +2562,7 @@ namespace RealSpace3D
         }
 
         /// <summary>
-        /// Asks the native engine each frame until it reports that reset is complete (0). The
+        /// Asks the native engine each frame until it reports that reset is complete (1). The
         /// question is asked only while the listener is in range or optimization is off.
         /// </summary>
         IEnumerator WaitForResetCompleteReady()
@@ -2574,7 +2574,7 @@ namespace RealSpace3D
                 if (this.bOptimize == true && this.GetListenerInSourceRange() == true || this.bOptimize == false)
                 {
                     int nResult = this._theSwitcher.QuerySoundSourceResetComplete(this._sSoundSourceTag);
-                    if( nResult == 0 )
+                    if( nResult == 1 )
                         bAllDone = true;
                 }
                 if (bAllDone == false)
@@ -3444,12 +3444,12 @@ namespace RealSpace3D
 
 
 	    /// <summary>
-	    /// Accepts indexes 0 through nNodeCount inclusive. Failures go to the Unity console whether
-	    /// or not logging is on.
+	    /// Accepts indexes 0 up to but not including nNodeCount. Failures go to the Unity console
+	    /// whether or not logging is on.
 	    /// </summary>
 	    private bool IsIndexGood(int nIndex, string sMessage)
 	    {
-            if (nIndex < 0 || nIndex > this.nNodeCount)
+            if (nIndex < 0 || nIndex >= this.nNodeCount)
             {
                 UnityEngine.Debug.LogError("Error: invalid index or string on RealSpace3D_AudioSource method: " + sMessage + " RS3D AudioSource: " + this.sSourceName );
                 return false;
@@ -4138,9 +4138,7 @@ namespace RealSpace3D
 			SetSetupOccluders_TaskComplete(false);
 			Vector3 v3TopLeft, v3TopRight, v3BottomRight, v3BottomLeft;
 			theOccluder.GetVertices(out v3TopLeft, out v3TopRight, out v3BottomRight, out v3BottomLeft);
-					// Sends theRoomCenter, not theOccluderCenter, as the occluder's reference
-					// point.
-					this.AssignOccluder(theOccluder.GetTag(), ref v3TopLeft, ref v3TopRight, ref v3BottomRight, ref v3BottomLeft, ref theRoomCenter);
+					this.AssignOccluder(theOccluder.GetTag(), ref v3TopLeft, ref v3TopRight, ref v3BottomRight, ref v3BottomLeft, ref theOccluderCenter);
 			SetSetupOccluders_TaskComplete(true);
 			if (bLoggingOn && theLogHandler != null)
 				theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " completed setting occluder: ", theOccluder.name, " (", theOccluder.GetTag(), ")");
