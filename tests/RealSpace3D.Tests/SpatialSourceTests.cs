@@ -10,7 +10,7 @@ using Xunit;
 
 namespace RealSpace3D.Tests
 {
-    // R4 the spatial-parameters source.
+    // R4 the spatial-parameters source, E8 its inspector.
     public class SpatialSourceTests
     {
         [DllImport("__Internal")] private static extern int vsInspectOccluderCentre(string sTag, string sOccluderTag, double[] theCentre);
@@ -209,6 +209,32 @@ namespace RealSpace3D.Tests
             theSource.StartCoroutine(WaitFor(theSource, "QuerySoundSourceResetComplete", theDone));
             UnityHost.Step(3);
             Assert.Single(theDone);
+        }
+
+        [Fact]
+        public void Inspector_KeepsFastSpatialisationPerPlatform_PlayModeChangesReachTheEngine()
+        {
+            TestProject.OpenEditor();
+            new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
+            RealSpace3D_AudioSource_SpatialParameters theSource = Menu("AudioSource_SpatialParameters").GetComponent<RealSpace3D_AudioSource_SpatialParameters>();
+            EditorUserBuildSettings.activeBuildTarget = BuildTarget.Android;
+            Editor theInspector = Answer(Editor.CreateEditor(theSource), ("Fast Spatialization", false), ("Smooth Doppler", true), ("Optimize", false));
+            EditorUserBuildSettings.activeBuildTarget = BuildTarget.StandaloneLinux64;
+            EditorHost.InspectorGUI(theInspector);
+            Assert.Equal((false, false, true, false), (theSource.bFastSpatState_Android, theSource.bFastSpatState_Desktop, theSource.bFastSpatState_iOS, theSource.rs3d_GetFastSpatialization()));
+            Assert.Equal((1, true, false), (theSource.nNodeCount, theSource.theSoundOptions[0].bDopplerDamper, theSource.bOptimize));
+
+            theSource.GetComponent<AudioSource>().clip = AudioClip.Create("Tone", 44100, 1, 44100, false);
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(3);
+            theSource = Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>();
+            Answer(Editor.CreateEditor(theSource), ("Fast Spatialization", true), ("Direct Arrival (dB)", -6f), ("Late Tail (dB)", 3f));
+            int[] theFlags = new int[2];
+            double[] theGains = new double[3];
+            EngineSource(theSource, out _, theFlags, theGains);
+            Assert.Equal(new[] { 1.0, 1.0, -6.0, 0.0, 3.0 }, theFlags.Select(n => (double)n).Concat(theGains));
+            Assert.True(theSource.bFastSpatState_Desktop);
+            Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
         }
     }
 }
