@@ -128,6 +128,8 @@ namespace RealSpace3D.Tests
             AudioClip[] theClips = { AudioClip.Create("One", 44100, 1, 44100, false), AudioClip.Create("Two", 44100, 1, 44100, false) };
             theSource.rs3d_LoadAudioClips(ref theClips);
             Assert.Equal((2, "Two"), (theSource.rs3d_GetClipsCount(), theSource.rs3d_GetClipName(1)));
+            MoveTo(theSource, 12f);
+            Assert.NotEqual("Default_VirtualRoom", Engine.SourceRoom(theSource.GetSoundSourceTag()));
 
             theSource.rs3d_LoadAudioMixerGroup(new UnityEngine.Audio.AudioMixer("Music").FindMatchingGroups("Music")[0], 1);
             Assert.Equal("Music", theSource.rs3d_GetAudioSource(1).outputAudioMixerGroup.name);

@@ -1025,8 +1025,6 @@ namespace RealSpace3D
         }
       }
 
-      _hitInfo = null;
-
       bSoundSourceStarted = false;
     }
 
