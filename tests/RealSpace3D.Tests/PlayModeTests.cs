@@ -19,20 +19,14 @@ namespace RealSpace3D.Tests
         {
             TestProject.OpenEditor();
             new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
-            GameObject theSource = Menu("AudioSource");
+            GameObject theSource = TestProject.Menu("AudioSource");
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<RealSpace3D_AudioSource>().rsAudioClips.Add(AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false));
-            Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
-            Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
+            TestProject.Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
+            TestProject.Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
             UnityHost.EnterPlayMode();
             UnityHost.Step(5);
             return Object.FindObjectOfType<RealSpace3D_AudioSource>();
-        }
-
-        private static GameObject Menu(string sItem)
-        {
-            EditorApplication.ExecuteMenuItem("GameObject/RealSpace3D/" + sItem);
-            return (GameObject)Selection.activeObject;
         }
 
         private static RealSpace3D_SoundProcessor Processor(RealSpace3D_AudioSource theSource) =>
@@ -42,18 +36,6 @@ namespace RealSpace3D.Tests
         {
             Processor(theSource).spAudio.GetSpatializerFloat(nIndex, out float f);
             return f;
-        }
-
-        // The source walks along z at 0.25 m a frame, then waits the given frames.
-        private static void MoveTo(RealSpace3D_AudioSource theSource, float fZ, int nFrames = 25)
-        {
-            while (System.Math.Abs(theSource.transform.position.z - fZ) > 0.01f)
-            {
-                float fStep = System.Math.Clamp(fZ - theSource.transform.position.z, -0.25f, 0.25f);
-                theSource.transform.position += new Vector3(0f, 0f, fStep);
-                UnityHost.Step();
-            }
-            UnityHost.Step(nFrames);
         }
 
         [Fact]
@@ -80,9 +62,9 @@ namespace RealSpace3D.Tests
         public void Source_OutOfTheListenersRange_PausesAndResumes()
         {
             RealSpace3D_AudioSource theSource = Play();
-            MoveTo(theSource, -22f, 1);
+            TestProject.MoveTo(theSource, -22f, 1);
             Assert.False(theSource.rs3d_IsPlaying());
-            MoveTo(theSource, -6f, 1);
+            TestProject.MoveTo(theSource, -6f, 1);
             Assert.True(theSource.rs3d_IsPlaying());
         }
 
@@ -128,7 +110,7 @@ namespace RealSpace3D.Tests
             AudioClip[] theClips = { AudioClip.Create("One", 44100, 1, 44100, false), AudioClip.Create("Two", 44100, 1, 44100, false) };
             theSource.rs3d_LoadAudioClips(ref theClips);
             Assert.Equal((2, "Two"), (theSource.rs3d_GetClipsCount(), theSource.rs3d_GetClipName(1)));
-            MoveTo(theSource, 12f);
+            TestProject.MoveTo(theSource, 12f);
             Assert.NotEqual("Default_VirtualRoom", Engine.SourceRoom(theSource.GetSoundSourceTag()));
 
             theSource.rs3d_LoadAudioMixerGroup(new UnityEngine.Audio.AudioMixer("Music").FindMatchingGroups("Music")[0], 1);
@@ -167,7 +149,7 @@ namespace RealSpace3D.Tests
             string sTag = theSource.GetSoundSourceTag();
             double[] theCentre = new double[3], theSize = new double[3];
 
-            MoveTo(theSource, 7.5f, 5);
+            TestProject.MoveTo(theSource, 7.5f, 5);
             Assert.Equal("Default_VirtualRoom", Engine.SourceRoom(sTag));
             UnityHost.Step(15);
             string sRoomTag = theSource.GetVirtualRoomInUse();
@@ -184,7 +166,7 @@ namespace RealSpace3D.Tests
             Assert.Equal(new[] { 0.0, 0.0, 13.0, 12.0, 5.0, 10.0 }, theCentre.Concat(theSize));
             Assert.True(theSource.rs3d_QuerySoundSourceRT60Value() > lfRT60);
 
-            MoveTo(theSource, -6f);
+            TestProject.MoveTo(theSource, -6f);
             Assert.Equal("Default_VirtualRoom", Engine.SourceRoom(sTag));
         }
 
@@ -226,7 +208,7 @@ namespace RealSpace3D.Tests
             Engine.vsInspectOccluder(sTag, theOccluder.GetTag(), theVertices, out lfStrength, out nActive);
             Assert.Equal(theOccluder.GetStrength(), lfStrength);
 
-            MoveTo(theSource, 7.5f, 2);
+            TestProject.MoveTo(theSource, 7.5f, 2);
             Engine.vsInspectOccluder(sTag, theCrossedWall.GetTag(), theVertices, out lfStrength, out nActive);
             Assert.Equal(0, nActive);
             UnityHost.Step(20);

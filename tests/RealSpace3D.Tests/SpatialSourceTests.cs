@@ -23,22 +23,16 @@ namespace RealSpace3D.Tests
         {
             TestProject.OpenEditor();
             new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
-            GameObject theSource = Menu("AudioSource_SpatialParameters");
+            GameObject theSource = TestProject.Menu("AudioSource_SpatialParameters");
             Answer(Editor.CreateEditor(theSource.GetComponent<RealSpace3D_AudioSource_SpatialParameters>()), theAnswers);
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<AudioSource>().clip = AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false);
             theSource.GetComponent<AudioSource>().loop = true;
-            Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
-            Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
+            TestProject.Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
+            TestProject.Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
             UnityHost.EnterPlayMode();
             UnityHost.Step(5);
             return Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>();
-        }
-
-        private static GameObject Menu(string sItem)
-        {
-            EditorApplication.ExecuteMenuItem("GameObject/RealSpace3D/" + sItem);
-            return (GameObject)Selection.activeObject;
         }
 
         // A repaint of the selected object's inspector, then one with the user's answers.
@@ -66,17 +60,6 @@ namespace RealSpace3D.Tests
         private static int EngineSource(RealSpace3D_AudioSource_SpatialParameters theSource, out float fVolume, int[] theResetFlags = null, double[] theResetGains = null) =>
             vsInspectSource(theSource.GetSoundSourceTag(), out fVolume, theResetFlags ?? new int[2], theResetGains ?? new double[3]);
 
-        // The source walks along z at 0.25 m a frame, then waits the given frames.
-        private static void MoveTo(Component theSource, float fZ, int nFrames = 25)
-        {
-            while (System.Math.Abs(theSource.transform.position.z - fZ) > 0.01f)
-            {
-                theSource.transform.position += new Vector3(0f, 0f, System.Math.Clamp(fZ - theSource.transform.position.z, -0.25f, 0.25f));
-                UnityHost.Step();
-            }
-            UnityHost.Step(nFrames);
-        }
-
         [Fact]
         public void Source_StartsWithTheListener_In3D_PausesOutOfRange_IsReleasedOnQuit()
         {
@@ -90,9 +73,9 @@ namespace RealSpace3D.Tests
             Assert.NotEqual(System.IntPtr.Zero, Engine.vsInspectPointer(theProcessor.GetSoundSourceID()));
             Assert.Equal(new[] { theProcessor.GetSoundSourceID(), 1f, 1f }, new[] { 0, 1, 2 }.Select(i => Spatializer(theSource, i)));
 
-            MoveTo(theSource, -22f, 1);
+            TestProject.MoveTo(theSource, -22f, 1);
             Assert.False(theSource.rs3d_IsPlaying());
-            MoveTo(theSource, -6f, 1);
+            TestProject.MoveTo(theSource, -6f, 1);
             Assert.True(theSource.rs3d_IsPlaying());
 
             UnityHost.Quit();
@@ -158,8 +141,8 @@ namespace RealSpace3D.Tests
             theSource.rs3d_LoadAudioClips(ref theClips);
             theSource.rs3d_PlaySound();
             Assert.Equal(("One", "One", true), (theSource.rs3d_GetClipName(), theSource.rs3d_GetAudioSource().clip.name, theSource.rs3d_IsPlaying()));
-            MoveTo(theSource, 7.5f);
-            MoveTo(theSource, -6f);
+            TestProject.MoveTo(theSource, 7.5f);
+            TestProject.MoveTo(theSource, -6f);
             Assert.Equal("Default_VirtualRoom", Engine.SourceRoom(theSource.GetSoundSourceTag()));
             Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
 
@@ -176,14 +159,14 @@ namespace RealSpace3D.Tests
             RealSpace3D_Occluder theCrossedWall = Object.FindObjectsOfType<RealSpace3D_Occluder>().Single(o => o.name == "RS3D_Occluder_backwall");
             double[] theCentre = new double[3];
 
-            MoveTo(theSource, 7.5f, 2);
+            TestProject.MoveTo(theSource, 7.5f, 2);
             Assert.Equal(1, vsInspectOccluderCentre(sTag, theCrossedWall.GetTag(), theCentre));
             Assert.Equal(new[] { 0.0, 0.0, 12.0 }, theCentre);
             UnityHost.Step(20);
             Assert.Equal(theSource.GetVirtualRoomInUse(), Engine.SourceRoom(sTag));
             Assert.NotEqual("Default_VirtualRoom", Engine.SourceRoom(sTag));
 
-            MoveTo(theSource, -6f);
+            TestProject.MoveTo(theSource, -6f);
             Assert.Equal("Default_VirtualRoom", Engine.SourceRoom(sTag));
         }
 
@@ -216,7 +199,7 @@ namespace RealSpace3D.Tests
         {
             TestProject.OpenEditor();
             new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
-            RealSpace3D_AudioSource_SpatialParameters theSource = Menu("AudioSource_SpatialParameters").GetComponent<RealSpace3D_AudioSource_SpatialParameters>();
+            RealSpace3D_AudioSource_SpatialParameters theSource = TestProject.Menu("AudioSource_SpatialParameters").GetComponent<RealSpace3D_AudioSource_SpatialParameters>();
             EditorUserBuildSettings.activeBuildTarget = BuildTarget.Android;
             Editor theInspector = Answer(Editor.CreateEditor(theSource), ("Fast Spatialization", false), ("Smooth Doppler", true), ("Optimize", false));
             EditorUserBuildSettings.activeBuildTarget = BuildTarget.StandaloneLinux64;

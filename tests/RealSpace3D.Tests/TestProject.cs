@@ -38,6 +38,24 @@ namespace RealSpace3D.Tests
             return sProject;
         }
 
+        // A GameObject/RealSpace3D menu item, as the user clicks it; the object it selects.
+        internal static GameObject Menu(string sItem)
+        {
+            UnityEditor.EditorApplication.ExecuteMenuItem("GameObject/RealSpace3D/" + sItem);
+            return (GameObject)UnityEditor.Selection.activeObject;
+        }
+
+        // The object walks along z at 0.25 m a frame, then waits the given frames.
+        internal static void MoveTo(Component theObject, float fZ, int nFrames = 25)
+        {
+            while (Math.Abs(theObject.transform.position.z - fZ) > 0.01f)
+            {
+                theObject.transform.position += new Vector3(0f, 0f, Math.Clamp(fZ - theObject.transform.position.z, -0.25f, 0.25f));
+                UnityHost.Step();
+            }
+            UnityHost.Step(nFrames);
+        }
+
         internal static bool Logged(string sStart) => UnityHost.theLog.Exists(l => l.StartsWith(sStart));
     }
 
