@@ -42,6 +42,13 @@ namespace Example
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<RealSpace3D_AudioSource>().rsAudioClips.Add(Tone("Tone", 2f));
 
+            Console.WriteLine("== Menu GameObject/RealSpace3D/AudioSource_SpatialParameters (its inspector shown), given a clip, 4 m to the left");
+            GameObject theSpatial = Menu("AudioSource_SpatialParameters");
+            EditorHost.InspectorGUI(Editor.CreateEditor(theSpatial.GetComponent<RealSpace3D_AudioSource_SpatialParameters>()));
+            theSpatial.transform.position = new Vector3(-4f, 0f, 0f);
+            theSpatial.GetComponent<AudioSource>().clip = Tone("Hum", 1f);
+            theSpatial.GetComponent<AudioSource>().loop = true;
+
             Console.WriteLine("== Menu GameObject/RealSpace3D/Virtual Room, centred 12 m ahead; its inspector: preset Office");
             GameObject theRoom = Menu("Virtual Room");
             theRoom.transform.position = new Vector3(0f, 0f, 12f);
@@ -63,6 +70,11 @@ namespace Example
             UnityHost.Step(10);
             RealSpace3D_AudioSource theRS3DSource = UnityEngine.Object.FindObjectOfType<RealSpace3D_AudioSource>();
             Report("after 10 frames", theRS3DSource);
+            RealSpace3D_AudioSource_SpatialParameters theSpatialSource = UnityEngine.Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>();
+            Console.WriteLine("   spatial-parameters source: ready = " + theSpatialSource.isRS3DReady() + ", playing = " + theSpatialSource.rs3d_IsPlaying() + ", clip = " + theSpatialSource.GetComponent<AudioSource>().clip.name);
+            theSpatialSource.Pause();
+            Console.WriteLine("   after Pause: playing = " + theSpatialSource.rs3d_IsPlaying());
+            theSpatialSource.UnPause();
 
             Console.WriteLine("== The source walks into the virtual room");
             Walk(theRS3DSource, 12f);
