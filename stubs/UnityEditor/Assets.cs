@@ -21,7 +21,6 @@ namespace UnityEditor
             return theAsset != null && type.IsInstanceOfType(theAsset) ? theAsset : null;
         }
 
-        public static T LoadAssetAtPath<T>(string assetPath) where T : Object => LoadAssetAtPath(assetPath, typeof(T)) as T;
 
         // Only the tag manager is served this way.
         public static Object[] LoadAllAssetsAtPath(string assetPath) =>
@@ -30,7 +29,6 @@ namespace UnityEditor
         public static string GetAssetPath(Object assetObject) =>
             assetObject != null && Resources.theAssetPaths.TryGetValue(assetObject, out string s) ? s : "";
 
-        public static void Refresh() { }
     }
 
     internal class TagManagerAsset : Object
@@ -78,7 +76,6 @@ namespace UnityEditor
     public static class Selection
     {
         public static Object activeObject { get; set; }
-        public static GameObject activeGameObject => activeObject as GameObject;
     }
 
     public static class Undo
@@ -106,7 +103,7 @@ namespace UnityEditor
 
     public enum BuildTarget
     {
-        StandaloneOSX = 2, StandaloneWindows = 5, iOS = 9, Android = 13, StandaloneLinux64 = 24, StandaloneWindows64 = 19
+        iOS = 9, Android = 13, StandaloneLinux64 = 24
     }
 
     public static class EditorUserBuildSettings

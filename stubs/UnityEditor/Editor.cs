@@ -22,15 +22,12 @@ namespace UnityEditor
     public sealed class CustomEditor : Attribute
     {
         public CustomEditor(Type inspectedType) { this.inspectedType = inspectedType; }
-        public CustomEditor(Type inspectedType, bool editorForChildClasses) : this(inspectedType) { }
         internal Type inspectedType { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class MenuItem : Attribute
     {
-        public MenuItem(string itemName) : this(itemName, false, 1000) { }
-        public MenuItem(string itemName, bool isValidateFunction) : this(itemName, isValidateFunction, 1000) { }
         public MenuItem(string itemName, bool isValidateFunction, int priority) { menuItem = itemName; validate = isValidateFunction; this.priority = priority; }
         public string menuItem;
         public bool validate;
@@ -42,8 +39,6 @@ namespace UnityEditor
         public Object target { get; set; }
         public Object[] targets => target == null ? new Object[0] : new[] { target };
         public virtual void OnInspectorGUI() { }
-        public void Repaint() { }
-        public bool DrawDefaultInspector() => false;
 
         // Finds the [CustomEditor] for the object's type, sets its target, sends Awake/OnEnable.
         public static Editor CreateEditor(Object targetObject)

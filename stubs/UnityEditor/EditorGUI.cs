@@ -10,9 +10,7 @@ namespace UnityEditor
     public static class EditorStyles
     {
         public static GUIStyle whiteLabel { get; } = new GUIStyle { name = "whiteLabel" };
-        public static GUIStyle whiteBoldLabel { get; } = new GUIStyle { name = "whiteBoldLabel", fontStyle = FontStyle.Bold };
-        public static GUIStyle label { get; } = new GUIStyle { name = "label" };
-        public static GUIStyle boldLabel { get; } = new GUIStyle { name = "boldLabel", fontStyle = FontStyle.Bold };
+        public static GUIStyle whiteBoldLabel { get; } = new GUIStyle { name = "whiteBoldLabel" };
     }
 
     public static class EditorGUIUtility
@@ -41,53 +39,40 @@ namespace UnityEditor
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void Space() { }
 
         public static void LabelField(string label, params GUILayoutOption[] options) { }
-        public static void LabelField(string label, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void LabelField(string label, string label2, params GUILayoutOption[] options) { }
 
         public static bool Foldout(bool foldout, string content) => Plain(content, foldout);
         public static bool Foldout(bool foldout, GUIContent content) => Plain(content?.text, foldout);
 
-        public static bool Toggle(bool value, params GUILayoutOption[] options) => Plain("", value);
-        public static bool Toggle(string label, bool value, params GUILayoutOption[] options) => Plain(label, value);
         public static bool Toggle(GUIContent label, bool value, params GUILayoutOption[] options) => Plain(label?.text, value);
 
         public static string TextField(string text, params GUILayoutOption[] options) => Plain("", text);
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => Plain("", text);
-        public static string TextField(string label, string text, params GUILayoutOption[] options) => Plain(label, text);
         public static string TextField(GUIContent label, string text, params GUILayoutOption[] options) => Plain(label?.text, text);
         public static string TextField(GUIContent label, string text, GUIStyle style, params GUILayoutOption[] options) => Plain(label?.text, text);
 
         public static int IntField(string label, int value, params GUILayoutOption[] options) => Plain(label, value);
-        public static int IntField(GUIContent label, int value, params GUILayoutOption[] options) => Plain(label?.text, value);
 
-        public static float Slider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => Plain("", value);
         public static float Slider(string label, float value, float leftValue, float rightValue, params GUILayoutOption[] options) => Plain(label, value);
         public static float Slider(GUIContent label, float value, float leftValue, float rightValue, params GUILayoutOption[] options) => Plain(label?.text, value);
 
-        public static int IntSlider(string label, int value, int leftValue, int rightValue, params GUILayoutOption[] options) => Plain(label, value);
         public static int IntSlider(GUIContent label, int value, int leftValue, int rightValue, params GUILayoutOption[] options) => Plain(label?.text, value);
 
         // An answer may be the option's index or its text.
         private static int Choice(string sLabel, int nSelected, string[] theOptions) =>
             Answer(sLabel, nSelected, o => o is string s ? Array.IndexOf(theOptions, s) : Convert.ToInt32(o));
 
-        public static int Popup(int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options) => Choice("", selectedIndex, displayedOptions);
         public static int Popup(string label, int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options) => Choice(label, selectedIndex, displayedOptions);
         public static int Popup(GUIContent label, int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options) => Choice(label?.text, selectedIndex, displayedOptions);
         public static int Popup(GUIContent label, int selectedIndex, GUIContent[] displayedOptions, params GUILayoutOption[] options) =>
             Choice(label?.text, selectedIndex, Array.ConvertAll(displayedOptions, c => c.text));
 
-        public static Enum EnumPopup(string label, Enum selected, params GUILayoutOption[] options) =>
-            Answer(label, selected, o => o is string s ? (Enum)Enum.Parse(selected.GetType(), s) : (Enum)Enum.ToObject(selected.GetType(), o));
-        public static Enum EnumPopup(GUIContent label, Enum selected, params GUILayoutOption[] options) => EnumPopup(label?.text, selected, options);
+        public static Enum EnumPopup(GUIContent label, Enum selected, params GUILayoutOption[] options) =>
+            Answer(label?.text, selected, o => o is string s ? (Enum)Enum.Parse(selected.GetType(), s) : (Enum)Enum.ToObject(selected.GetType(), o));
 
         public static Object ObjectField(Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) => Answer("", obj, o => o as Object);
-        public static Object ObjectField(string label, Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) => Answer(label, obj, o => o as Object);
-        public static Object ObjectField(GUIContent label, Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) => Answer(label?.text, obj, o => o as Object);
     }
 }

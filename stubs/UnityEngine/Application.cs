@@ -67,7 +67,7 @@ namespace UnityEngine
                         string[] s = sLine.Split('\t');
                         if (s.Length != 3) continue;
                         string sKey = Unescape(s[1]), sValue = Unescape(s[2]);
-                        _thePrefs[sKey] = s[0] == "i" ? int.Parse(sValue) : s[0] == "f" ? float.Parse(sValue, System.Globalization.CultureInfo.InvariantCulture) : (object)sValue;
+                        _thePrefs[sKey] = s[0] == "i" ? int.Parse(sValue) : (object)sValue;
                     }
                 return _thePrefs;
             }
@@ -80,27 +80,21 @@ namespace UnityEngine
         {
             if (_thePrefs == null) return;
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllLines(FilePath, _thePrefs.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t"
-                + Escape(p.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : p.Value.ToString())));
+            File.WriteAllLines(FilePath, _thePrefs.Select(p => (p.Value is int ? "i" : "s") + "\t" + Escape(p.Key) + "\t" + Escape(p.Value.ToString())));
         }
 
         private static void Set(string sKey, object theValue) { Prefs[sKey] = theValue; Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object o) && o is int n ? n : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out object o) && o is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out object o) && o is string s ? s : defaultValue;
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 
     public class TextAsset : Object
     {
         private readonly byte[] _theBytes;
         public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
         internal TextAsset(byte[] theBytes) { _theBytes = theBytes; }
         public byte[] bytes => (byte[])_theBytes.Clone();
         public string text => Encoding.UTF8.GetString(_theBytes);
@@ -158,8 +152,6 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-
     public static class Debug
     {
         public static void Log(object message) => UnityHost.Record("Log: " + message);
@@ -211,20 +203,15 @@ namespace UnityEngine
         private static float _fFixedAccumulator;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)_theClock.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => time;
 
-        internal static void Reset() { time = 0f; deltaTime = 0f; frameCount = 0; _fFixedAccumulator = 0f; }
+        internal static void Reset() { time = 0f; deltaTime = 0f; _fFixedAccumulator = 0f; }
 
         internal static void Advance(float fDelta)
         {
             deltaTime = fDelta;
             time += fDelta;
-            frameCount++;
             _fFixedAccumulator += fDelta;
         }
 
@@ -263,8 +250,6 @@ namespace UnityEngine
         // Key names as Unity writes them: "q", "return", ";" ...
         private static KeyCode KeyFromName(string name) =>
             name.Length == 1 ? (KeyCode)char.ToLowerInvariant(name[0]) : Enum.TryParse(name, true, out KeyCode theKey) ? theKey : KeyCode.None;
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool anyKeyDown => _thePressed.Count > 0;
     }
 
     // file:// and http(s):// downloads through the framework's own File and HttpClient.
@@ -334,7 +319,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int n) => new LayerMask { value = n };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(TagManager.Read(), layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? TagManager.Read()[layer] : "";
 
         public static int GetMask(params string[] layerNames)
         {
@@ -357,15 +341,12 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => true;
     }
 
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() => new Scene { name = World.LevelName(World.nLoadedLevel), buildIndex = World.nLoadedLevel };
-        public static void LoadScene(int sceneBuildIndex) => World.RequestLevel(sceneBuildIndex);
-        public static void LoadScene(string sceneName) => World.RequestLevel(sceneName);
         internal static void RaiseSceneLoaded(Scene theScene, LoadSceneMode theMode) => sceneLoaded?.Invoke(theScene, theMode);
     }
 }

@@ -26,21 +26,12 @@ namespace UnityEngine
         public int frequency { get; private set; }
         public float length => frequency == 0 ? 0f : (float)samples / frequency;
 
-        public delegate void PCMReaderCallback(float[] data);
-        public delegate void PCMSetPositionCallback(int position);
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             if (channels <= 0 || frequency <= 0 || lengthSamples <= 0)
                 throw new ArgumentException("Length, channels and frequency of an AudioClip must be greater than 0.");
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, _theData = new float[lengthSamples * channels] };
-        }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback)
-        {
-            AudioClip theClip = Create(name, lengthSamples, channels, frequency, stream);
-            pcmreadercallback?.Invoke(theClip._theData);
-            return theClip;
         }
 
         // Interleaved samples from offsetSamples (a sample frame index) on.
@@ -111,7 +102,6 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup { get => m_OutputAudioMixerGroup; set => m_OutputAudioMixerGroup = value; }
         public float spatialBlend { get; set; }
         public bool spatialize { get; set; }
-        public bool spatializePostEffects { get; set; }
         public float panStereo { get; set; }
         public float reverbZoneMix { get; set; } = 1f;
         public float minDistance { get; set; } = 1f;
@@ -223,16 +213,12 @@ namespace UnityEngine
             numBuffers = 4;
         }
 
-        public static AudioConfiguration GetConfiguration() => new AudioConfiguration { dspBufferSize = 1024, sampleRate = outputSampleRate };
     }
 
     // No device records here: Start gives a silent clip.
     public static class Microphone
     {
-        public static string[] devices => new string[0];
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) => AudioClip.Create("Microphone", Math.Max(1, lengthSec * frequency), 1, frequency, false);
-        public static void End(string deviceName) { }
-        public static bool IsRecording(string deviceName) => false;
     }
 }
 

@@ -8,65 +8,34 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-
     public class GUIContent
     {
         public GUIContent() : this("") { }
         public GUIContent(string text) : this(text, "") { }
         public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-        public GUIContent(string text, Texture image) : this(text) { this.image = image; }
-        public GUIContent(Texture image) : this("") { this.image = image; }
-        public GUIContent(GUIContent src) : this(src.text, src.tooltip) { image = src.image; }
         public string text { get; set; }
         public string tooltip { get; set; }
-        public Texture image { get; set; }
-        public static GUIContent none => new GUIContent("");
-    }
-
-    public class GUIStyleState
-    {
-        public Color textColor { get; set; } = Color.black;
-        public Texture2D background { get; set; }
     }
 
     public class GUIStyle
     {
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other)
-        {
-            fontSize = other.fontSize;
-            fontStyle = other.fontStyle;
-            alignment = other.alignment;
-            wordWrap = other.wordWrap;
-            richText = other.richText;
-            normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-        }
+        public GUIStyle(GUIStyle other) { name = other.name; normal = new GUIStyleState { textColor = other.normal.textColor }; }
         public string name { get; set; } = "";
-        public int fontSize { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
-        public bool richText { get; set; }
         public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public static implicit operator GUIStyle(string str) => new GUIStyle { name = str };
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor { get; set; } = Color.black;
     }
 
     public class GUISkin : ScriptableObject
     {
-        public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-        public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
-        public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
         public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-        public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
-        public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
     }
 
-    public sealed class GUILayoutOption
-    {
-        internal GUILayoutOption(string sKind, float fValue) { }
-    }
+    public sealed class GUILayoutOption { }
 
     public static class GUI
     {
@@ -80,10 +49,8 @@ namespace UnityEngine
 
         public static Color color { get; set; } = Color.white;
         public static Color contentColor { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
         public static bool changed { get; set; }
-        public static int depth { get; set; }
         public static GUISkin skin { get; set; } = (GUISkin)Activator.CreateInstance(typeof(GUISkin), true);
         internal static string sNextControlName;
         internal static string sFocusedControl = "";
@@ -153,14 +120,6 @@ namespace UnityEngine
         // ---------------------------------------------------------------- controls
         public static void Label(Rect position, string text) => Show("Label", text);
         public static void Label(Rect position, string text, GUIStyle style) => Show("Label", text);
-        public static void Label(Rect position, GUIContent content) => Show("Label", content?.text);
-        public static void Label(Rect position, GUIContent content, GUIStyle style) => Show("Label", content?.text);
-        public static void Box(Rect position, string text) => Show("Box", text);
-        public static void Box(Rect position, string text, GUIStyle style) => Show("Box", text);
-        public static bool Button(Rect position, string text) => Control(text, false);
-        public static bool Button(Rect position, string text, GUIStyle style) => Control(text, false);
-        public static string TextField(Rect position, string text) { Show("TextField", text); return text; }
-        public static string TextField(Rect position, string text, GUIStyle style) { Show("TextField", text); return text; }
 
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
         {
@@ -173,32 +132,20 @@ namespace UnityEngine
 
         public static void SetNextControlName(string name) => sNextControlName = name;
         public static void FocusControl(string name) => sFocusedControl = name ?? "";
-        public static string GetNameOfFocusedControl() => sFocusedControl;
     }
 
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) => new GUILayoutOption("Width", width);
-        public static GUILayoutOption Height(float height) => new GUILayoutOption("Height", height);
-        public static GUILayoutOption MinWidth(float minWidth) => new GUILayoutOption("MinWidth", minWidth);
-        public static GUILayoutOption MaxWidth(float maxWidth) => new GUILayoutOption("MaxWidth", maxWidth);
-        public static GUILayoutOption ExpandWidth(bool expand) => new GUILayoutOption("ExpandWidth", expand ? 1 : 0);
+        public static GUILayoutOption Width(float width) => new GUILayoutOption();
 
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
         public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
 
         public static void Label(string text, params GUILayoutOption[] options) => GUI.Show("Label", text);
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Show("Label", text);
-        public static void Label(GUIContent content, params GUILayoutOption[] options) => GUI.Show("Label", content?.text);
-        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.Show("Label", content?.text);
         public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { }
 
         public static bool Button(string text, params GUILayoutOption[] options) => GUI.Control(text, false);
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Control(text, false);
@@ -207,6 +154,5 @@ namespace UnityEngine
 
         public static string TextField(string text, params GUILayoutOption[] options) { GUI.Show("TextField", text); return text; }
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Show("TextField", text); return text; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.Control(text, value);
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         private readonly Transform _theTransform;
         internal bool _bActiveSelf = true;
         internal bool _bIsAsset;
-        internal bool _bDontDestroyOnLoad;
 
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
@@ -28,18 +27,11 @@ namespace UnityEngine
         }
 
         // An object made by the stand-in itself (prefab assets, clones): not yet in the scene.
-        internal GameObject(string name, bool bIsAsset)
+        internal GameObject(string name, bool bIsAsset, Type transformType = null)
         {
             this.name = name;
             _bIsAsset = bIsAsset;
-            _theTransform = name == null ? null : CreateTransform(typeof(Transform));
-        }
-
-        internal GameObject(string name, bool bIsAsset, Type transformType)
-        {
-            this.name = name;
-            _bIsAsset = bIsAsset;
-            _theTransform = CreateTransform(transformType);
+            _theTransform = CreateTransform(transformType ?? typeof(Transform));
         }
 
         private Transform CreateTransform(Type t)
@@ -54,8 +46,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _bActiveSelf;
         public bool activeInHierarchy => _bActiveSelf && (_theTransform.parent == null || _theTransform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public void SetActive(bool value) => World.SetActive(this, value);
         public bool CompareTag(string sTag) => tag == sTag;
@@ -65,7 +55,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _theComponents.FirstOrDefault(c => !c._bDestroyed && type.IsInstanceOfType(c));
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type) => _theComponents.FirstOrDefault(c => !c._bDestroyed && c.GetType().Name == type);
         public Component[] GetComponents(Type type) => _theComponents.Where(c => !c._bDestroyed && type.IsInstanceOfType(c)).ToArray();
         public T[] GetComponents<T>() => _theComponents.Where(c => !c._bDestroyed && c is T).Cast<T>().ToArray();
 
@@ -116,8 +105,6 @@ namespace UnityEngine
             return World.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag) => World.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => World.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -141,9 +128,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName) => World.SendToScripts(gameObject, methodName);
-        public void SendMessage(string methodName, object value) => World.SendToScripts(gameObject, methodName, value);
 
         // The stand-in's own components (audio, physics) follow their enabled state through these.
         internal virtual void OnStandInEnable() { }
@@ -179,20 +163,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            System.Reflection.MethodInfo theMethod = World.FindMethod(GetType(), methodName, 0);
-            return theMethod == null ? null : StartCoroutine((IEnumerator)theMethod.Invoke(this, null));
-        }
-
-        public void StopCoroutine(Coroutine routine) => World.StopCoroutines(this, c => c == routine?._theState);
-        public void StopCoroutine(IEnumerator routine) => World.StopCoroutines(this, c => c.theRoutines.Contains(routine));
-        public void StopAllCoroutines() => World.StopCoroutines(this, c => true);
-
-        public void Invoke(string methodName, float time) => StartCoroutine(World.InvokeLater(this, methodName, time));
-        public void CancelInvoke() => World.StopCoroutines(this, c => c.bIsInvoke);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -208,16 +178,4 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => _nInstanceID;
-
         // A destroyed object compares equal to null, as in Unity.
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o._bDestroyed;
 
@@ -75,12 +73,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) => World.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => World.DestroyNow(obj);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject theGO = target as GameObject ?? (target as Component)?.gameObject;
-            if (theGO != null) theGO.transform.root.gameObject._bDontDestroyOnLoad = true;
-        }
-
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => World.FindObjects(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => World.FindObjects(typeof(T)).Cast<T>().ToArray();
@@ -95,8 +87,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
         public static Object Instantiate(Object original)
         {
@@ -107,22 +97,6 @@ namespace UnityEngine
             Dictionary<object, object> theMap = new Dictionary<object, object>();
             GameObject theClone = World.CloneTree(theSource, theMap, false, theSource.name + "(Clone)");
             return original is GameObject ? theClone : (Object)theMap[original];
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            Object theClone = Instantiate(original);
-            GameObject theGO = theClone as GameObject ?? (theClone as Component)?.gameObject;
-            if (theGO != null) theGO.transform.SetParent(parent, false);
-            return theClone;
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object theClone = Instantiate(original);
-            GameObject theGO = theClone as GameObject ?? (theClone as Component)?.gameObject;
-            if (theGO != null) { theGO.transform.position = position; theGO.transform.rotation = rotation; }
-            return theClone;
         }
 
         // Assets other than GameObjects (materials, meshes, clips) are copied field by field.
@@ -157,9 +131,6 @@ namespace UnityEngine
     public sealed class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) { componentMenu = menuName; }
@@ -175,12 +146,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
     public interface ISerializationCallbackReceiver
     {

@@ -104,8 +104,6 @@ namespace UnityEngine
         [SerializeField] private bool m_UseGravity = true;
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
-        public float mass { get; set; } = 1f;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
     }
 
     public struct RaycastHit
@@ -115,7 +113,6 @@ namespace UnityEngine
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public static class Physics
@@ -164,12 +161,11 @@ namespace UnityEngine
             World.SendToScripts(b.gameObject, sMessage, a);
         }
 
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = -5)
-            => RaycastNonAlloc(new Ray(origin, direction), results, maxDistance, layerMask);
 
         // Triggers are hit too; the nearest hit comes first.
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = -5)
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = -5)
         {
+            Ray ray = new Ray(origin, direction);
             List<RaycastHit> theHits = new List<RaycastHit>();
             foreach (Collider c in LiveColliders().Where(c => ((1 << c.gameObject.layer) & layerMask) != 0))
                 if (c.Raycast(ray, maxDistance, out float fDistance, out Vector3 theNormal))
@@ -177,14 +173,6 @@ namespace UnityEngine
             int n = 0;
             foreach (RaycastHit h in theHits.OrderBy(h => h.distance).Take(results.Length)) results[n++] = h;
             return n;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -5)
-        {
-            RaycastHit[] theHits = new RaycastHit[1];
-            bool bHit = RaycastNonAlloc(origin, direction, theHits, maxDistance, layerMask) > 0;
-            hitInfo = theHits[0];
-            return bHit;
         }
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; Changed(); } }
         public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = value; Changed(); } }
         public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; Changed(); } }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -43,9 +42,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _theParent == null ? m_LocalScale : Vector3.Scale(_theParent.lossyScale, m_LocalScale);
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -62,9 +58,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public void Translate(Vector3 v) => position = position + rotation * v;
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 
         public Transform parent { get => _theParent; set => SetParent(value, true); }
         public void SetParent(Transform p) => SetParent(p, true);
@@ -97,7 +90,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t._theParent != null) t = t._theParent; return t; } }
         public int childCount => _theChildren.Count;
         public Transform GetChild(int index) => _theChildren[index];
-        public void DetachChildren() { foreach (Transform t in _theChildren.ToList()) t.SetParent(null); }
 
         public bool IsChildOf(Transform p)
         {
@@ -120,10 +112,5 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => _theChildren.ToList().GetEnumerator();
     }
 
-    public class RectTransform : Transform
-    {
-        public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition { get; set; }
-        public Rect rect => new Rect(0, 0, sizeDelta.x, sizeDelta.y);
-    }
+    public class RectTransform : Transform { }
 }

@@ -52,10 +52,7 @@ namespace UnityEngine.UI
                 if (Application.isPlaying && isActiveAndEnabled) UnityHost.Record("UI Text " + name + ": " + _sText);
             }
         }
-        public int fontSize { get; set; } = 14;
     }
-
-    public class Image : Graphic { }
 
     public class Selectable : MonoBehaviour
     {
@@ -110,7 +107,6 @@ namespace UnityEngine.UI
 
         public void UnregisterToggle(Toggle toggle) => _theToggles.Remove(toggle);
         public IEnumerable<Toggle> ActiveToggles() => _theToggles.Where(t => t.isOn);
-        public bool AnyTogglesOn() => _theToggles.Any(t => t.isOn);
 
         public void NotifyToggleOn(Toggle toggle)
         {
@@ -124,12 +120,10 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] private Text m_TextComponent;
         private string _sText = "";
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public bool isFocused { get; set; }
 
         public Text textComponent
@@ -138,18 +132,6 @@ namespace UnityEngine.UI
             set => m_TextComponent = value;
         }
 
-        public string text
-        {
-            get => _sText;
-            set
-            {
-                if (_sText == (value ?? "")) return;
-                _sText = value ?? "";
-                onValueChanged.Invoke(_sText);
-            }
-        }
-
-        public void ActivateInputField() => isFocused = true;
-        public void DeactivateInputField() => isFocused = false;
+        public string text { get => _sText; set => _sText = value ?? ""; }
     }
 }

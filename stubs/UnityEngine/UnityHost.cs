@@ -129,19 +129,17 @@ namespace UnityEngine
                         World.RunStarts();
                         World.SendAll("FixedUpdate", true);
                         Physics.Simulate();
-                        World.RunCoroutines(w => w is WaitForFixedUpdate);
                     }
                 }
                 World.RunStarts();
                 World.SendAll("Update", true);
-                World.RunCoroutines(w => !(w is WaitForFixedUpdate) && !(w is WaitForEndOfFrame));
+                World.RunCoroutines();
                 World.SendAll("LateUpdate", true);
                 if (World.bPlaying) AudioSource.AdvanceAll(fDeltaTime);
                 GUI.BeginFrame();
                 World.SendAll("OnGUI");
                 GUI.EndFrame();
                 if (World.bEditor) World.SendAll("OnDrawGizmos");
-                World.RunCoroutines(w => w is WaitForEndOfFrame);
                 World.ProcessDestroyQueue();
                 World.LoadPendingLevel();
                 Input.EndFrame();

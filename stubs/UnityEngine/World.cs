@@ -116,7 +116,6 @@ namespace UnityEngine
                 Debug.LogError("AddComponent asking for invalid type " + t);
                 return null;
             }
-            if (t.IsDefined(typeof(DisallowMultipleComponent), true) && theGO.GetComponent(t) != null) return null;
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type theRequired in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (theRequired != null && theGO.GetComponent(theRequired) == null) AddComponent(theGO, theRequired);
@@ -158,7 +157,7 @@ namespace UnityEngine
             b._bEnabledState = false;
             if (b is MonoBehaviour mb)
             {
-                StopCoroutines(mb, s => true);
+                StopCoroutines(mb);
                 Send(mb, "OnDisable");
             }
             else b.OnStandInDisable();
@@ -256,7 +255,7 @@ namespace UnityEngine
                 if (b._bAwoken && b is MonoBehaviour mb) Send(mb, "OnDestroy");
             }
             else c.OnStandInDisable();
-            if (c is MonoBehaviour theScript) StopCoroutines(theScript, s => true);
+            if (c is MonoBehaviour theScript) StopCoroutines(theScript);
             c._bDestroyed = true;
             c.gameObject?._theComponents.Remove(c);
         }
@@ -269,7 +268,7 @@ namespace UnityEngine
                 foreach (Component c in g._theComponents.ToList())
                 {
                     if (c is MonoBehaviour mb && mb._bAwoken) Send(mb, "OnDestroy");
-                    if (c is MonoBehaviour theScript) StopCoroutines(theScript, s => true);
+                    if (c is MonoBehaviour theScript) StopCoroutines(theScript);
                     c._bDestroyed = true;
                 }
             theGO.transform._theParent?._theChildren.Remove(theGO.transform);
@@ -288,7 +287,6 @@ namespace UnityEngine
             internal object theWait;
             internal float fResumeTime;
             internal bool bDone;
-            internal bool bIsInvoke;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour theOwner, IEnumerator theRoutine)
@@ -307,15 +305,9 @@ namespace UnityEngine
             return theHandle;
         }
 
-        internal static IEnumerator InvokeLater(MonoBehaviour theOwner, string sMethod, float fTime)
+        internal static void StopCoroutines(MonoBehaviour theOwner)
         {
-            yield return new WaitForSeconds(fTime);
-            Send(theOwner, sMethod);
-        }
-
-        internal static void StopCoroutines(MonoBehaviour theOwner, Func<CoroutineState, bool> theFilter)
-        {
-            foreach (CoroutineState s in _theCoroutines.Where(s => s.theOwner == (object)theOwner && theFilter(s)).ToList())
+            foreach (CoroutineState s in _theCoroutines.Where(s => s.theOwner == (object)theOwner).ToList())
             {
                 s.bDone = true;
                 _theCoroutines.Remove(s);
@@ -343,7 +335,7 @@ namespace UnityEngine
                     continue;
                 }
                 object theYield = theTop.Current;
-                if (theYield is IEnumerator theNested && !(theYield is CustomYieldInstruction)) { theState.theRoutines.Push(theNested); continue; }
+                if (theYield is IEnumerator theNested) { theState.theRoutines.Push(theNested); continue; }
                 theState.theWait = theYield;
                 theState.fResumeTime = theYield is WaitForSeconds w ? Time.time + w.m_Seconds : Time.time;
                 return;
@@ -357,17 +349,16 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= s.fResumeTime - 1e-5f;
                 case Coroutine c: return c._theState == null || c._theState.bDone;
                 case WWW www: return www.isDone;
-                case CustomYieldInstruction y: return !y.keepWaiting;
                 default: return true;
             }
         }
 
-        internal static void RunCoroutines(Func<object, bool> theKinds)
+        internal static void RunCoroutines()
         {
             foreach (CoroutineState s in _theCoroutines.ToList())
             {
                 if (s.bDone || IsDead(s.theOwner) || !s.theOwner.gameObject.activeInHierarchy) continue;
-                if (theKinds(s.theWait) && Ready(s)) Advance(s);
+                if (Ready(s)) Advance(s);
             }
         }
 
@@ -390,8 +381,7 @@ namespace UnityEngine
             {
                 layer = theSource.layer,
                 tag = theSource.tag,
-                hideFlags = theSource.hideFlags,
-                isStatic = theSource.isStatic
+                hideFlags = theSource.hideFlags
             };
             theClone._bActiveSelf = theSource._bActiveSelf;
             theMap[theSource] = theClone;
@@ -510,15 +500,15 @@ namespace UnityEngine
 
         internal static void RequestLevel(string sName) => RequestLevel(theLevels.FindIndex(l => l.sName == sName));
 
-        // A requested level is loaded at the end of the frame: the old scene's objects go (but
-        // those kept by DontDestroyOnLoad), the host builds the new one, sceneLoaded is raised.
+        // A requested level is loaded at the end of the frame: the old scene's objects go, the
+        // host builds the new one, sceneLoaded is raised.
         // Each request of the frame is loaded in turn, as Unity queues them.
         internal static void LoadPendingLevel()
         {
             if (_thePendingLevels.Count == 0) return;
             int nLevel = _thePendingLevels.Dequeue();
             bLoadingLevel = true;
-            foreach (GameObject g in SceneObjects().Where(g => g.transform.parent == null && !g._bDontDestroyOnLoad)) DestroyNow(g);
+            foreach (GameObject g in SceneObjects().Where(g => g.transform.parent == null)) DestroyNow(g);
             nLoadedLevel = nLevel;
             theLevels[nLevel].theBuild?.Invoke();
             bLoadingLevel = false;

@@ -180,7 +180,7 @@ namespace RealSpace3D.Tests
 
         private static IEnumerator WaitFor(MonoBehaviour theOwner, string sRoutine, List<string> theDone)
         {
-            yield return theOwner.StartCoroutine(sRoutine);
+            yield return theOwner.StartCoroutine((IEnumerator)theOwner.GetType().GetMethod(sRoutine, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(theOwner, null));
             theDone.Add(sRoutine);
         }
 
