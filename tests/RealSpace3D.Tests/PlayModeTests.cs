@@ -22,10 +22,7 @@ namespace RealSpace3D.Tests
             GameObject theSource = TestProject.Menu("AudioSource");
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<RealSpace3D_AudioSource>().rsAudioClips.Add(AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false));
-            TestProject.Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
-            TestProject.Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
-            UnityHost.EnterPlayMode();
-            UnityHost.Step(5);
+            TestProject.PlayWithRoomAndOccluder();
             return Object.FindObjectOfType<RealSpace3D_AudioSource>();
         }
 

@@ -28,10 +28,7 @@ namespace RealSpace3D.Tests
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<AudioSource>().clip = AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false);
             theSource.GetComponent<AudioSource>().loop = true;
-            TestProject.Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
-            TestProject.Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
-            UnityHost.EnterPlayMode();
-            UnityHost.Step(5);
+            TestProject.PlayWithRoomAndOccluder();
             return Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>();
         }
 

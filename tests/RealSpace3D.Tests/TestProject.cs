@@ -45,6 +45,16 @@ namespace RealSpace3D.Tests
             return (GameObject)UnityEditor.Selection.activeObject;
         }
 
+        // The rest of the play scene: a virtual room (10 x 5 x 10) centred at z = 12 and an
+        // occluder beside the path of a source at z = -6; then Play and a few frames.
+        internal static void PlayWithRoomAndOccluder()
+        {
+            Menu("Virtual Room").transform.position = new Vector3(0f, 0f, 12f);
+            Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(5);
+        }
+
         // The object walks along z at 0.25 m a frame, then waits the given frames.
         internal static void MoveTo(Component theObject, float fZ, int nFrames = 25)
         {
