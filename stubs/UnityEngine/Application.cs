@@ -133,9 +133,11 @@ namespace UnityEngine
             return null;
         }
 
+        // A file changed since it was loaded is read again, as Unity re-imports it.
         internal static Object LoadFile(string sFile)
         {
-            if (_theLoaded.TryGetValue(sFile, out Object theAsset) && theAsset != null) return theAsset;
+            string sKey = sFile + "|" + File.GetLastWriteTimeUtc(sFile).Ticks;
+            if (_theLoaded.TryGetValue(sKey, out Object theAsset) && theAsset != null) return theAsset;
             string sName = Path.GetFileNameWithoutExtension(sFile);
             switch (Path.GetExtension(sFile).ToLowerInvariant())
             {
@@ -148,7 +150,7 @@ namespace UnityEngine
             theAsset.name = sName;
             theAsset._bIsFileAsset = true;
             theAssetPaths[theAsset] = "Assets" + Path.GetFullPath(sFile).Substring(Application.dataPath.Length).Replace('\\', '/');
-            return _theLoaded[sFile] = theAsset;
+            return _theLoaded[sKey] = theAsset;
         }
     }
 
