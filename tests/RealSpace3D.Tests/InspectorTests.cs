@@ -68,12 +68,21 @@ namespace RealSpace3D.Tests
             Answer(theInspector, ("Occluder Color", "Blue"), ("Reveal Occluder:", false), ("Moveable", true));
             Assert.Equal((1, false, true), (theOccluder.nOccluderColor, theOccluder.GetComponent<MeshRenderer>().enabled, theOccluder.bMoveable));
             Assert.All(theOccluder.GetComponent<MeshFilter>().sharedMesh.colors, c => Assert.Equal(1f, c.b));
+            Answer(theInspector, ("Percent Absorbed", 75));
 
             Place<RealSpace3D_AudioSource>("AudioSource").transform.position = new Vector3(0f, 0f, -3f);
+            RealSpace3D_AudioSource_SpatialParameters theSpatialSource = Place<RealSpace3D_AudioSource_SpatialParameters>("AudioSource_SpatialParameters");
+            Inspect(theSpatialSource);
+            theSpatialSource.GetComponent<AudioSource>().clip = AudioClip.Create("Hum", 44100, 1, 44100, false);
             UnityHost.EnterPlayMode();
             UnityHost.Step(3);
             theOccluder = Object.FindObjectOfType<RealSpace3D_Occluder>();
             string sSource = Object.FindObjectOfType<RealSpace3D_AudioSource>().GetSoundSourceTag();
+            foreach (string sTag in new[] { sSource, Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>().GetSoundSourceTag() })
+            {
+                int nVertices = Engine.vsInspectOccluder(sTag, theOccluder.GetTag(), new float[12], out double lfStart, out int nStartActive);
+                Assert.Equal((4, 1, 0.2, theOccluder.GetStrength()), (nVertices, nStartActive, System.Math.Round(lfStart, 5), lfStart));
+            }
             theInspector = Inspect(theOccluder);
             Answer(theInspector, ("Percent Absorbed", 50));
             Engine.vsInspectOccluder(sSource, theOccluder.GetTag(), new float[12], out double lfStrength, out int nActive);
@@ -161,6 +170,24 @@ namespace RealSpace3D.Tests
             string sUserPresets = System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes");
             Assert.Contains("<Type>Booth</Type>", sUserPresets);
             Assert.Contains("<Floor>Custom</Floor>", sUserPresets);
+        }
+
+        [Fact]
+        public void RoomInspector_PresetAddedInTheEditorIsChosenInPlayModeAndKept()
+        {
+            EditScene();
+            AddCustomPreset(Inspect(Place<RealSpace3D_VirtualRoom>("Virtual Room")), "Studio");
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(3);
+            RealSpace3D_VirtualRoom theRoom = Object.FindObjectOfType<RealSpace3D_VirtualRoom>();
+            theRoom.rs3d_SetRoomPreset("Studio");
+            double[] theEngineWalls = new double[6];
+            Engine.vsInspectRoom((string)typeof(RealSpace3D_VirtualRoom).GetField("sVirtualRoomTag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(theRoom), new double[3], new double[3], theEngineWalls);
+            Assert.Equal(0.3, theEngineWalls[5], 5);
+
+            UnityHost.Quit();
+            UnityHost.Quit();
+            Assert.Contains("<Type>Studio</Type>", System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes"));
         }
 
         [Fact]

@@ -2576,7 +2576,7 @@ namespace RealSpace3D
     private void OccluderIsAlive(RealSpace3D_Occluder theOccluder)
     {
       // Every live occluder is registered with the engine and marked active for this source's tag
-      // before its plane is sent.
+      // before its plane and strength are sent.
       theOccludersList.Add(theOccluder);
 
       _theSwitcher.CreateOccluder(theOccluder.GetTag());
@@ -2584,6 +2584,7 @@ namespace RealSpace3D
       theOccluder.SetActive(_sSoundSourceTag, 1);
 
       SetupOccluder(theOccluder);
+      AssignOccluderStrength(theOccluder.GetTag(), theOccluder.GetStrength());
     }
 
     private void OccluderIsDead(RealSpace3D_Occluder theOccluder)

@@ -4285,6 +4285,7 @@ namespace RealSpace3D
             this._theSwitcher.CreateOccluder(theOccluder.GetTag());
             theOccluder.SetActive(this._sSoundSourceTag, 1);
             this.SetupOccluder(theOccluder);
+            this.AssignOccluderStrength(theOccluder.GetTag(), theOccluder.GetStrength());
         }
 
         private void OccluderIsDead(RealSpace3D_Occluder theOccluder)
