@@ -113,7 +113,7 @@ namespace RealSpace3D.Tests
             theInspector = Inspect(theRoom);
             Answer(theInspector, ("Virtual Room", "Cathedral"));
             double[] theEngineWalls = new double[6];
-            Engine.vsInspectRoom((string)typeof(RealSpace3D_VirtualRoom).GetField("sVirtualRoomTag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(theRoom), new double[3], new double[3], theEngineWalls);
+            Engine.vsInspectRoom(theRoom.GetVirtualRoomID(), new double[3], new double[3], theEngineWalls);
             Assert.Equal(new double[] { theRoom.fLeftWall, theRoom.fRightWall, theRoom.fFrontWall, theRoom.fBackWall, theRoom.fCeiling, theRoom.fFloor }, theEngineWalls);
             Assert.Equal((double)theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Marble")), theEngineWalls[0], 5);
         }
@@ -182,11 +182,11 @@ namespace RealSpace3D.Tests
             RealSpace3D_VirtualRoom theRoom = Object.FindObjectOfType<RealSpace3D_VirtualRoom>();
             theRoom.rs3d_SetRoomPreset("Studio");
             double[] theEngineWalls = new double[6];
-            Engine.vsInspectRoom((string)typeof(RealSpace3D_VirtualRoom).GetField("sVirtualRoomTag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(theRoom), new double[3], new double[3], theEngineWalls);
+            Engine.vsInspectRoom(theRoom.GetVirtualRoomID(), new double[3], new double[3], theEngineWalls);
             Assert.Equal(0.3, theEngineWalls[5], 5);
 
-            UnityHost.Quit();
-            UnityHost.Quit();
+            UnityHost.Quit(); // stops play mode
+            UnityHost.Quit(); // closes the editor
             Assert.Contains("<Type>Studio</Type>", System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes"));
         }
 
