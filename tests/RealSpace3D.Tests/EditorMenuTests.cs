@@ -58,10 +58,13 @@ namespace RealSpace3D.Tests
         public void OccluderMenu_PlacesAnOccluderOnItsLayer()
         {
             TestProject.OpenEditor();
+            Menu("AudioSource");
             GameObject theOccluder = Menu("Occluder");
             Assert.NotNull(theOccluder.GetComponent<RealSpace3D_Occluder>());
             Assert.NotNull(theOccluder.GetComponent<MeshCollider>());
             Assert.Equal(LayerMask.NameToLayer("RS3D_Occluders"), theOccluder.layer);
+            UnityHost.Step();
+            Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
         }
 
         [Fact]

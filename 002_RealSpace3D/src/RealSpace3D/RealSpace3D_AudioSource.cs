@@ -2584,7 +2584,9 @@ namespace RealSpace3D
       theOccluder.SetActive(_sSoundSourceTag, 1);
 
       SetupOccluder(theOccluder);
-      AssignOccluderStrength(theOccluder.GetTag(), theOccluder.GetStrength());
+
+      if ( UnityEngine.Application.isPlaying )
+        AssignOccluderStrength(theOccluder.GetTag(), theOccluder.GetStrength());
     }
 
     private void OccluderIsDead(RealSpace3D_Occluder theOccluder)
