@@ -26,6 +26,16 @@ namespace RealSpace3D.Tests
             theDrone.AddPreset("Office", "Glass", "Glass", "Glass", "Glass", "Glass", "Glass", false);
             theDrone.GetVirtualRoom_Types(out string[] theTypes);
             Assert.Equal(new[] { "Office", "Office_1", "Office" }, theTypes.Where(s => s.StartsWith("Office")));
+            // A copy added after an earlier one was removed gets a name of its own.
+            theDrone.AddPreset("Office", "Glass", "Glass", "Glass", "Glass", "Glass", "Glass");
+            theDrone.RemovePreset("Office_1");
+            theDrone.AddPreset("Office", "Glass", "Glass", "Glass", "Glass", "Glass", "Glass");
+            Assert.Equal("Office_4", theDrone.GetVirtualRoom_Name(theDrone.GetVirtualRoom_NumPresets() - 1));
+            theDrone.AddReflectionCoefficient("Metal", 0.1f);
+            theDrone.AddReflectionCoefficient("Metal", 0.2f);
+            theDrone.RemoveReflectionCoefficient(theDrone.GetMaterialIndex("Metal_1"));
+            Assert.Equal(-1, theDrone.GetMaterialIndex("Metal_3"));
+            Assert.Equal(theDrone.AddReflectionCoefficient("Metal", 0.3f), theDrone.GetMaterialIndex("Metal_3"));
 
             theDrone.GetReflectionMaterialsArray(out string[] theMaterials);
             Assert.Equal(0.97f, theDrone.GetRCCoefficient(System.Array.IndexOf(theMaterials, "Brick Wall")));
@@ -73,7 +83,7 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
-        public void UpgradeMigration_MovesTheTwoIcbFilesToBytes_AndCopiesThemIntoTheResourceFolder()
+        public void UpgradeMigration_MovesTheTwoIcbFilesToBytes_AndCopiesThemIntoTheResourceFolder_OnceWhenRunTwice()
         {
             string sProject = TestProject.Open();
             string sOld = Application.streamingAssetsPath + "/RealSpace3D/DontTouch/";
@@ -81,6 +91,7 @@ namespace RealSpace3D.Tests
             Directory.CreateDirectory(sOld);
             foreach (string s in theFiles) File.WriteAllText(sOld + s + ".icb", "<!-- " + s + " -->");
 
+            RealSpace3D_XMLDrone.Instance.DoUpgradeMigration();
             RealSpace3D_XMLDrone.Instance.DoUpgradeMigration();
 
             foreach (string s in theFiles)

@@ -122,8 +122,9 @@ namespace RealSpace3DXMLDrone
         ~RealSpace3D_XMLDrone()
         {
             // The finalizer runs on the garbage collector's thread. It writes only the temp files,
-            // which the next load reads in preference to the saved user files.
-            if (bEditorRun)
+            // which the next load reads in preference to the saved user files, so none are written
+            // once WriteVirtualRoomUserData has saved those.
+            if (bEditorRun && !bDontWriteTempFiles)
             {
                 WriteUserReflectionCoefficients_Internal();
                 WriteUserVirtualRoomPresets_Internal();
@@ -209,7 +210,8 @@ namespace RealSpace3DXMLDrone
 
             // This counts types that start with sType, not exact matches. With "Office" and
             // "Office_1" present, a new "Office" becomes "Office_2". A type named "Office Large"
-            // also counts toward that number.
+            // also counts toward that number. A suffix already taken (an earlier copy was
+            // removed) is stepped past.
             int tempIndex = _virtualRoomPresets.Count(item => item.Type.StartsWith(sType));
 
             // With bDuplicate false the name is kept even if a preset already has it.
@@ -217,6 +219,7 @@ namespace RealSpace3DXMLDrone
             {
                 if (tempIndex > 0)
                 {
+                    while (_virtualRoomPresets.Exists(item => item.Type == sType + "_" + tempIndex.ToString())) tempIndex++;
                     sType = sType + "_" + tempIndex.ToString();
                 }
             }
@@ -253,6 +256,7 @@ namespace RealSpace3DXMLDrone
                 // With bSkipDuplicates, any name that shares the prefix returns 0 and nothing is
                 // added.
                 if (bSkipDuplicates) return 0;
+                while (_reflectionCoeffients.Exists(item => item.ReflectionMaterial == sReflectionMaterial + "_" + tempIndex.ToString())) tempIndex++;
                 sReflectionMaterial = sReflectionMaterial + "_" + tempIndex.ToString();
             }
 
@@ -1150,12 +1154,12 @@ namespace RealSpace3DXMLDrone
             XmlSerializer serializer = new XmlSerializer(typeof(List<RealSpace3D_ReflectionCoefficients>));
             TextWriter tw = new StreamWriter(sRCFile);
 
-            // This removes the UI-only "Custom" slot from the live list, not from a copy, so the
-            // file is saved without it. fCoefficients and sReflectionMaterials keep their "Custom"
-            // entry, so from here on their indexes run one ahead of _reflectionCoeffients.
-            _reflectionCoeffients.RemoveAt(0);
+            // The UI-only "Custom" slot is removed from a copy, so the file is saved without it
+            // while the live list stays in step with fCoefficients and sReflectionMaterials.
+            List<RealSpace3D_ReflectionCoefficients> theRCs = new List<RealSpace3D_ReflectionCoefficients>(_reflectionCoeffients);
+            theRCs.RemoveAt(0);
 
-            serializer.Serialize(tw, _reflectionCoeffients);
+            serializer.Serialize(tw, theRCs);
             tw.Close(); tw.Dispose();
         }
 
@@ -1339,11 +1343,12 @@ namespace RealSpace3DXMLDrone
             TextWriter tw = new StreamWriter(sPresetFile);
 
             // The second RemoveAt(0) takes what was index 1, so this drops both "Custom" and
-            // "Default" from the live list before saving. sTypes keeps both names.
-            _virtualRoomPresets.RemoveAt(0);
-            _virtualRoomPresets.RemoveAt(0);
+            // "Default" from a copy before saving. The live list keeps both, in step with sTypes.
+            List<RealSpace3D_VirtualRoomPresets> thePresets = new List<RealSpace3D_VirtualRoomPresets>(_virtualRoomPresets);
+            thePresets.RemoveAt(0);
+            thePresets.RemoveAt(0);
 
-            serializer.Serialize(tw, _virtualRoomPresets);
+            serializer.Serialize(tw, thePresets);
             tw.Close(); tw.Dispose();
         }
 
@@ -1374,13 +1379,15 @@ namespace RealSpace3DXMLDrone
 
                 //move hrtf-up-ahg9.icb to hrtf-up-ahg9.bytes
                 string[] sTemp0 = new string[2];
-                // Array.IndexOf returns -1 for a missing file, and indexing with -1 throws, so
-                // both .icb files must be present.
+                // Array.IndexOf returns -1 for a missing file. Both .icb files must be present;
+                // after an earlier run moved them there is nothing to migrate.
                 locPath = Array.IndexOf(sFiles, sPath + "hrtf-up-ahg9.icb");
+                if (locPath < 0) return;
                 sTemp0[0] = sFiles[locPath];
 
                 //move hrtf-urc-jjh2-9.icb to hrtf-urc-jjh2-9.bytes
                 locPath = Array.IndexOf(sFiles, sPath + "hrtf-urc-jjh2-9.icb");
+                if (locPath < 0) return;
                 sTemp0[1] = sFiles[locPath];
 
                 if (sTemp0.Length > 1)
