@@ -9,12 +9,13 @@ namespace RealSpace3D.Tests
     // E6/R7: the AutoGen Virtual Rooms menus build rooms from the scene's meshes.
     public class AutoGenRoomsTests
     {
-        private static void Quad(Vector3 thePos, Vector3 a, Vector3 b, string sMaterial)
+        private static GameObject Quad(Vector3 thePos, Vector3 a, Vector3 b, string sMaterial)
         {
             GameObject g = new GameObject("Quad");
             g.transform.position = thePos;
             g.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { -a / 2 - b / 2, a / 2 - b / 2, a / 2 + b / 2, -a / 2 + b / 2 }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
             g.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = sMaterial };
+            return g;
         }
 
         // A box-shaped room of six quads, 10 x 4 x 10 times fScale, centred at x on the floor.
@@ -29,12 +30,14 @@ namespace RealSpace3D.Tests
             Quad(c + Z / 2, X, Y, sWalls);
         }
 
-        // Two rooms; seed 1 gives the clustering one cluster of coplanar points.
-        private static void TwoRoomsScene(string sWalls = "Plaster", string sFloor = "Marble")
+        // Two rooms, after any objects made first; seed 1 gives the clustering one cluster of
+        // coplanar points.
+        private static void TwoRoomsScene(string sWalls = "Plaster", string sFloor = "Marble", System.Action theFirst = null)
         {
             TestProject.OpenEditor();
             UnityHost.AddScene("TwoRooms");
             Random.InitState(1);
+            theFirst?.Invoke();
             Room(0, "Brick Wall", "Office Carpet");
             Room(20, sWalls, sFloor);
         }
@@ -118,6 +121,28 @@ namespace RealSpace3D.Tests
             theRooms = new GameObject().AddComponent<RealSpace3D_ApproximateRooms_v2>();
             theRooms.buildBVH(10000f);
             Assert.InRange(theRooms.min_room_volume, 1f, 400f);
+        }
+
+        // The depth limit stops the split: at depth 0 the two rooms stay one box.
+        [Fact]
+        public void MaxDepth_LimitsTheSplit()
+        {
+            TwoRoomsScene();
+            RealSpace3D_ApproximateRooms_v2 theRooms = new GameObject().AddComponent<RealSpace3D_ApproximateRooms_v2>();
+            theRooms.max_depth = 0;
+            theRooms.buildBVH(1000f);
+            Assert.Equal(1, theRooms.exportBVH2RS3DRooms(0, true, out GameObject theFirst));
+            Assert.Equal(new Vector3(30, 4, 10), theFirst.transform.localScale);
+        }
+
+        // A rug whose renderer has an empty material slot is passed over.
+        [Fact]
+        public void ARendererWithoutMaterial_IsPassedOver()
+        {
+            TwoRoomsScene(theFirst: () => Quad(new Vector3(0, 0.01f, 0), new Vector3(2, 0, 0), new Vector3(0, 0, 2), "").GetComponent<MeshRenderer>().sharedMaterials = new Material[1]);
+            EditorApplication.ExecuteMenuItem(sMenu + "Mid Detail");
+            Assert.Equal(2, Rooms().Length);
+            Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
         }
 
         // Scene materials are registered with a coefficient estimated from their name's words;

@@ -165,7 +165,7 @@ namespace RealSpace3D
 					updateBoundsFromTriangleList(triangle_list);
 					updateVolumeFromBounds();
 
-					if( triangle_list.Count > 1 )
+					if( triangle_list.Count > 1 && depth < max_depth )
 					{
 						List<SimpleTriangle> left_triangle_list = new List<SimpleTriangle>();
 						List<SimpleTriangle> right_triangle_list = new List<SimpleTriangle>();
@@ -483,7 +483,7 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                             xt.GetReflectionMaterialsArray(out presetArray);
 
                             foreach (Renderer test in materials_reflection_manager.material_renderer) {
-                                if (test == null) {
+                                if (test == null || test.sharedMaterial == null) {
                                     continue;
                                 }
 
@@ -601,11 +601,11 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
 						{
 							simple_triangle_list.Add (new SimpleTriangle( vertex_list[i*3+0],
 								vertex_list[i*3+1],
-								vertex_list[i*3+2], (materials.Count==0)?(""):(materials[0].name)  ) ); 
+								vertex_list[i*3+2], (materials.Count==0 || materials[0]==null)?(""):(materials[0].name)  ) ); 
 							foreach(Material material in materials)
 							{
 								// initialize it to 0.75
-								if(material_dictionary.ContainsKey(material.name) == false)
+								if(material != null && material_dictionary.ContainsKey(material.name) == false)
 									material_dictionary.Add(material.name, 0.75f);
 							}
 						}
@@ -969,6 +969,7 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                 xr.AddReflectionCoefficient(kv.Key, reflectionValue, bSaveTheDamnXML);
             }
             foreach (Renderer rend in materialRenderer) {
+                if (rend.sharedMaterial == null) continue;
                 float reflectionValue = xr.FindApproximateReflectionCoefficient(rend.sharedMaterial.name);
                 xr.AddReflectionCoefficient(rend.sharedMaterial.name, reflectionValue, bSaveTheDamnXML);
             }
