@@ -17,6 +17,7 @@ public class RealSpace3D_GameScreen_Msg : MonoBehaviour
     public Rect centeredDialog;
 
     string sHeaderText;
+    string sDialogText;
     string sMsgText;
 
     //---------------------------------------
@@ -62,7 +63,8 @@ public class RealSpace3D_GameScreen_Msg : MonoBehaviour
         GUILayout.BeginVertical();
             
             GUILayout.Space(centeredDialog.height / 4);
-            GUILayout.TextField(sMsgText);
+            GUILayout.TextField(sDialogText);
+            if (GUILayout.Button("OK")) bShowDialog = false;
         GUILayout.EndVertical();
     }
 
@@ -71,8 +73,8 @@ public class RealSpace3D_GameScreen_Msg : MonoBehaviour
     {
         bShowErrorMsg = true;
         sMsgText = sMsg;
-        // Overlapping calls share sMsgText and the flag, so the first coroutine to finish hides a
-        // newer message early.
+        // A newer call stops this coroutine first (see SpecialNotification), so only the latest
+        // message's duration hides it.
         yield return new WaitForSeconds(fDuration);
         bShowErrorMsg = false;
     }
@@ -80,17 +82,17 @@ public class RealSpace3D_GameScreen_Msg : MonoBehaviour
     //--------------------------------
     internal void SpecialNotification(string sMsg)
     {
+        StopAllCoroutines();
         StartCoroutine(ShowMessage(sMsg, 10f));
     }
 
     //--------------------------------
     internal void UpgradeNotification(string sHeader, string sMsg)
     {
-        // Nothing in this class sets bShowDialog back to false, so the dialog stays open once
-        // shown.
+        // The dialog stays open until its OK button is clicked.
         bShowDialog = true;
         sHeaderText = sHeader;
-        sMsgText = sMsg;
+        sDialogText = sMsg;
 
     }
 

@@ -162,6 +162,7 @@ namespace UnityEngine
         public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
+        public void StopAllCoroutines() => World.StopCoroutines(this);
 
     }
 

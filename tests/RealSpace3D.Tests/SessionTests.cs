@@ -32,6 +32,30 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
+        public void UpgradeNotice_OnFirstRun_KeepsItsTextUntilOK_AndANewerNotificationItsTenSeconds()
+        {
+            TestProject.Open(false);
+            RealSpace3D_AudioListener theListener = new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
+            RealSpace3D_GameScreen_Msg theMessage = theListener.GetComponent<RealSpace3D_GameScreen_Msg>();
+            FieldInfo theShown = typeof(RealSpace3D_GameScreen_Msg).GetField("bShowErrorMsg", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo theDialog = typeof(RealSpace3D_GameScreen_Msg).GetField("bShowDialog", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            theListener.CheckVersionUpgrade();
+            Assert.Equal(typeof(RealSpace3D_AudioListener).Assembly.GetName().Version.ToString(), PlayerPrefs.GetString("RS3D_UpgradeVersionCheck"));
+            UnityHost.Step(250);
+            theMessage.SpecialNotification("Second notice");
+            UnityHost.Step(300);
+            Assert.True((bool)theShown.GetValue(theMessage));
+            Assert.True(TestProject.Logged("GUI TextField: Notice: If this is an upgrade"));
+            Assert.False(TestProject.Logged("GUI TextField: Second notice"));
+
+            UnityHost.AnswerControl("OK", true);
+            UnityHost.Step(250);
+            Assert.False((bool)theDialog.GetValue(theMessage));
+            Assert.False((bool)theShown.GetValue(theMessage));
+        }
+
+        [Fact]
         public void SessionLog_WithLogOn_HoldsTheHeaderAndThePlaySessionsCombinedEntries()
         {
             TestProject.OpenEditor();

@@ -1022,10 +1022,10 @@ namespace RealSpace3D
 
 		private static bool UpgradeNoticeNeeded(string sPreviousVersion, string sCurrentVersion)
 		{
-			// Both strings must parse as a Version. An empty or missing previous value makes the
-			// constructor throw.
+			// A previous value that is empty, missing or not a version (first run) counts as older.
 			Version theCurrent = new Version(sCurrentVersion);
-			Version thePrevious = new Version(sPreviousVersion);
+			Version thePrevious;
+			if (!Version.TryParse(sPreviousVersion, out thePrevious)) return true;
 			// True only when the current assembly version is strictly newer than the stored one.
 			return theCurrent.CompareTo(thePrevious) > 0;
 		}
