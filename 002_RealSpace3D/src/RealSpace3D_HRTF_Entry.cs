@@ -148,10 +148,16 @@ public class RealSpace3D_HRTF_Entry : MonoBehaviour
         if (!ValidateEntries())
             return eERRORS.eERROR_HANDLED;
 
-        // WWW is polled in a busy loop on the main thread, so the frame freezes until the download
-        // completes or fails; there is no timeout.
+        // WWW is polled in a busy loop on the main thread, so the frame waits until the download
+        // completes or fails; one that makes no progress for 10 seconds counts as an invalid URL.
         WWW www = new WWW(sURL);
-        while (!www.isDone) { } // make sure we finish getting the file from the internet
+        float fProgress = -1f, fProgressTime = 0f;
+        while (!www.isDone) // make sure we finish getting the file from the internet
+        {
+            if (www.progress != fProgress) { fProgress = www.progress; fProgressTime = Time.realtimeSinceStartup; }
+            else if (Time.realtimeSinceStartup - fProgressTime > 10f) break;
+        }
+        if (!www.isDone) { www.Dispose(); return eERRORS.eINVALID_URL; }
 
         // Any transport or HTTP error is reported as an invalid URL; the download result is not
         // otherwise inspected.
@@ -180,7 +186,7 @@ public class RealSpace3D_HRTF_Entry : MonoBehaviour
                 writer.Write(binaryData);
             }
         }
-        catch (IOException)
+        catch (Exception)
         {
             return eERRORS.eHRTF_FAILED_OPENFILE;
         }
@@ -543,8 +549,8 @@ public class RealSpace3D_HRTF_Entry : MonoBehaviour
         }
 
         // A description is required for both URL and filename modes; the default mode never calls
-        // this method.
-        if (sDescription == "Enter a description for the HRTF" || sDescription == "")
+        // this method. Its error message, left in the field, counts as empty too.
+        if (sDescription == "Enter a description for the HRTF" || sDescription == "Please enter a description" || sDescription == "")
         {
             DisplayError(eERRORS.eMISSING_DESCRIPTION);
             return false;

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading.Tasks;
 using RealSpace3DXMLDrone;
 using UnityEngine;
 using UnityEngine.UI;
@@ -135,6 +139,57 @@ namespace RealSpace3D.Tests
 
             Assert.Equal(sMessage, Field<InputField>(sField).text);
             Assert.Equal(Color.red, Field<InputField>(sField).textComponent.color);
+            Assert.Equal("HRTF", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void MissingDescription_ItsMessageLeftInTheFieldIsNoDescription()
+        {
+            OpenScreen();
+            DontTouch(true);
+            File.WriteAllBytes(sProject + "/ears.bin", new byte[] { 1 });
+            Field<Toggle>("urlToggle").isOn = true;
+            Enter("urlInputField", new Uri(sProject + "/ears.bin").AbsoluteUri);
+            Enter("hrtfDescInputField", "");
+            Field<Button>("acceptButton").onClick.Invoke();
+            Enter("hrtfDescInputField", Field<InputField>("hrtfDescInputField").text);
+            Field<Button>("acceptButton").onClick.Invoke();
+            UnityHost.Step();
+
+            Assert.Equal("Please enter a description", Field<InputField>("hrtfDescInputField").text);
+            Assert.Equal("HRTF", Application.loadedLevelName);
+        }
+
+        // A loopback server that never answers, or that answers a folder's URL, whose file would be the folder.
+        [Theory]
+        [InlineData(false, "The URL is invalid. Please enter a valid URL")]
+        [InlineData(true, "The URL failed to open. Please verify you have permission on your device to read/write files")]
+        public void LoopbackURL_ThatStallsOrNamesAFolder_ShowsItsRedMessageAndStays(bool bAnswer, string sMessage)
+        {
+            OpenScreen();
+            DontTouch(true);
+            TcpListener theServer = new TcpListener(IPAddress.Loopback, 0);
+            theServer.Start();
+            Task<TcpClient> theClient = Task.Run(async () =>
+            {
+                TcpClient c = await theServer.AcceptTcpClientAsync();
+                await c.GetStream().ReadAsync(new byte[4096]);
+                if (bAnswer) c.GetStream().Write("HTTP/1.1 200 OK\r\nContent-Length: 1\r\nConnection: close\r\n\r\nx"u8);
+                return c;
+            });
+            Field<Toggle>("urlToggle").isOn = true;
+            Enter("urlInputField", "http://127.0.0.1:" + ((IPEndPoint)theServer.LocalEndpoint).Port + "/ears/");
+            Enter("hrtfDescInputField", "Mine");
+            Stopwatch theClock = Stopwatch.StartNew();
+            Field<Button>("acceptButton").onClick.Invoke();
+            theClock.Stop();
+            theServer.Stop();
+            if (theClient.Wait(1000)) theClient.Result.Close();
+            UnityHost.Step();
+
+            Assert.InRange(theClock.Elapsed.TotalSeconds, 0, 30);
+            Assert.Equal(sMessage, Field<InputField>("urlInputField").text);
+            Assert.Equal(Color.red, Field<InputField>("urlInputField").textComponent.color);
             Assert.Equal("HRTF", Application.loadedLevelName);
         }
 
