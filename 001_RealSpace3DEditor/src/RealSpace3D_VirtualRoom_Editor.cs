@@ -823,6 +823,7 @@ namespace RealSpace3DEditor
 					ResetCustomEdit();
 					_theTarget.nRoomType = (int)eROOMTYPES.eDEFAULT;
 					SetRCWallsMaterial();
+					UpdateRCWallSelections();
 				}
 				else {
 					ResetCustomEdit();
@@ -836,7 +837,7 @@ namespace RealSpace3DEditor
 		}
 		
 		/// <summary>
-		/// Returns true to go ahead with the deletion. The second button also silences this dialog
+		/// Returns true to go ahead with the deletion. The alt button also silences this dialog
 		/// type, but only for this editor instance, because the flags are plain fields that are not
 		/// serialized.
 		/// </summary>
@@ -855,9 +856,9 @@ namespace RealSpace3DEditor
 				message = "Notice: You have choosen to delete the selected reflection material. Reflection materials deleted will be removed from any custom\npresets they reside on. They will be replaced with the custom entry and coefficient equaling 0.0f. Please go through your custom presets and edit.";
 			
 			
-			// DisplayDialogComplex returns 0, 1 or 2 for the three buttons in order. Any other
-			// value is treated as a cancel.
-			int nSelButton = EditorUtility.DisplayDialogComplex(message, message2, button1, button2, button3);
+			// DisplayDialogComplex returns 0 for ok, 1 for cancel and 2 for alt. Closing the dialog
+			// (Escape or the close control) also returns 1, so Cancel is passed as the cancel button.
+			int nSelButton = EditorUtility.DisplayDialogComplex(message, message2, button1, button3, button2);
 			
 			
 			switch (nSelButton)
@@ -866,7 +867,7 @@ namespace RealSpace3DEditor
 				//-Proceed...
 				return true;
 				
-			case 1:
+			case 2:
 				//-do not show again...
 				if(eType == eDELETIONTYPES.ePRESETS)
 					bShowPresetDeleteDialog = false;
@@ -876,7 +877,7 @@ namespace RealSpace3DEditor
 				
 				return true;
 				
-			case 2:
+			case 1:
 				//-cancel...
 				return false;
 				
@@ -982,6 +983,7 @@ namespace RealSpace3DEditor
 						}
 					}
 					SetRCWallsMaterial();
+					UpdateRCWallSelections();
 					ResetCustomEdit();
 					eCurrentRCState = eRCSTATES.eDEFAULT;
 				}

@@ -144,6 +144,13 @@ namespace RealSpace3D.Tests
             Editor theInspector = Inspect(theRoom);
             RealSpace3D_XMLDrone theDrone = RealSpace3D_XMLDrone.Instance;
 
+            // Cancel on a new preset: the default room with its own coefficients.
+            Answer(theInspector, ("Room Reflection Coefficients", true));
+            Answer(theInspector, ("Virtual Room", "Custom"));
+            Answer(theInspector, ("Left Wall", "Glass"));
+            Answer(theInspector, ("Cancel", true));
+            Assert.Equal(theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Brick Wall")), theRoom.fLeftWall);
+
             AddCustomPreset(theInspector, "Studio");
             Assert.Equal(new[] { "Glass", "Glass", "Glass", "Glass", "Glass", "Felt" }, Walls(theDrone, "Studio"));
             Assert.Equal(0.3f, theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Felt")));
@@ -155,9 +162,13 @@ namespace RealSpace3D.Tests
             Answer(theInspector, ("Add", true));
             Assert.Equal("Marble", Walls(theDrone, "Studio")[0]);
 
+            EditorHost.QueueDialogAnswer(1); // closed with Escape: Unity answers the cancel index
+            Answer(theInspector, ("Delete", true));
+            Assert.NotEqual(-1, theDrone.GetVirtualRoom_Index("Studio"));
             EditorHost.QueueDialogAnswer(0);
             Answer(theInspector, ("Delete", true));
             Assert.Equal(-1, theDrone.GetVirtualRoom_Index("Studio"));
+            Assert.Equal(theDrone.GetRCCoefficient(theRoom.nFloor_Selected), theRoom.fFloor); // the preset now shown
             Assert.True(TestProject.Logged("Dialog: Notice: You have choosen to delete the current custom preset."));
 
             AddCustomPreset(theInspector, "Booth");
