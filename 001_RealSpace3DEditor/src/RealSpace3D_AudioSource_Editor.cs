@@ -88,6 +88,9 @@ namespace RealSpace3DEditor
 
 		public override void OnInspectorGUI()
 		{
+			//record before any control changes the target, so undo restores this pass's start
+			Undo.RecordObject(_theTarget, "RealSpace3D Inspector");
+
 			if (vsLogo)
 			{
 				GUILayout.Label(vsLogo);
@@ -332,6 +335,9 @@ namespace RealSpace3DEditor
 			//allow for iteration of the audio clips
 			for (int i = 0; i < _theTarget.nShownClips; i++)
 			{
+				//set here too, as the clip list above is not drawn while its foldout is closed
+				bAudioClipEntered[i] = _theTarget.rsAudioClips[i] != null;
+
 				//sanity check
 				string _sAudioClipLabel = "Audio Clip: (Please Select)";
 
@@ -695,7 +701,7 @@ namespace RealSpace3DEditor
 						{
 							bWarnOnce_Play3D = true;
 						}
-                    else if (_theTarget.theSoundOptions[i].bPlayAmbisonics && _theTarget.rsAudioClips[i].channels >= 4)
+                    else if (_theTarget.theSoundOptions[i].bPlayAmbisonics && _theTarget.rsAudioClips[i].channels == 4)
 						{
                         bWarnOnce_PlayAmbisonics = true;
 					}

@@ -73,6 +73,10 @@ namespace RealSpace3DEditor
         {
             //----------------------------------------------------
 
+            // Recorded before any control changes the target, so undo brings back the values
+            // this pass started from.
+            Undo.RecordObject(_theTarget, "RealSpace3D Inspector");
+
             if (vsLogo) { GUILayout.Label(vsLogo); }
 
             // Forced to one node, so every per-clip loop below runs for index 0 only.
@@ -374,7 +378,7 @@ namespace RealSpace3DEditor
                                 bWarnOnce_Play3D = true;
                             }
                         }
-                        else if (_theTarget.theSoundOptions[i].bPlayAmbisonics == true && _theTarget.rsAudioClip.channels >= 4)
+                        else if (_theTarget.theSoundOptions[i].bPlayAmbisonics == true && _theTarget.rsAudioClip.channels == 4)
                         {
                             if (bWarnOnce_PlayAmbisonics == false)
                             {
@@ -559,7 +563,8 @@ namespace RealSpace3DEditor
         }
 
         /// <summary>
-        /// Records an undo step, then flags the target so the edit gets saved.
+        /// Flags the target so the edit gets saved; the undo step is the state recorded at the
+        /// top of OnInspectorGUI, before this pass's changes.
         /// </summary>
         void MarkDirty()
         {

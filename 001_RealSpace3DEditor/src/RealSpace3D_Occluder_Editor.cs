@@ -21,8 +21,6 @@ namespace RealSpace3DEditor
         private void Awake()
         {
             _theTarget = (RealSpace3D_Occluder)target;
-            // Records the target for undo once, when the inspector is created, not on each edit.
-            Undo.RecordObject(_theTarget, "RealSpace3D Inspector");
             vsLogo = (Texture2D)AssetDatabase.LoadAssetAtPath(RealSpace3D_XMLDrone.Instance.GetLogoPath(), typeof(Texture2D));
 
             if (!vsLogo)
@@ -48,6 +46,10 @@ namespace RealSpace3DEditor
         //******************************************
         public override void OnInspectorGUI()
         {
+            // Recorded on each pass before the controls change the target, so each edit can be
+            // undone.
+            Undo.RecordObject(_theTarget, "RealSpace3D Inspector");
+
             if (vsLogo)
                 GUILayout.Label(vsLogo);
             

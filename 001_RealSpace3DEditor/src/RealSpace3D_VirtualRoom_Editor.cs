@@ -183,6 +183,8 @@ namespace RealSpace3DEditor
 		/// </summary>
 		public override void OnInspectorGUI()
 		{
+			// Recorded before any control changes the target, so undo restores this pass's start.
+			Undo.RecordObject (_theTarget, "RealSpace3D Inspector");
 			if (vsLogo != null) {
 				GUILayout.Label(vsLogo); //should be first inspector item
 			}
@@ -1835,8 +1837,8 @@ namespace RealSpace3DEditor
 		}
 
 		/// <summary>
-		/// Records an undo step before marking the target dirty, so the change is both undoable and
-		/// saved.
+		/// Marks the target dirty so the change is saved; the undo step is the state recorded at
+		/// the top of OnInspectorGUI, before this pass's changes.
 		/// </summary>
 		void MarkDirty ()
 		{

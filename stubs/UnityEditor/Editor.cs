@@ -92,6 +92,7 @@ namespace UnityEditor
             GUI.BeginRepaint();
             GUI.changed = false;
             theEditor.OnInspectorGUI();
+            Undo.Flush();
         }
     }
 

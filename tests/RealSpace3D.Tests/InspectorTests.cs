@@ -60,6 +60,51 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
+        public void AudioSourceInspectors_WarnOnceOfAClipThatDoesNotMatchItsPlayback()
+        {
+            EditScene();
+            RealSpace3D_AudioSource theSource = Place<RealSpace3D_AudioSource>("AudioSource");
+            Editor theInspector = Inspect(theSource);
+            (theSource.bShowAudioClips, theSource.rsAudioClips[0]) = (false, AudioClip.Create("Six", 44100, 6, 44100, false));
+            (theSource.theSoundOptions[0].bPlay3DSound, theSource.theSoundOptions[0].bPlayAmbisonics) = (false, true);
+            Answer(theInspector, ("Mute", true));
+            Answer(theInspector, ("Mute", false));
+            Assert.Equal(1, UnityHost.theLog.Count(l => l.Contains("The playback type does not match")));
+
+            RealSpace3D_AudioSource_SpatialParameters theSpatial = Place<RealSpace3D_AudioSource_SpatialParameters>("AudioSource_SpatialParameters");
+            theInspector = Inspect(theSpatial);
+            theSpatial.rsAudioClip = AudioClip.Create("Six", 44100, 6, 44100, false);
+            (theSpatial.theSoundOptions[0].bPlay3DSound, theSpatial.theSoundOptions[0].bPlayAmbisonics) = (false, true);
+            Answer(theInspector, ("Show Min Range (green):", true));
+            Answer(theInspector, ("Show Min Range (green):", false));
+            Assert.Equal(2, UnityHost.theLog.Count(l => l.Contains("The playback type does not match")));
+        }
+
+        // Two edits of one control, then Edit/Undo: the first edit's value comes back.
+        private static void EditTwiceThenUndo(Object theTarget, string sLabel, object theFirst, object theSecond)
+        {
+            Editor theInspector = Inspect(theTarget);
+            Answer(theInspector, (sLabel, theFirst));
+            Answer(theInspector, (sLabel, theSecond));
+            Undo.PerformUndo();
+        }
+
+        [Fact]
+        public void Inspectors_UndoTakesBackTheLastEdit()
+        {
+            EditScene();
+            RealSpace3D_Occluder theOccluder = Place<RealSpace3D_Occluder>("Occluder");
+            EditTwiceThenUndo(theOccluder, "Percent Absorbed", 50, 75);
+            RealSpace3D_AudioSource_SpatialParameters theSpatial = Place<RealSpace3D_AudioSource_SpatialParameters>("AudioSource_SpatialParameters");
+            EditTwiceThenUndo(theSpatial, "Direct Arrival (dB)", -10f, -20f);
+            RealSpace3D_AudioSource theSource = Place<RealSpace3D_AudioSource>("AudioSource");
+            EditTwiceThenUndo(theSource, "Volume", 0.4f, 0.6f);
+            RealSpace3D_VirtualRoom theRoom = Place<RealSpace3D_VirtualRoom>("Virtual Room");
+            EditTwiceThenUndo(theRoom, "Virtual Room Color", "Blue", "Cyan");
+            Assert.Equal((50, -10.0, 0.4f, 1), (theOccluder.nTransmissionStrength, theSpatial.theSoundOptions[0].lfDirectArrival, theSource.theSoundOptions[0].fVolume, theRoom.nVirtualRoomColor));
+        }
+
+        [Fact]
         public void OccluderInspector_ColoursShowsMovesAndSendsItsStrengthToEverySource()
         {
             EditScene();
@@ -176,6 +221,7 @@ namespace RealSpace3D.Tests
             Answer(theInspector, ("Delete Reflection Coefficient", "Felt"));
             Assert.Equal(-1, theDrone.GetMaterialIndex("Felt"));
             Assert.Equal("Custom", Walls(theDrone, "Booth")[5]);
+
 
             UnityHost.Quit();
             string sUserPresets = System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes");
