@@ -60,6 +60,51 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
+        public void AudioSourceInspectors_WarnOnceOfAClipThatDoesNotMatchItsPlayback()
+        {
+            EditScene();
+            RealSpace3D_AudioSource theSource = Place<RealSpace3D_AudioSource>("AudioSource");
+            Editor theInspector = Inspect(theSource);
+            (theSource.bShowAudioClips, theSource.rsAudioClips[0]) = (false, AudioClip.Create("Six", 44100, 6, 44100, false));
+            (theSource.theSoundOptions[0].bPlay3DSound, theSource.theSoundOptions[0].bPlayAmbisonics) = (false, true);
+            Answer(theInspector, ("Mute", true));
+            Answer(theInspector, ("Mute", false));
+            Assert.Equal(1, UnityHost.theLog.Count(l => l.Contains("The playback type does not match")));
+
+            RealSpace3D_AudioSource_SpatialParameters theSpatial = Place<RealSpace3D_AudioSource_SpatialParameters>("AudioSource_SpatialParameters");
+            theInspector = Inspect(theSpatial);
+            theSpatial.rsAudioClip = AudioClip.Create("Six", 44100, 6, 44100, false);
+            (theSpatial.theSoundOptions[0].bPlay3DSound, theSpatial.theSoundOptions[0].bPlayAmbisonics) = (false, true);
+            Answer(theInspector, ("Show Min Range (green):", true));
+            Answer(theInspector, ("Show Min Range (green):", false));
+            Assert.Equal(2, UnityHost.theLog.Count(l => l.Contains("The playback type does not match")));
+        }
+
+        // Two edits of one control, then Edit/Undo: the first edit's value comes back.
+        private static void EditTwiceThenUndo(Object theTarget, string sLabel, object theFirst, object theSecond)
+        {
+            Editor theInspector = Inspect(theTarget);
+            Answer(theInspector, (sLabel, theFirst));
+            Answer(theInspector, (sLabel, theSecond));
+            Undo.PerformUndo();
+        }
+
+        [Fact]
+        public void Inspectors_UndoTakesBackTheLastEdit()
+        {
+            EditScene();
+            RealSpace3D_Occluder theOccluder = Place<RealSpace3D_Occluder>("Occluder");
+            EditTwiceThenUndo(theOccluder, "Percent Absorbed", 50, 75);
+            RealSpace3D_AudioSource_SpatialParameters theSpatial = Place<RealSpace3D_AudioSource_SpatialParameters>("AudioSource_SpatialParameters");
+            EditTwiceThenUndo(theSpatial, "Direct Arrival (dB)", -10f, -20f);
+            RealSpace3D_AudioSource theSource = Place<RealSpace3D_AudioSource>("AudioSource");
+            EditTwiceThenUndo(theSource, "Volume", 0.4f, 0.6f);
+            RealSpace3D_VirtualRoom theRoom = Place<RealSpace3D_VirtualRoom>("Virtual Room");
+            EditTwiceThenUndo(theRoom, "Virtual Room Color", "Blue", "Cyan");
+            Assert.Equal((50, -10.0, 0.4f, 1), (theOccluder.nTransmissionStrength, theSpatial.theSoundOptions[0].lfDirectArrival, theSource.theSoundOptions[0].fVolume, theRoom.nVirtualRoomColor));
+        }
+
+        [Fact]
         public void OccluderInspector_ColoursShowsMovesAndSendsItsStrengthToEverySource()
         {
             EditScene();
@@ -144,6 +189,13 @@ namespace RealSpace3D.Tests
             Editor theInspector = Inspect(theRoom);
             RealSpace3D_XMLDrone theDrone = RealSpace3D_XMLDrone.Instance;
 
+            // Cancel on a new preset: the default room with its own coefficients.
+            Answer(theInspector, ("Room Reflection Coefficients", true));
+            Answer(theInspector, ("Virtual Room", "Custom"));
+            Answer(theInspector, ("Left Wall", "Glass"));
+            Answer(theInspector, ("Cancel", true));
+            Assert.Equal(theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Brick Wall")), theRoom.fLeftWall);
+
             AddCustomPreset(theInspector, "Studio");
             Assert.Equal(new[] { "Glass", "Glass", "Glass", "Glass", "Glass", "Felt" }, Walls(theDrone, "Studio"));
             Assert.Equal(0.3f, theDrone.GetRCCoefficient(theDrone.GetMaterialIndex("Felt")));
@@ -155,9 +207,13 @@ namespace RealSpace3D.Tests
             Answer(theInspector, ("Add", true));
             Assert.Equal("Marble", Walls(theDrone, "Studio")[0]);
 
+            EditorHost.QueueDialogAnswer(1); // closed with Escape: Unity answers the cancel index
+            Answer(theInspector, ("Delete", true));
+            Assert.NotEqual(-1, theDrone.GetVirtualRoom_Index("Studio"));
             EditorHost.QueueDialogAnswer(0);
             Answer(theInspector, ("Delete", true));
             Assert.Equal(-1, theDrone.GetVirtualRoom_Index("Studio"));
+            Assert.Equal(theDrone.GetRCCoefficient(theRoom.nFloor_Selected), theRoom.fFloor); // the preset now shown
             Assert.True(TestProject.Logged("Dialog: Notice: You have choosen to delete the current custom preset."));
 
             AddCustomPreset(theInspector, "Booth");
@@ -165,6 +221,7 @@ namespace RealSpace3D.Tests
             Answer(theInspector, ("Delete Reflection Coefficient", "Felt"));
             Assert.Equal(-1, theDrone.GetMaterialIndex("Felt"));
             Assert.Equal("Custom", Walls(theDrone, "Booth")[5]);
+
 
             UnityHost.Quit();
             string sUserPresets = System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes");
