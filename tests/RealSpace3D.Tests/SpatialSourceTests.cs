@@ -175,6 +175,35 @@ namespace RealSpace3D.Tests
             Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
         }
 
+        [Fact]
+        public void SourcesAreCountedOnce_TheEngineStaysUpWhileOneIsLeft_AndIsCleanedUpAfterTheLast()
+        {
+            RealSpace3D_AudioSource_SpatialParameters theSource = Play();
+            Object.DestroyImmediate(new GameObject("Never set up").AddComponent<RealSpace3D_AudioSource_SpatialParameters>().gameObject);
+            Assert.Equal(vsSTATUS.kSTATUS_VSREALSPACE3D_IS_RUNNING, RealSpace3D_PlatformSwitcher.Instance.Is3DSoundEngineRunning());
+
+            // A source without a clip is set up but not started, so the listener's enable sets it
+            // up again.
+            GameObject theEmpty = new GameObject("No clip yet");
+            theEmpty.AddComponent<RealSpace3D_AudioSource_SpatialParameters>();
+            UnityHost.Step(2);
+            GameObject theCamera = Object.FindObjectOfType<RealSpace3D_AudioListener>().gameObject;
+            theCamera.SetActive(false);
+            theCamera.SetActive(true);
+            Object.DestroyImmediate(theEmpty);
+            Object.DestroyImmediate(theSource.gameObject);
+            Assert.Equal(vsSTATUS.kSTATUS_VSREALSPACE3D_NOT_RUNNING, RealSpace3D_PlatformSwitcher.Instance.Is3DSoundEngineRunning());
+        }
+
+        [Fact]
+        public void SourceDeletedInTheEditor_NoLongerHearsListenersOrOccluders()
+        {
+            TestProject.OpenEditor();
+            Object.DestroyImmediate(TestProject.Menu("AudioSource_SpatialParameters"));
+            foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
+                Assert.Null(theType.GetField(sEvent, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+        }
+
         private static IEnumerator WaitFor(MonoBehaviour theOwner, string sRoutine, List<string> theDone)
         {
             yield return theOwner.StartCoroutine((IEnumerator)theOwner.GetType().GetMethod(sRoutine, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(theOwner, null));

@@ -536,24 +536,27 @@ namespace RealSpace3D
             if (theLogHandler == null)
                 return;
 
+            // Awake subscribed in edit mode too, so the static events let go of this source
+            // whatever the mode.
+            UnregisterForMessages();
             // We have play mode or the editor is closing for a [re]start (which on restart, it doesn't always call OnApplicationQuit)
             if (Application.isPlaying == true || theLogHandler.GetShuttingDown() == true)
             {
                 if (bLoggingOn && theLogHandler != null)
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG,true,"RS3D_AudioSource_SpatialParams: ", this.sSourceName, " OnDestroy called");
-                UnregisterForMessages();
 
                 theAudioListener = null;
                 _listeners = null;
 
+                // Releases the plane buffer, also when rs3d_ApplicationQuit already ran on quit,
+                // before the native sources are torn down below.
+                Marshal.FreeHGlobal(_pDataBuffer);
                 if (this.GetSoundSourcesDestroyed () == false)
                 {
                     // We have no audio listeners so OnApplicationQuit was never called... this could happen if just adding RS3D_AudioSources to a scene
                     // and deleting them without running. Need this so that marshalled memory works correctly.
                     if (bLoggingOn && theLogHandler != null)
                         theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG,true,"RS3D_AudioSource_SpatialParams: ", this.sSourceName, " OnDestroy calling rs3d_ApplicationQuit - Straight no chaser!");
-                    // Releases the plane buffer before the native sources are torn down.
-                    Marshal.FreeHGlobal(_pDataBuffer);
                     rs3d_ApplicationQuit();
                     if (bLoggingOn && theLogHandler != null)
                         theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG,true,"RS3D_AudioSource_SpatialParams: ", this.sSourceName, " OnDestroy calling rs3d_ApplicationQuit completed.");
@@ -577,8 +580,11 @@ namespace RealSpace3D
                 {
                     if (bLoggingOn)
                         theLogHandler.rs3d_Log (RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " OnDestroy completed");
-                    // The count rises in SetupAndRunAudioSource and falls here; the source that
-                    // brings it to zero shuts down or cleans up the engine.
+                    // The count rises once in SetupAndRunAudioSource, which alone sets theMiscDrone,
+                    // and falls here; the source that brings it to zero shuts down or cleans up
+                    // the engine. A source never set up was not counted.
+                    if (this.theMiscDrone == null)
+                        return;
                     theLogHandler.DecRS3DAudioSourceCounter ();
 
                     // This is supposed to be the last RS3D Audio Source to be destroyed...
@@ -3606,8 +3612,9 @@ namespace RealSpace3D
                 this.theAudioListener = _listener;
 
                 // Counted before the licence check. A source that fails the check has still added
-                // one.
-                this.theLogHandler.IncRS3DAudioSourceCounter();                                // Used to determine if this is the last RS3D source left to destroy when all sources are destroyed...
+                // one. A later call, with theMiscDrone already set, is not counted again.
+                if (this.theMiscDrone == null)
+                    this.theLogHandler.IncRS3DAudioSourceCounter();                                // Used to determine if this is the last RS3D source left to destroy when all sources are destroyed...
                 this.theMiscDrone = RealSpace3DMiscDrone.RealSpace3D_MiscDrone.Instance;
                 this.theLogHandler.SetShuttingDown(false);
 
@@ -3690,7 +3697,8 @@ namespace RealSpace3D
                 // Twelve floats of 4 bytes each is 48 bytes, matching the Marshal.Copy in
                 // AssignOccluder.
                 int dataLength = Marshal.SizeOf( this.planeData[ 0 ] ) * this.planeData.Length;
-                this._pDataBuffer = Marshal.AllocHGlobal( dataLength );
+                if (this._pDataBuffer == IntPtr.Zero)
+                    this._pDataBuffer = Marshal.AllocHGlobal( dataLength );
             }
 
             if (bLoggingOn && theLogHandler != null)
