@@ -18,7 +18,8 @@ namespace RealSpace3D.Tests
 
         // The editor scene a user makes: listener at the origin, the source placed by its menu
         // (its inspector shown on selection, answered as given) at z = -6 with a looping clip on
-        // its AudioSource, a virtual room (10 x 5 x 10) centred at z = 12, an occluder; then Play.
+        // its AudioSource (none for 0 s), a virtual room (10 x 5 x 10) centred at z = 12, an
+        // occluder; then Play.
         private static RealSpace3D_AudioSource_SpatialParameters Play(float fClipSeconds = 2f, params (string sLabel, object theValue)[] theAnswers)
         {
             TestProject.OpenEditor();
@@ -26,7 +27,7 @@ namespace RealSpace3D.Tests
             GameObject theSource = TestProject.Menu("AudioSource_SpatialParameters");
             Answer(Editor.CreateEditor(theSource.GetComponent<RealSpace3D_AudioSource_SpatialParameters>()), theAnswers);
             theSource.transform.position = new Vector3(0f, 0f, -6f);
-            theSource.GetComponent<AudioSource>().clip = AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false);
+            theSource.GetComponent<AudioSource>().clip = fClipSeconds > 0f ? AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false) : null;
             theSource.GetComponent<AudioSource>().loop = true;
             TestProject.PlayWithRoomAndOccluder();
             return Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>();
@@ -168,11 +169,14 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
-        public void Microphone_FeedsTheSource()
+        public void Microphone_FeedsTheSource_WithOrWithoutAClip()
         {
-            RealSpace3D_AudioSource_SpatialParameters theSource = Play(2f, ("Use Microphone", true));
-            Assert.Equal(("Microphone", true), (theSource.rsAudioClip.name, theSource.rs3d_IsPlaying()));
-            Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
+            foreach (float fClipSeconds in new[] { 2f, 0f })
+            {
+                RealSpace3D_AudioSource_SpatialParameters theSource = Play(fClipSeconds, ("Use Microphone", true));
+                Assert.Equal(("Microphone", true, true), (theSource.rsAudioClip.name, theSource.rs3d_IsPlaying(), theSource.GetAudioListenerPresent()));
+                Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
+            }
         }
 
         [Fact]
@@ -202,6 +206,26 @@ namespace RealSpace3D.Tests
             Object.DestroyImmediate(TestProject.Menu("AudioSource_SpatialParameters"));
             foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
                 Assert.Null(theType.GetField(sEvent, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+        }
+
+        [Fact]
+        public void FXReverb_TheLongerClipKeepsTheClipsChannelsAndRate_AndEndsInSilence()
+        {
+            TestProject.OpenEditor();
+            new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
+            GameObject theObject = TestProject.Menu("AudioSource_SpatialParameters");
+            AudioClip theClip = AudioClip.Create("Tone", 4, 1, 22050, false);
+            theClip.SetData(new[] { 0.1f, 0.2f, 0.3f, 0.4f }, 0);
+            theObject.GetComponent<AudioSource>().clip = theClip;
+            Answer(Editor.CreateEditor(theObject.GetComponent<RealSpace3D_AudioSource_SpatialParameters>()));
+            UnityHost.EnterPlayMode();
+            Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>().rs3d_SetFXReverb(true, 1f);   // as a script's Awake does
+            UnityHost.Step();
+            AudioClip theFX = Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>().rs3d_GetAudioSource().clip;
+            float[] theData = new float[8];
+            theFX.GetData(theData, 0);
+            Assert.Equal((1, 22050, 8), (theFX.channels, theFX.frequency, theFX.samples));
+            Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0f, 0f, 0f, 0f }, theData);
         }
 
         private static IEnumerator WaitFor(MonoBehaviour theOwner, string sRoutine, List<string> theDone)

@@ -622,7 +622,7 @@ namespace RealSpace3D
             {
                 if (rs3dSoundProcessor.Count > 0)
                 {
-                    bWasDisabled = true;
+                    bWasDisabled = this.theSoundOptions[0].bWasPlaying;
                     if (rs3dSoundProcessor[0] != null)
                     {
                         // A muted source is left as it is; OnEnable then will not restart it
@@ -1093,15 +1093,12 @@ namespace RealSpace3D
             }
 
             // No clip on the Unity source means we play the null clip, unless the microphone feeds us
-            if (this.unityAS.clip == null)
+            if (this.unityAS.clip == null && this.theSoundOptions[nIndex].bUseMicrophone == false)
             {
-                if (this.theSoundOptions[nIndex].bUseMicrophone == false)
-                {
-                    // Without a clip the silent resource clip keeps the native source fed with
-                    // data.
-                    this.rsAudioClip = Resources.Load<AudioClip>("RealSpace3D_Sounds/null");
-                    this.rs3dSoundProcessor[nIndex].spAudio.clip = this.rsAudioClip;
-                }
+                // Without a clip the silent resource clip keeps the native source fed with
+                // data.
+                this.rsAudioClip = Resources.Load<AudioClip>("RealSpace3D_Sounds/null");
+                this.rs3dSoundProcessor[nIndex].spAudio.clip = this.rsAudioClip;
             }
             else if (this.theSoundOptions[nIndex].bUseMicrophone == false)
             {
@@ -3392,6 +3389,9 @@ namespace RealSpace3D
             }
             else // Just play to end
             {
+                this.fCurJBLastTime_Temp = this.rs3d_GetTime(nCurJBClip) + Time.deltaTime;
+                if (this.fCurJBLastTime_Temp > 0)
+                    this.fCurJBLastTime = this.fCurJBLastTime_Temp;
                 if (this.fCurJBLastTime >= this.rs3d_GetClipLength(this.nCurJBClip))
                     this.bJukeBox_Playing = false; // done playing make if false so we don't come back in
             }
@@ -3560,16 +3560,16 @@ namespace RealSpace3D
 		}
 
         /// <summary>
-        /// Builds a stereo clip twice as long as the source's sample count, at 44100 Hz. The
-        /// original data goes at the start and zeros follow. The original clip is saved so
-        /// DoDestroy can restore it.
+        /// Builds a clip twice as long as the source's, with its channels and rate. The original
+        /// data goes at the start and zeros follow. The original clip is saved so DoDestroy can
+        /// restore it.
         /// </summary>
         private void SetFXReverbAudioClip(int nIDoOncendex)
         {
             AudioClip AC = null;
             float[] data1 = null;
 
-            int frequency = 44100;
+            int frequency = this.rs3dSoundProcessor[0].spAudio.clip.frequency;
             // Buffer is samples times channels. For a 1 s stereo 44100 Hz clip that is 88200
             // floats.
             float[] data = new float[this.rs3dSoundProcessor[0].spAudio.clip.samples * this.rs3dSoundProcessor[0].spAudio.clip.channels];
@@ -3579,9 +3579,9 @@ namespace RealSpace3D
             // null clip
             for (int n = 0; n < data1.Length; n++)
                 data1[n] = 0.0f;
-            AC = AudioClip.Create("fxaudioclip", this.rs3dSoundProcessor[0].spAudio.clip.samples * 2, 2, frequency, false);
+            AC = AudioClip.Create("fxaudioclip", this.rs3dSoundProcessor[0].spAudio.clip.samples * 2, this.rs3dSoundProcessor[0].spAudio.clip.channels, frequency, false);
             AC.SetData(data, 0);                                // original clip at the start
-            AC.SetData(data1, (data.Length - 2) / 2);           // silence after it
+            AC.SetData(data1, this.rs3dSoundProcessor[0].spAudio.clip.samples); // silence after it
 
             this._tempAudioClip = this.rs3dSoundProcessor[0].spAudio.clip;
             this.rs3dSoundProcessor[0].spAudio.clip = AC;
