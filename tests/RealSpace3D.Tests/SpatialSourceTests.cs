@@ -169,6 +169,27 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
+        public void NestedRooms_TheSmallestRoomEntered_AlsoAfterEarlierNestedRooms()
+        {
+            RealSpace3D_AudioSource_SpatialParameters theSource = Play();
+            RealSpace3D_VirtualRoom Room(float fZ, float fSize)
+            {
+                GameObject theRoom = TestProject.Menu("Virtual Room");
+                theRoom.transform.position = new Vector3(0f, 0f, fZ);
+                theRoom.transform.localScale = new Vector3(fSize, 5f, fSize);
+                return theRoom.GetComponent<RealSpace3D_VirtualRoom>();
+            }
+            RealSpace3D_VirtualRoom theInner = Room(12f, 2f), theOther = Room(-30f, 4f);
+            Room(-30f, 10f);
+            UnityHost.Step(5);
+
+            TestProject.MoveTo(theSource, 12f);
+            Assert.Equal(theInner.GetVirtualRoomID(), Engine.SourceRoom(theSource.GetSoundSourceTag()));
+            TestProject.MoveTo(theSource, -30f);
+            Assert.Equal(theOther.GetVirtualRoomID(), Engine.SourceRoom(theSource.GetSoundSourceTag()));
+        }
+
+        [Fact]
         public void Microphone_FeedsTheSource_WithOrWithoutAClip()
         {
             foreach (float fClipSeconds in new[] { 2f, 0f })

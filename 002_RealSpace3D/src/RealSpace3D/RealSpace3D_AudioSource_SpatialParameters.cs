@@ -415,8 +415,9 @@ namespace RealSpace3D
         Queue<virtualroomData> vroomPool = null;
 
         /// <summary>
-        /// Scratch lists for sorting rooms by length. Their unused slots carry a length of 10000 so
-        /// they sort after real rooms.
+        /// Scratch lists for sorting rooms by length. Each use fills them from the start and sorts
+        /// only that part; entries past it are left from earlier uses. Padding slots carry a length
+        /// of 10000.
         /// </summary>
         List<virtualroomData> tempInList = null;
 
@@ -2754,19 +2755,21 @@ namespace RealSpace3D
 
 			if (nSortedInRoom > 1)
 			{
+				nSortedInRoom = 0;
 				for (int n = 0; n < vroomList.Count; n++)
 				{
 					tmpHIVR = vroomList[n];
 					tmpHIVR.bCurrent = false;
 					vroomList[n] = tmpHIVR;
 					if (vroomList[n].bSortIn == true)
-					    tempInList[n] = vroomList[n];
+					    tempInList[nSortedInRoom++] = vroomList[n];
 				}
 
 				// Mark all entering rooms as not current
 				if (nSortedInRoom > 1)
 				{
-					tempInList.Sort((a, b) => (a.fLength.CompareTo(b.fLength)));
+					// Only the entries just written are sorted, so a room left earlier cannot come first.
+					tempInList.Sort(0, nSortedInRoom, Comparer<virtualroomData>.Create((a, b) => (a.fLength.CompareTo(b.fLength))));
 
 					// A larger room entered while inside a smaller one does not take over.
 					if (tempInList[0].sID == sID) // only reset if we've found a virtual room with a smaller length.
@@ -2824,7 +2827,7 @@ namespace RealSpace3D
             {
                 // The smallest remaining room becomes the current one
                 if (nOutCount > 1)
-                    tempOutList.Sort((a, b) => (a.fLength.CompareTo(b.fLength)));
+                    tempOutList.Sort(0, nOutCount, Comparer<virtualroomData>.Create((a, b) => (a.fLength.CompareTo(b.fLength))));
 
                 sCheckID = tempOutList[0].sID;
                 int nIndex = vroomList.FindIndex(CheckIDDelegate);
@@ -3290,7 +3293,7 @@ namespace RealSpace3D
             if (nOutCount > 0)
 			{
                 if (nOutCount > 1)
-                    tempOutList.Sort((a, b) => (a.fLength.CompareTo(b.fLength))); // this Sorts right and smallest is index 0
+                    tempOutList.Sort(0, nOutCount, Comparer<virtualroomData>.Create((a, b) => (a.fLength.CompareTo(b.fLength)))); // this Sorts right and smallest is index 0
 
                 sCheckID = tempOutList[0].sID;
 				var nIndex = vroomList.FindIndex(CheckIDDelegate);
