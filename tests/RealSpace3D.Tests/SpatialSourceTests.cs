@@ -18,7 +18,8 @@ namespace RealSpace3D.Tests
 
         // The editor scene a user makes: listener at the origin, the source placed by its menu
         // (its inspector shown on selection, answered as given) at z = -6 with a looping clip on
-        // its AudioSource, a virtual room (10 x 5 x 10) centred at z = 12, an occluder; then Play.
+        // its AudioSource (none for 0 s), a virtual room (10 x 5 x 10) centred at z = 12, an
+        // occluder; then Play.
         private static RealSpace3D_AudioSource_SpatialParameters Play(float fClipSeconds = 2f, params (string sLabel, object theValue)[] theAnswers)
         {
             TestProject.OpenEditor();
@@ -26,7 +27,7 @@ namespace RealSpace3D.Tests
             GameObject theSource = TestProject.Menu("AudioSource_SpatialParameters");
             Answer(Editor.CreateEditor(theSource.GetComponent<RealSpace3D_AudioSource_SpatialParameters>()), theAnswers);
             theSource.transform.position = new Vector3(0f, 0f, -6f);
-            theSource.GetComponent<AudioSource>().clip = AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false);
+            theSource.GetComponent<AudioSource>().clip = fClipSeconds > 0f ? AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false) : null;
             theSource.GetComponent<AudioSource>().loop = true;
             TestProject.PlayWithRoomAndOccluder();
             return Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>();
@@ -168,11 +169,84 @@ namespace RealSpace3D.Tests
         }
 
         [Fact]
-        public void Microphone_FeedsTheSource()
+        public void NestedRooms_TheSmallestRoomEntered_AlsoAfterEarlierNestedRooms()
         {
-            RealSpace3D_AudioSource_SpatialParameters theSource = Play(2f, ("Use Microphone", true));
-            Assert.Equal(("Microphone", true), (theSource.rsAudioClip.name, theSource.rs3d_IsPlaying()));
-            Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
+            RealSpace3D_AudioSource_SpatialParameters theSource = Play();
+            RealSpace3D_VirtualRoom Room(float fZ, float fSize)
+            {
+                GameObject theRoom = TestProject.Menu("Virtual Room");
+                theRoom.transform.position = new Vector3(0f, 0f, fZ);
+                theRoom.transform.localScale = new Vector3(fSize, 5f, fSize);
+                return theRoom.GetComponent<RealSpace3D_VirtualRoom>();
+            }
+            RealSpace3D_VirtualRoom theInner = Room(12f, 2f), theOther = Room(-30f, 4f);
+            Room(-30f, 10f);
+            UnityHost.Step(5);
+
+            TestProject.MoveTo(theSource, 12f);
+            Assert.Equal(theInner.GetVirtualRoomID(), Engine.SourceRoom(theSource.GetSoundSourceTag()));
+            TestProject.MoveTo(theSource, -30f);
+            Assert.Equal(theOther.GetVirtualRoomID(), Engine.SourceRoom(theSource.GetSoundSourceTag()));
+        }
+
+        [Fact]
+        public void Microphone_FeedsTheSource_WithOrWithoutAClip()
+        {
+            foreach (float fClipSeconds in new[] { 2f, 0f })
+            {
+                RealSpace3D_AudioSource_SpatialParameters theSource = Play(fClipSeconds, ("Use Microphone", true));
+                Assert.Equal(("Microphone", true, true), (theSource.rsAudioClip.name, theSource.rs3d_IsPlaying(), theSource.GetAudioListenerPresent()));
+                Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
+            }
+        }
+
+        [Fact]
+        public void SourcesAreCountedOnce_TheEngineStaysUpWhileOneIsLeft_AndIsCleanedUpAfterTheLast()
+        {
+            RealSpace3D_AudioSource_SpatialParameters theSource = Play();
+            Object.DestroyImmediate(new GameObject("Never set up").AddComponent<RealSpace3D_AudioSource_SpatialParameters>().gameObject);
+            Assert.Equal(vsSTATUS.kSTATUS_VSREALSPACE3D_IS_RUNNING, RealSpace3D_PlatformSwitcher.Instance.Is3DSoundEngineRunning());
+
+            // A source without a clip is set up but not started, so the listener's enable sets it
+            // up again.
+            GameObject theEmpty = new GameObject("No clip yet");
+            theEmpty.AddComponent<RealSpace3D_AudioSource_SpatialParameters>();
+            UnityHost.Step(2);
+            GameObject theCamera = Object.FindObjectOfType<RealSpace3D_AudioListener>().gameObject;
+            theCamera.SetActive(false);
+            theCamera.SetActive(true);
+            Object.DestroyImmediate(theEmpty);
+            Object.DestroyImmediate(theSource.gameObject);
+            Assert.Equal(vsSTATUS.kSTATUS_VSREALSPACE3D_NOT_RUNNING, RealSpace3D_PlatformSwitcher.Instance.Is3DSoundEngineRunning());
+        }
+
+        [Fact]
+        public void SourceDeletedInTheEditor_NoLongerHearsListenersOrOccluders()
+        {
+            TestProject.OpenEditor();
+            Object.DestroyImmediate(TestProject.Menu("AudioSource_SpatialParameters"));
+            foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
+                Assert.Null(theType.GetField(sEvent, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+        }
+
+        [Fact]
+        public void FXReverb_TheLongerClipKeepsTheClipsChannelsAndRate_AndEndsInSilence()
+        {
+            TestProject.OpenEditor();
+            new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
+            GameObject theObject = TestProject.Menu("AudioSource_SpatialParameters");
+            AudioClip theClip = AudioClip.Create("Tone", 4, 1, 22050, false);
+            theClip.SetData(new[] { 0.1f, 0.2f, 0.3f, 0.4f }, 0);
+            theObject.GetComponent<AudioSource>().clip = theClip;
+            Answer(Editor.CreateEditor(theObject.GetComponent<RealSpace3D_AudioSource_SpatialParameters>()));
+            UnityHost.EnterPlayMode();
+            Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>().rs3d_SetFXReverb(true, 1f);   // as a script's Awake does
+            UnityHost.Step();
+            AudioClip theFX = Object.FindObjectOfType<RealSpace3D_AudioSource_SpatialParameters>().rs3d_GetAudioSource().clip;
+            float[] theData = new float[8];
+            theFX.GetData(theData, 0);
+            Assert.Equal((1, 22050, 8), (theFX.channels, theFX.frequency, theFX.samples));
+            Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0f, 0f, 0f, 0f }, theData);
         }
 
         private static IEnumerator WaitFor(MonoBehaviour theOwner, string sRoutine, List<string> theDone)

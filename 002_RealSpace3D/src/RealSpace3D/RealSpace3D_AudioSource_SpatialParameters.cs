@@ -415,8 +415,9 @@ namespace RealSpace3D
         Queue<virtualroomData> vroomPool = null;
 
         /// <summary>
-        /// Scratch lists for sorting rooms by length. Their unused slots carry a length of 10000 so
-        /// they sort after real rooms.
+        /// Scratch lists for sorting rooms by length. Each use fills them from the start and sorts
+        /// only that part; entries past it are left from earlier uses. Padding slots carry a length
+        /// of 10000.
         /// </summary>
         List<virtualroomData> tempInList = null;
 
@@ -536,24 +537,27 @@ namespace RealSpace3D
             if (theLogHandler == null)
                 return;
 
+            // Awake subscribed in edit mode too, so the static events let go of this source
+            // whatever the mode.
+            UnregisterForMessages();
             // We have play mode or the editor is closing for a [re]start (which on restart, it doesn't always call OnApplicationQuit)
             if (Application.isPlaying == true || theLogHandler.GetShuttingDown() == true)
             {
                 if (bLoggingOn && theLogHandler != null)
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG,true,"RS3D_AudioSource_SpatialParams: ", this.sSourceName, " OnDestroy called");
-                UnregisterForMessages();
 
                 theAudioListener = null;
                 _listeners = null;
 
+                // Releases the plane buffer, also when rs3d_ApplicationQuit already ran on quit,
+                // before the native sources are torn down below.
+                Marshal.FreeHGlobal(_pDataBuffer);
                 if (this.GetSoundSourcesDestroyed () == false)
                 {
                     // We have no audio listeners so OnApplicationQuit was never called... this could happen if just adding RS3D_AudioSources to a scene
                     // and deleting them without running. Need this so that marshalled memory works correctly.
                     if (bLoggingOn && theLogHandler != null)
                         theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG,true,"RS3D_AudioSource_SpatialParams: ", this.sSourceName, " OnDestroy calling rs3d_ApplicationQuit - Straight no chaser!");
-                    // Releases the plane buffer before the native sources are torn down.
-                    Marshal.FreeHGlobal(_pDataBuffer);
                     rs3d_ApplicationQuit();
                     if (bLoggingOn && theLogHandler != null)
                         theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG,true,"RS3D_AudioSource_SpatialParams: ", this.sSourceName, " OnDestroy calling rs3d_ApplicationQuit completed.");
@@ -577,8 +581,11 @@ namespace RealSpace3D
                 {
                     if (bLoggingOn)
                         theLogHandler.rs3d_Log (RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " OnDestroy completed");
-                    // The count rises in SetupAndRunAudioSource and falls here; the source that
-                    // brings it to zero shuts down or cleans up the engine.
+                    // The count rises once in SetupAndRunAudioSource, which alone sets theMiscDrone,
+                    // and falls here; the source that brings it to zero shuts down or cleans up
+                    // the engine. A source never set up was not counted.
+                    if (this.theMiscDrone == null)
+                        return;
                     theLogHandler.DecRS3DAudioSourceCounter ();
 
                     // This is supposed to be the last RS3D Audio Source to be destroyed...
@@ -616,7 +623,7 @@ namespace RealSpace3D
             {
                 if (rs3dSoundProcessor.Count > 0)
                 {
-                    bWasDisabled = true;
+                    bWasDisabled = this.theSoundOptions[0].bWasPlaying;
                     if (rs3dSoundProcessor[0] != null)
                     {
                         // A muted source is left as it is; OnEnable then will not restart it
@@ -1087,15 +1094,12 @@ namespace RealSpace3D
             }
 
             // No clip on the Unity source means we play the null clip, unless the microphone feeds us
-            if (this.unityAS.clip == null)
+            if (this.unityAS.clip == null && this.theSoundOptions[nIndex].bUseMicrophone == false)
             {
-                if (this.theSoundOptions[nIndex].bUseMicrophone == false)
-                {
-                    // Without a clip the silent resource clip keeps the native source fed with
-                    // data.
-                    this.rsAudioClip = Resources.Load<AudioClip>("RealSpace3D_Sounds/null");
-                    this.rs3dSoundProcessor[nIndex].spAudio.clip = this.rsAudioClip;
-                }
+                // Without a clip the silent resource clip keeps the native source fed with
+                // data.
+                this.rsAudioClip = Resources.Load<AudioClip>("RealSpace3D_Sounds/null");
+                this.rs3dSoundProcessor[nIndex].spAudio.clip = this.rsAudioClip;
             }
             else if (this.theSoundOptions[nIndex].bUseMicrophone == false)
             {
@@ -2751,19 +2755,21 @@ namespace RealSpace3D
 
 			if (nSortedInRoom > 1)
 			{
+				nSortedInRoom = 0;
 				for (int n = 0; n < vroomList.Count; n++)
 				{
 					tmpHIVR = vroomList[n];
 					tmpHIVR.bCurrent = false;
 					vroomList[n] = tmpHIVR;
 					if (vroomList[n].bSortIn == true)
-					    tempInList[n] = vroomList[n];
+					    tempInList[nSortedInRoom++] = vroomList[n];
 				}
 
 				// Mark all entering rooms as not current
 				if (nSortedInRoom > 1)
 				{
-					tempInList.Sort((a, b) => (a.fLength.CompareTo(b.fLength)));
+					// Only the entries just written are sorted, so a room left earlier cannot come first.
+					tempInList.Sort(0, nSortedInRoom, Comparer<virtualroomData>.Create((a, b) => (a.fLength.CompareTo(b.fLength))));
 
 					// A larger room entered while inside a smaller one does not take over.
 					if (tempInList[0].sID == sID) // only reset if we've found a virtual room with a smaller length.
@@ -2821,7 +2827,7 @@ namespace RealSpace3D
             {
                 // The smallest remaining room becomes the current one
                 if (nOutCount > 1)
-                    tempOutList.Sort((a, b) => (a.fLength.CompareTo(b.fLength)));
+                    tempOutList.Sort(0, nOutCount, Comparer<virtualroomData>.Create((a, b) => (a.fLength.CompareTo(b.fLength))));
 
                 sCheckID = tempOutList[0].sID;
                 int nIndex = vroomList.FindIndex(CheckIDDelegate);
@@ -3287,7 +3293,7 @@ namespace RealSpace3D
             if (nOutCount > 0)
 			{
                 if (nOutCount > 1)
-                    tempOutList.Sort((a, b) => (a.fLength.CompareTo(b.fLength))); // this Sorts right and smallest is index 0
+                    tempOutList.Sort(0, nOutCount, Comparer<virtualroomData>.Create((a, b) => (a.fLength.CompareTo(b.fLength)))); // this Sorts right and smallest is index 0
 
                 sCheckID = tempOutList[0].sID;
 				var nIndex = vroomList.FindIndex(CheckIDDelegate);
@@ -3386,6 +3392,9 @@ namespace RealSpace3D
             }
             else // Just play to end
             {
+                this.fCurJBLastTime_Temp = this.rs3d_GetTime(nCurJBClip) + Time.deltaTime;
+                if (this.fCurJBLastTime_Temp > 0)
+                    this.fCurJBLastTime = this.fCurJBLastTime_Temp;
                 if (this.fCurJBLastTime >= this.rs3d_GetClipLength(this.nCurJBClip))
                     this.bJukeBox_Playing = false; // done playing make if false so we don't come back in
             }
@@ -3554,16 +3563,16 @@ namespace RealSpace3D
 		}
 
         /// <summary>
-        /// Builds a stereo clip twice as long as the source's sample count, at 44100 Hz. The
-        /// original data goes at the start and zeros follow. The original clip is saved so
-        /// DoDestroy can restore it.
+        /// Builds a clip twice as long as the source's, with its channels and rate. The original
+        /// data goes at the start and zeros follow. The original clip is saved so DoDestroy can
+        /// restore it.
         /// </summary>
         private void SetFXReverbAudioClip(int nIDoOncendex)
         {
             AudioClip AC = null;
             float[] data1 = null;
 
-            int frequency = 44100;
+            int frequency = this.rs3dSoundProcessor[0].spAudio.clip.frequency;
             // Buffer is samples times channels. For a 1 s stereo 44100 Hz clip that is 88200
             // floats.
             float[] data = new float[this.rs3dSoundProcessor[0].spAudio.clip.samples * this.rs3dSoundProcessor[0].spAudio.clip.channels];
@@ -3573,9 +3582,9 @@ namespace RealSpace3D
             // null clip
             for (int n = 0; n < data1.Length; n++)
                 data1[n] = 0.0f;
-            AC = AudioClip.Create("fxaudioclip", this.rs3dSoundProcessor[0].spAudio.clip.samples * 2, 2, frequency, false);
+            AC = AudioClip.Create("fxaudioclip", this.rs3dSoundProcessor[0].spAudio.clip.samples * 2, this.rs3dSoundProcessor[0].spAudio.clip.channels, frequency, false);
             AC.SetData(data, 0);                                // original clip at the start
-            AC.SetData(data1, (data.Length - 2) / 2);           // silence after it
+            AC.SetData(data1, this.rs3dSoundProcessor[0].spAudio.clip.samples); // silence after it
 
             this._tempAudioClip = this.rs3dSoundProcessor[0].spAudio.clip;
             this.rs3dSoundProcessor[0].spAudio.clip = AC;
@@ -3606,8 +3615,9 @@ namespace RealSpace3D
                 this.theAudioListener = _listener;
 
                 // Counted before the licence check. A source that fails the check has still added
-                // one.
-                this.theLogHandler.IncRS3DAudioSourceCounter();                                // Used to determine if this is the last RS3D source left to destroy when all sources are destroyed...
+                // one. A later call, with theMiscDrone already set, is not counted again.
+                if (this.theMiscDrone == null)
+                    this.theLogHandler.IncRS3DAudioSourceCounter();                                // Used to determine if this is the last RS3D source left to destroy when all sources are destroyed...
                 this.theMiscDrone = RealSpace3DMiscDrone.RealSpace3D_MiscDrone.Instance;
                 this.theLogHandler.SetShuttingDown(false);
 
@@ -3690,7 +3700,8 @@ namespace RealSpace3D
                 // Twelve floats of 4 bytes each is 48 bytes, matching the Marshal.Copy in
                 // AssignOccluder.
                 int dataLength = Marshal.SizeOf( this.planeData[ 0 ] ) * this.planeData.Length;
-                this._pDataBuffer = Marshal.AllocHGlobal( dataLength );
+                if (this._pDataBuffer == IntPtr.Zero)
+                    this._pDataBuffer = Marshal.AllocHGlobal( dataLength );
             }
 
             if (bLoggingOn && theLogHandler != null)
