@@ -14,14 +14,15 @@ namespace RealSpace3D.Tests
     {
         // The editor scene a user makes: listener at the origin, a source with a looping clip at
         // z = -6, a virtual room (10 x 5 x 10) centred at z = 12, an occluder beside the source's
-        // path; then Play.
-        private static RealSpace3D_AudioSource Play(float fClipSeconds = 2f)
+        // path; then Play, after the given changes to the source.
+        private static RealSpace3D_AudioSource Play(float fClipSeconds = 2f, System.Action<RealSpace3D_AudioSource> theSetup = null)
         {
             TestProject.OpenEditor();
             new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
             GameObject theSource = TestProject.Menu("AudioSource");
             theSource.transform.position = new Vector3(0f, 0f, -6f);
             theSource.GetComponent<RealSpace3D_AudioSource>().rsAudioClips.Add(AudioClip.Create("Tone", (int)(44100 * fClipSeconds), 1, 44100, false));
+            theSetup?.Invoke(theSource.GetComponent<RealSpace3D_AudioSource>());
             TestProject.PlayWithRoomAndOccluder();
             return Object.FindObjectOfType<RealSpace3D_AudioSource>();
         }
@@ -49,6 +50,12 @@ namespace RealSpace3D.Tests
             Assert.Equal(1f, Spatializer(theSource, (int)RealSpaceProcessParams.RealSpaceIsRunning));
             Assert.Equal(theProcessor.GetSoundSourceID(), Spatializer(theSource, (int)RealSpaceProcessParams.RealSpaceIndex));
 
+            // A source added and removed before it was set up leaves the engine to the others.
+            GameObject theOther = new GameObject("Other");
+            theOther.AddComponent<RealSpace3D_AudioSource>();
+            Object.DestroyImmediate(theOther);
+            Assert.Equal(vsSTATUS.kSTATUS_VSREALSPACE3D_IS_RUNNING, theSwitcher.Is3DSoundEngineRunning());
+
             UnityHost.Quit();
             Assert.Equal(vsSTATUS.kSTATUS_VSREALSPACE3D_NOT_RUNNING, theSwitcher.Is3DSoundEngineRunning());
             Assert.Equal(System.IntPtr.Zero, Engine.vsInspectPointer(theProcessor.GetSoundSourceID()));
@@ -74,6 +81,17 @@ namespace RealSpace3D.Tests
             Assert.False(theSource.rs3d_IsPlaying());
             Assert.False(theSource.rs3d_IsRS3DRunning());
             Assert.Equal(0f, Spatializer(theSource, (int)RealSpaceProcessParams.RealSpaceIsRunning));
+        }
+
+        [Fact]
+        public void Source_WithFXReverb_PlaysItsMonoClipAtItsRateThenSilence()
+        {
+            AudioClip theClip = AudioClip.Create("Mono", 2205, 1, 22050, false);
+            theClip.SetData(Enumerable.Repeat(0.5f, 2205).ToArray(), 0);
+            AudioClip theFXClip = Processor(Play(2f, s => { s.rsAudioClips[0] = theClip; s.theSoundOptions[0].bFXReverb = true; })).spAudio.clip;
+            float[] theData = new float[4410];
+            theFXClip.GetData(theData, 0);
+            Assert.Equal((1, 22050, 4410, 0.5f, 0f), (theFXClip.channels, theFXClip.frequency, theFXClip.samples, theData[2204], theData[2205]));
         }
 
         [Fact]
@@ -218,6 +236,51 @@ namespace RealSpace3D.Tests
             Object.Destroy(theOccluder.gameObject);
             UnityHost.Step();
             Assert.Equal(-1, Engine.vsInspectOccluder(sTag, theOccluder.GetTag(), theVertices, out lfStrength, out nActive));
+        }
+
+        [Fact]
+        public void SourceDeletedInTheEditor_NoLongerHearsListenersOrOccluders()
+        {
+            TestProject.OpenEditor();
+            Object.DestroyImmediate(TestProject.Menu("AudioSource"));
+            foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
+                Assert.Null(theType.GetField(sEvent, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+        }
+
+        // Rooms along the source's path as (from z, to z, size length); at each stop between their
+        // faces the source is in the shortest room around it. First: a small room entered after
+        // leaving another. Second: rooms left so that fewer remain than at an earlier exit.
+        [Theory]
+        [InlineData(new float[] { -7f, 0f, 8f, -4.5f, 6.5f, 12f, 5f, 7f, 9f })]
+        [InlineData(new float[] { -10.2f, -1.2f, 18f, -9.6f, 6f, 17f, -7.8f, -4.8f, 16f, -6f, -5.4f, 21f, 1.8f, 7.2f, 20f, 4.8f, 11.4f, 19f })]
+        public void Rooms_Overlapping_TheSourceIsInTheShortestAroundIt(float[] theRooms)
+        {
+            TestProject.OpenEditor();
+            new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
+            GameObject theSource = TestProject.Menu("AudioSource");
+            theSource.transform.position = new Vector3(0f, 0f, -12f);
+            theSource.GetComponent<RealSpace3D_AudioSource>().rsAudioClips.Add(AudioClip.Create("Tone", 44100, 1, 44100, false));
+            for (int i = 0; i < theRooms.Length; i += 3)
+            {
+                float fDepth = theRooms[i + 1] - theRooms[i], fSide = System.MathF.Sqrt((theRooms[i + 2] * theRooms[i + 2] - fDepth * fDepth) / 2f);
+                GameObject theRoom = TestProject.Menu("Virtual Room");
+                theRoom.transform.position = new Vector3(0f, 0f, (theRooms[i] + theRooms[i + 1]) / 2f);
+                theRoom.transform.localScale = new Vector3(fSide, fSide, fDepth);
+            }
+            UnityHost.Step();
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(5);
+            RealSpace3D_AudioSource theRS3DSource = Object.FindObjectOfType<RealSpace3D_AudioSource>();
+            RealSpace3D_VirtualRoom[] theRoomList = Object.FindObjectsOfType<RealSpace3D_VirtualRoom>();
+
+            float[] theFaces = theRooms.Where((f, i) => i % 3 != 2).OrderBy(f => f).ToArray();
+            foreach (float z in theFaces.Zip(theFaces.Skip(1).Append(theFaces.Last() + 1f), (a, b) => (a + b) / 2f))
+            {
+                theRS3DSource.transform.position = new Vector3(0f, 0f, z);
+                UnityHost.Step(15);
+                RealSpace3D_VirtualRoom theRoom = theRoomList.Where(r => System.Math.Abs(z - r.transform.position.z) < r.transform.localScale.z / 2f).OrderBy(r => r.transform.localScale.magnitude).FirstOrDefault();
+                Assert.Equal(theRoom?.GetVirtualRoomID() ?? "Default_VirtualRoom", theRS3DSource.GetVirtualRoomInUse());
+            }
         }
     }
 }

@@ -367,6 +367,10 @@ namespace RealSpace3D
       if (theLogHandler == null)
         return;
 
+      // Awake subscribed in edit mode too, so the static events let go of this source whatever
+      // the mode.
+      UnregisterForMessages();
+
       // Teardown runs in play mode or during app quit. Edit-mode destruction, which happens when
       // scripts reload, leaves engine state alone.
       if ( Application.isPlaying || theLogHandler.GetShuttingDown() )
@@ -375,11 +379,12 @@ namespace RealSpace3D
           theLogHandler.rs3d_Log(vsLOGTYPE.kLOGTYPE_LOG, true,
             "RS3D_AudioSource: ", sSourceName, " OnDestroy called");
 
-        UnregisterForMessages();
-
         theAudioListener = null;
 
         _listeners = null;
+
+        // The buffer is freed also when rs3d_ApplicationQuit already ran on quit.
+        Marshal.FreeHGlobal(_pDataBuffer);
 
         //If Application Quit did not destroy us - no chaser
         if ( !GetSoundSourcesDestroyed() )
@@ -387,10 +392,6 @@ namespace RealSpace3D
           if ( bLoggingOn && theLogHandler != null )
             theLogHandler.rs3d_Log(vsLOGTYPE.kLOGTYPE_LOG, true,
               "RS3D_AudioSource: ", sSourceName, " OnDestroy calling rs3d_ApplicationQuit - Straight no chaser!");
-
-          // The buffer is freed before the quit path runs, while the sources are not yet marked
-          // destroyed.
-          Marshal.FreeHGlobal(_pDataBuffer);
 
           rs3d_ApplicationQuit();
 
@@ -422,8 +423,12 @@ namespace RealSpace3D
             theLogHandler.rs3d_Log(vsLOGTYPE.kLOGTYPE_LOG, true,
               "RS3D_AudioSource: ", sSourceName, " OnDestroy completed");
 
-          // The shared counter tracks started sources. The one that drops it to zero either shuts
-          // down the engine, when quitting, or cleans it up.
+          // The shared counter tracks sources set up once (SetupAndRunAudioSource alone sets
+          // theMiscDrone); a source never set up was not counted. The one that drops it to zero
+          // either shuts down the engine, when quitting, or cleans it up.
+          if ( theMiscDrone == null )
+            return;
+
           theLogHandler.DecRS3DAudioSourceCounter();
 
           //We are the last AudioSource standing: shutdown the whole show
@@ -1210,10 +1215,10 @@ namespace RealSpace3D
 
       if ( iIndex > 0 )
       {
-        // Sorting by fLength makes index 0 the smallest room. The padded entries have length
-        // 10000, so they sort after real rooms.
+        // Sorting the entries just written by fLength makes index 0 the smallest room. Those
+        // past them are left from earlier calls.
         if ( iIndex > 1 )
-          tempOutList.Sort((a, b) => a.fLength.CompareTo(b.fLength));
+          tempOutList.Sort(0, iIndex, Comparer<virtualroomData>.Create((a, b) => a.fLength.CompareTo(b.fLength)));
 
         sCheckID = tempOutList[0].sID;
 
@@ -1335,6 +1340,11 @@ namespace RealSpace3D
       }
       else
       {
+        fCurJBLastTime_Temp = rs3d_GetTime(nCurJBClip) + Time.deltaTime;
+
+        if ( fCurJBLastTime_Temp > 0.0f )
+          fCurJBLastTime = fCurJBLastTime_Temp;
+
         if ( fCurJBLastTime >= rs3d_GetClipLength(nCurJBClip) )
         {
           bJukeBox_Playing = false;
@@ -1552,7 +1562,7 @@ namespace RealSpace3D
     {
       AudioClip _clip = null;
       float[] _outData = null;
-      int _samplerate = 44100;
+      int _samplerate = rs3dSoundProcessor[nIndex].spAudio.clip.frequency;
 
       //Get current clip
       float[] _curData = new float[rs3dSoundProcessor[nIndex].spAudio.clip.
@@ -1566,20 +1576,19 @@ namespace RealSpace3D
       for ( int i = 0; i < _outData.Length; i++ )
         _outData[i] = 0.0f;
 
-      // The new clip is always stereo at 44100 Hz and twice the source frame count, so the
+      // The new clip keeps the source's channels and rate and twice its frame count, so the
       // original data is followed by an equal stretch of silence for the reverb tail.
       _clip = AudioClip.Create("fxaudioclip",
         rs3dSoundProcessor[nIndex].spAudio.clip.samples * 2,
-        2,
+        rs3dSoundProcessor[nIndex].spAudio.clip.channels,
         _samplerate,
         false);
 
       //Append null
       _clip.SetData(_curData, 0);
-      // The second write starts at (_curData.Length - 2) / 2 sample frames. For a stereo clip of
-      // 1000 frames, _curData holds 2000 floats, so the silence begins at frame 999 and fills the
-      // clip's second half.
-      _clip.SetData(_outData, (_curData.Length - 2) / 2);
+      // The second write starts at the source's frame count, just after its last frame, and
+      // fills the clip's second half.
+      _clip.SetData(_outData, rs3dSoundProcessor[nIndex].spAudio.clip.samples);
 
       //Save temp clip and assign new clip
       _tempAudioClip = rs3dSoundProcessor[nIndex].
@@ -1613,7 +1622,9 @@ namespace RealSpace3D
         theAudioListener = _listener;
 
         //Increment counter so we can shutdown all RealSpace3d audio sources in the show
-        theLogHandler.IncRS3DAudioSourceCounter();
+        //A later call, with theMiscDrone already set, does not count this source again
+        if ( theMiscDrone == null )
+          theLogHandler.IncRS3DAudioSourceCounter();
 
         theMiscDrone = RealSpace3D_MiscDrone.Instance;
 
@@ -1720,9 +1731,9 @@ namespace RealSpace3D
         planeData = new float[12];
         //Unmanaged memory allocation
         int sz = Marshal.SizeOf(planeData[0]) * planeData.Length;
-        // The unmanaged buffer is owned by this component and freed in OnDestroy only when
-        // rs3d_ApplicationQuit has not already run.
-        _pDataBuffer = Marshal.AllocHGlobal(sz);
+        // The unmanaged buffer is owned by this component, allocated once and freed in OnDestroy.
+        if ( _pDataBuffer == IntPtr.Zero )
+          _pDataBuffer = Marshal.AllocHGlobal(sz);
       }
 
       if ( _xmlDrone != null )
@@ -2895,6 +2906,8 @@ namespace RealSpace3D
 
       if ( iSortIn > 1 )
       {
+        iSortIn = 0;
+
         // All rooms lose the current flag first, so at most one room is current after
         // DoInVirtualRoomWork sets it again.
         for ( int i = 0; i < vroomList.Count; i++ )
@@ -2905,15 +2918,16 @@ namespace RealSpace3D
 
           vroomList[i] = tmpHIVR;
 
-          // tempInList is written by the same index as vroomList, so it must hold at least
-          // vroomList.Count entries. FillVroomPool grows it in steps of the pool size.
+          // The rooms sorted in fill the front of tempInList, which FillVroomPool grows in steps
+          // of the pool size. Entries past them are left from earlier calls.
           if ( vroomList[i].bSortIn )
-            tempInList[i] = vroomList[i];
+            tempInList[iSortIn++] = vroomList[i];
         }
 
         if ( iSortIn >= 2 )
         {
-          tempInList.Sort((a, b) => a.fLength.CompareTo(b.fLength));
+          // Only the entries just written are sorted, so a room left earlier cannot come first.
+          tempInList.Sort(0, iSortIn, Comparer<virtualroomData>.Create((a, b) => a.fLength.CompareTo(b.fLength)));
 
           if ( tempInList[0].sID == sID )
             DoInVirtualRoomWork(tempInList[0].sID, sID, sName, fLength, vCenter, roomDisplay, bResetFlag);
@@ -2971,8 +2985,9 @@ namespace RealSpace3D
 
       if ( iIndex > 0 )
       {
+        // Only the entries just written are sorted: those past them are left from earlier exits.
         if ( iIndex > 1 )
-          tempOutList.Sort((a, b) => a.fLength.CompareTo(b.fLength));
+          tempOutList.Sort(0, iIndex, Comparer<virtualroomData>.Create((a, b) => a.fLength.CompareTo(b.fLength)));
 
         sCheckID = tempOutList[0].sID;
 
