@@ -233,6 +233,8 @@ namespace RealSpace3D.Tests
             theOccluder.rs3d_SetOccluderActive(false);
             Engine.vsInspectOccluder(sTag, theOccluder.GetTag(), theVertices, out lfStrength, out nActive);
             Assert.Equal(0, nActive);
+            theOccluder.rs3d_SetOccluderStrength(75);
+            Assert.Equal(0.2, theOccluder.GetStrength(), 6);
             Object.Destroy(theOccluder.gameObject);
             UnityHost.Step();
             Assert.Equal(-1, Engine.vsInspectOccluder(sTag, theOccluder.GetTag(), theVertices, out lfStrength, out nActive));
@@ -245,6 +247,26 @@ namespace RealSpace3D.Tests
             Object.DestroyImmediate(TestProject.Menu("AudioSource"));
             foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
                 Assert.Null(theType.GetField(sEvent, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+        }
+
+        [Fact]
+        public void Occluder_ReEnabled_WithOnlyAnEnableListener_KeepsItsPlaceAndSize()
+        {
+            TestProject.OpenEditor();
+            new GameObject("Main Camera").AddComponent<RealSpace3D_AudioListener>();
+            TestProject.Menu("Occluder").transform.position = new Vector3(5f, 0f, -3f);
+            UnityHost.EnterPlayMode();
+            UnityHost.Step(5);
+            RealSpace3D_Occluder theOccluder = Object.FindObjectOfType<RealSpace3D_Occluder>();
+            Vector3 theScale = theOccluder.transform.localScale;
+            int nEnabled = 0;
+            RealSpace3D_Occluder.OnOccluderEnable += o => nEnabled++;
+
+            theOccluder.transform.position = new Vector3(6f, 0f, -3f);
+            theOccluder.rs3d_SetOccluderActive(false);
+            theOccluder.rs3d_SetOccluderActive(true);
+            Assert.Equal((1, new Vector3(6f, 0f, -3f), theScale), (nEnabled, theOccluder.transform.position, theOccluder.transform.localScale));
+            Assert.DoesNotContain(UnityHost.theLog, l => l.StartsWith("Exception"));
         }
 
         // Rooms along the source's path as (from z, to z, size length); at each stop between their

@@ -138,10 +138,11 @@ namespace RealSpace3D
 				if(meshCopy == null)
 					meshCopy = Instantiate(theMeshFilter.sharedMesh) as Mesh;
 				theMesh = theMeshFilter.mesh = meshCopy;
-				// _co_colors is only allocated here, in the editor branch, and has one entry per
-				// vertex of the copy.
-				_co_colors = new Color[theMesh.vertices.Length];
 			}
+			// _co_colors has one entry per vertex of the mesh that is coloured: the editor's copy,
+			// which a player restores from the scene.
+			if(theMesh != null)
+				_co_colors = new Color[theMesh.vertices.Length];
 			
 			theSharedMesh = GetComponentInChildren<MeshFilter>().sharedMesh;
 			
@@ -309,10 +310,11 @@ namespace RealSpace3D
 			// shutdown does not look like a user disable.
 			if(Application.isPlaying && !bWasDisabled && !bQuitting)
 			{
+				// Scale and position are kept for OnEnable even when nobody listens now.
+				v3PrevScale = transform.localScale;
+				v3PrevPos = transform.position;
 				if(OnOccluderDisable != null)
 				{
-					v3PrevScale = transform.localScale;
-					v3PrevPos = transform.position;
 					OnOccluderDisable(this);
 				}
 				bWasDisabled = true;
@@ -333,7 +335,8 @@ namespace RealSpace3D
 					OnOccluderEnable(this);
 					// Enable is followed by a move notification so listeners refresh this
 					// occluder's corners.
-					OnOccluderMoving(this);
+					if(OnOccluderMoving != null)
+						OnOccluderMoving(this);
 				}
 				bWasDisabled = false;
 			}
@@ -426,7 +429,8 @@ namespace RealSpace3D
 					theOccluderColor = Color.yellow;
 					break;
 			}
-			// Outside the editor theMesh is never assigned, so coloring does nothing there.
+			// Without a mesh (none assigned in the editor nor restored in a player) coloring does
+			// nothing.
 			if(theMesh == null)
 				return;
 			
@@ -507,9 +511,9 @@ namespace RealSpace3D
 		
 		internal void SendTransmissionStrength()
 		{
-			// A disabled occluder neither recomputes its strength nor notifies listeners.
-			if(!enabled) return;
+			// A disabled occluder recomputes its strength but notifies no listeners.
 			AdjustTransmissionStrength();
+			if(!enabled) return;
 			if(OnOccluderTransStrength != null)
 				OnOccluderTransStrength(sOccluderTag);
 		}
