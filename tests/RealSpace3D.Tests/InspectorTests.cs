@@ -222,7 +222,6 @@ namespace RealSpace3D.Tests
             Assert.Equal(-1, theDrone.GetMaterialIndex("Felt"));
             Assert.Equal("Custom", Walls(theDrone, "Booth")[5]);
 
-
             UnityHost.Quit();
             string sUserPresets = System.IO.File.ReadAllText(Application.dataPath + "/RealSpace3D/Resources/DontTouch/DataFiles/hrtf-up-ahg9.bytes");
             Assert.Contains("<Type>Booth</Type>", sUserPresets);
