@@ -1,11 +1,9 @@
 // Stand-in for Unity's editor (UnityEditor): assets, prefabs, selection, undo, dialogs, the tag
 // manager's serialized layers, build settings, script execution order and scene dirtiness.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -84,13 +82,18 @@ namespace UnityEditor
     public static class Undo
     {
         // An object's state from its first record in an event; when the event (the host's
-        // inspector repaint) ends, a state that differs from the object's becomes an undo step.
+        // inspector repaint) ends, it becomes an undo step.
         private static readonly Dictionary<Object, object> _thePending = new Dictionary<Object, object>();
         private static readonly Stack<(Object, object)> _theSteps = new Stack<(Object, object)>();
 
         public static void RecordObject(Object objectToUndo, string name)
         {
-            if (!_thePending.ContainsKey(objectToUndo)) _thePending[objectToUndo] = State(objectToUndo);
+            if (!_thePending.ContainsKey(objectToUndo))
+            {
+                object theState = RuntimeHelpers.GetUninitializedObject(objectToUndo.GetType());
+                World.CopySerialized(objectToUndo, theState, new Dictionary<object, object>(), 0);
+                _thePending[objectToUndo] = theState;
+            }
         }
 
         // The host's Edit/Undo: the last step's object gets its recorded state back.
@@ -104,28 +107,8 @@ namespace UnityEditor
 
         internal static void Flush()
         {
-            foreach (KeyValuePair<Object, object> p in _thePending)
-                if (!SameFields(p.Value, State(p.Key))) _theSteps.Push((p.Key, p.Value));
+            foreach (KeyValuePair<Object, object> p in _thePending) _theSteps.Push((p.Key, p.Value));
             _thePending.Clear();
-        }
-
-        private static object State(Object o)
-        {
-            object theState = RuntimeHelpers.GetUninitializedObject(o.GetType());
-            World.CopySerialized(o, theState, new Dictionary<object, object>(), 0);
-            return theState;
-        }
-
-        private static bool Same(object a, object b) =>
-            a is IList la && b is IList lb ? la.Count == lb.Count && Enumerable.Range(0, la.Count).All(i => Same(la[i], lb[i]))
-            : a == null || b == null || a is Object || a is string || a.GetType().IsValueType ? Equals(a, b) : SameFields(a, b);
-
-        private static bool SameFields(object a, object b)
-        {
-            for (Type t = a.GetType(); t != typeof(Object) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (World.IsSerializedField(f) && !Same(f.GetValue(a), f.GetValue(b))) return false;
-            return true;
         }
     }
 

@@ -426,7 +426,7 @@ namespace UnityEngine
             Activate(theAll.Where(g => g.activeInHierarchy).SelectMany(g => g._theComponents).ToList());
         }
 
-        internal static bool IsSerializedField(FieldInfo f) =>
+        private static bool IsSerializedField(FieldInfo f) =>
             !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType);
 

@@ -243,10 +243,7 @@ namespace RealSpace3D.Tests
         [Fact]
         public void SourceDeletedInTheEditor_NoLongerHearsListenersOrOccluders()
         {
-            TestProject.OpenEditor();
-            Object.DestroyImmediate(TestProject.Menu("AudioSource"));
-            foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
-                Assert.Null(theType.GetField(sEvent, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+            Assert.True(TestProject.DeletedInTheEditorLeavesNoHandler("AudioSource"));
         }
 
         [Fact]

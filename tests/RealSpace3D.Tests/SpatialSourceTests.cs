@@ -223,10 +223,7 @@ namespace RealSpace3D.Tests
         [Fact]
         public void SourceDeletedInTheEditor_NoLongerHearsListenersOrOccluders()
         {
-            TestProject.OpenEditor();
-            Object.DestroyImmediate(TestProject.Menu("AudioSource_SpatialParameters"));
-            foreach ((System.Type theType, string sEvent) in new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") })
-                Assert.Null(theType.GetField(sEvent, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+            Assert.True(TestProject.DeletedInTheEditorLeavesNoHandler("AudioSource_SpatialParameters"));
         }
 
         [Fact]

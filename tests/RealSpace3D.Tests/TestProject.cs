@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using RealSpace3DPlatformSwitcher;
 using UnityEngine;
@@ -67,6 +69,16 @@ namespace RealSpace3D.Tests
         }
 
         internal static bool Logged(string sStart) => UnityHost.theLog.Exists(l => l.StartsWith(sStart));
+
+        // The source made by the menu item, deleted in the editor, leaves no handler on the static
+        // events that sources subscribe to in Awake.
+        internal static bool DeletedInTheEditorLeavesNoHandler(string sItem)
+        {
+            OpenEditor();
+            UnityEngine.Object.DestroyImmediate(Menu(sItem));
+            return new[] { (typeof(RealSpace3D_Occluder), "OnOccluderAlive"), (typeof(RealSpace3D_AudioListener), "OnListenerAlive") }
+                .All(t => t.Item1.GetField(t.Item2, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) == null);
+        }
     }
 
     // What the native engine stand-in holds, read as a debugger would.
