@@ -1670,7 +1670,7 @@ namespace RealSpace3D
         {
           // A kinematic rigidbody without gravity and a tiny trigger box let this source raise
           // trigger events against virtual rooms without physics motion.
-          theRigidBody = (Rigidbody)GetComponent<Rigidbody>();
+          theRigidBody = GetComponent<Rigidbody>();
 
           if ( theRigidBody == null )
           {
@@ -1680,14 +1680,14 @@ namespace RealSpace3D
 
             bOurRigidBody = true;
 
-            theRigidBody = (Rigidbody)this.gameObject.AddComponent<Rigidbody>();
+            theRigidBody = this.gameObject.AddComponent<Rigidbody>();
 
             theRigidBody.useGravity = false;
             theRigidBody.isKinematic = true;
             theRigidBody.hideFlags = HideFlags.None;
           }
 
-          Collider _collider = (Collider)GetComponent<Collider>();
+          Collider _collider = GetComponent<Collider>();
 
           if ( _collider == null )
           {
@@ -1697,7 +1697,7 @@ namespace RealSpace3D
 
             bOurBoxCollider = true;
 
-            theBoxCollider = (BoxCollider)this.gameObject.AddComponent<BoxCollider>();
+            theBoxCollider = this.gameObject.AddComponent<BoxCollider>();
 
             theBoxCollider.isTrigger = true;
             theBoxCollider.size = theColliderSize;
