@@ -1222,9 +1222,9 @@ namespace RealSpace3D
 
         sCheckID = tempOutList[0].sID;
 
-        int iIndex2 = vroomList.FindIndex(CheckIDDelegate);
+        int nIndex = vroomList.FindIndex(CheckIDDelegate);
 
-        tmpHOVR = vroomList[iIndex2];
+        tmpHOVR = vroomList[nIndex];
 
         return tmpHOVR.vCenter;
       }
