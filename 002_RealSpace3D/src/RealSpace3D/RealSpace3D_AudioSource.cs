@@ -1634,7 +1634,7 @@ namespace RealSpace3D
 
         bDoOnce = true;
 
-        bool bAllAmbisonic;
+        bool bRegularSourcePresent;
 
         // An unactivated listener stops setup before any engine source is created, and leaves
         // bAudioListenerPresent false.
@@ -1651,22 +1651,22 @@ namespace RealSpace3D
 
         //Do we have regular AudioSources in out array?
         //if we do we need to create occluders
-        bAllAmbisonic = false;
-        // bAllAmbisonic becomes true when any node is plain 3D, neither ambisonic nor combined.
-        // Those nodes need the trigger setup below.
+        bRegularSourcePresent = false;
+        // bRegularSourcePresent becomes true when any node is plain 3D, neither ambisonic nor
+        // combined. Those nodes need the trigger setup below.
         for ( int i = 0; i < nNodeCount; i++ )
         {
           if ( (theSoundOptions[i].bPlayAmbisonics == false) &&
             (theSoundOptions[i].bCombineAmbisonics == false) )
           {
-            bAllAmbisonic = true;
+            bRegularSourcePresent = true;
             break;
           }
         }
 
         //Add rigidbody -- ignore missing rigidbody messages
         //Create sound source trigger values
-        if ( bAllAmbisonic )
+        if ( bRegularSourcePresent )
         {
           // A kinematic rigidbody without gravity and a tiny trigger box let this source raise
           // trigger events against virtual rooms without physics motion.
