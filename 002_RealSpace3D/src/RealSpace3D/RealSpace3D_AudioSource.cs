@@ -1406,7 +1406,7 @@ namespace RealSpace3D
 
     void HandleResetFXReverb(int nIndex)
     {
-      rs3dSoundProcessor[nIndex].spAudio.SetSpatializerFloat(1, 1.0f);
+      rs3dSoundProcessor[nIndex].spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 1.0f);
     }
 
     bool IsIndexGood(int nIndex, string sMessage)
