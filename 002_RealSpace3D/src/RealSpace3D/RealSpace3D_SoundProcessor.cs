@@ -349,22 +349,14 @@ namespace RealSpace3D
             // relies on Awake having set it.
             _theSwitcher = RealSpace3DPlatformSwitcher.RealSpace3D_PlatformSwitcher.Instance;
 
-            vsSTATUS status;
-
             // The native source is keyed by _sSoundSourceTag. SetSoundSourceTag must be called
             // first, or a null tag is passed through to the switcher.
-            status = _theSwitcher.SetSoundSource (_sSoundSourceTag, fSoundRange_MinDist, fSoundRange_MaxDist, bFastSpatialization, bDopplerDamper, bUseHRTFInterpolation, sVirtualRoomID, bShowRT60);
-
-            return status;
+            return _theSwitcher.SetSoundSource (_sSoundSourceTag, fSoundRange_MinDist, fSoundRange_MaxDist, bFastSpatialization, bDopplerDamper, bUseHRTFInterpolation, sVirtualRoomID, bShowRT60);
         }
 
         internal vsSTATUS StartSoundSource(int nAmbisonicsType, float fSoundRange_MinDist, float fSoundRange_MaxDist)
         {
-            vsSTATUS status;
-
-            status = _theSwitcher.SetSoundSource (_sSoundSourceTag, nAmbisonicsType, fSoundRange_MinDist, fSoundRange_MaxDist);
-
-            return status;
+            return _theSwitcher.SetSoundSource (_sSoundSourceTag, nAmbisonicsType, fSoundRange_MinDist, fSoundRange_MaxDist);
         }
 
         internal void SetVirtualRoomID(string sVirtualRoomID)
