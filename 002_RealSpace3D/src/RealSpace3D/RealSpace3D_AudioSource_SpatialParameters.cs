@@ -3567,7 +3567,7 @@ namespace RealSpace3D
         /// data goes at the start and zeros follow. The original clip is saved so DoDestroy can
         /// restore it.
         /// </summary>
-        private void SetFXReverbAudioClip(int nIDoOncendex)
+        private void SetFXReverbAudioClip(int nIndex)
         {
             AudioClip AC = null;
             float[] data1 = null;
