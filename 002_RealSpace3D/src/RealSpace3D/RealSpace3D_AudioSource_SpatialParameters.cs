@@ -3637,16 +3637,16 @@ namespace RealSpace3D
                 //-----------------------
                 // Check for Ambisonics to ensure we're not using virtualrooms with Boxcollider setup
                 //
-                bool bAmbisonicsBidocsPresent = false;
+                bool bNoAmbisonics = false;
                 // Only spatialized, non-ambisonic sources get a rigidbody and trigger collider,
                 // since only they track rooms.
                 if (this.theSoundOptions[0].bPlayAmbisonics == false && this.theSoundOptions[0].bCombineAmbisonics == false) // We don't need these unless using room tracking
                 {
-                    bAmbisonicsBidocsPresent = true;
+                    bNoAmbisonics = true;
                 }
                 //
                 //---------------
-                if (bAmbisonicsBidocsPresent == true)
+                if (bNoAmbisonics == true)
                 { 
 					// Check for rigid body
 					this.theRigidBody = gameObject.GetComponent<Rigidbody>();
