@@ -2646,12 +2646,12 @@ namespace RealSpace3D
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_WARNING, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " the RS3D AudioListener does not have a transfrorm.");
                 return false;
             }
-			var fListenerPos = this.theAudioListener.transform.position;
-			var fPos = this.transform.position;
+			var v3ListenerPos = this.theAudioListener.transform.position;
+			var v3SourcePos = this.transform.position;
 
-			var fMag = (fListenerPos - fPos);
+			var v3ToListener = (v3ListenerPos - v3SourcePos);
 
-			if (fMag.magnitude < this.fSoundRange_MaxDist + 0.5f)
+			if (v3ToListener.magnitude < this.fSoundRange_MaxDist + 0.5f)
                 return true;
             return false;
         }
@@ -4361,10 +4361,10 @@ namespace RealSpace3D
 
                 // Matches on a tag containing the given tag, not an exact match, and takes the
                 // first hit.
-                var x = this.theOccludersList.Find(occluder => occluder.GetTag().Contains(sOccluderTag));
-                if (x == null || x.isActiveAndEnabled == false)
+                var theOccluder = this.theOccludersList.Find(occluder => occluder.GetTag().Contains(sOccluderTag));
+                if (theOccluder == null || theOccluder.isActiveAndEnabled == false)
                     return; // We don't do stuff with not enabled occluders
-                this.AssignOccluderStrength(sOccluderTag, x.GetStrength());
+                this.AssignOccluderStrength(sOccluderTag, theOccluder.GetStrength());
             }
             return; // we don't care if play isn't pressed...
         }
