@@ -3669,7 +3669,7 @@ namespace RealSpace3D
                     if (bLoggingOn && theLogHandler != null)
                         theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_INTERNAL, true, "AudioSource: ", this.sSourceName, " has no collider. Adding one.");
                     this.bOurBoxCollider = true;
-						this.theBoxCollider = gameObject.AddComponent<BoxCollider>() as BoxCollider; // This should only need, isTrigger set and size set
+						this.theBoxCollider = gameObject.AddComponent<BoxCollider>(); // This should only need, isTrigger set and size set
 						this.theBoxCollider.isTrigger = true; // We need these settings to index off for entering, in or out of rooms.
 						this.theBoxCollider.size = theColliderSize;
 						this.theBoxCollider.hideFlags = HideFlags.HideInInspector;
