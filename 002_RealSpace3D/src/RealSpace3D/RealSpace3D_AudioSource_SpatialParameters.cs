@@ -4327,7 +4327,6 @@ namespace RealSpace3D
                 theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " enabling occluder: ", theOccluder.name, " (", theOccluder.GetTag(), ")");
             if (GetOccluderCenter_TaskComplete() == true && this.GetSetupOccluders_TaskComplete() == true)
             {
-                // Activate before SetOccluderCenter, as the existing comment warns.
                 theOccluder.SetActive(this._sSoundSourceTag, 1);   // Do this first or SetOccluderCenter fails!
                 this.SetOccluderCenter();
                 this.SetupOccluder(theOccluder);
