@@ -3448,7 +3448,7 @@ namespace RealSpace3D
         private void HandleResetFXReverb(int nIndex)
         {
             // Sends spatializer parameter 1 the value 1 on every step while in this state.
-            this.rs3dSoundProcessor[0].spAudio.SetSpatializerFloat(1, 1);
+            this.rs3dSoundProcessor[0].spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 1);
         }
 
 
