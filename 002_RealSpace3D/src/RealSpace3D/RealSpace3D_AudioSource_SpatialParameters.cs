@@ -4281,7 +4281,7 @@ namespace RealSpace3D
                 }
 
 			    // 100 is the success value passed back through rs3d_StartSoundSource.
-			    return (100);
+			    return (int) RealSpace3D_StatusCodes.vsSTATUS.kSUCCESS;
 			}
 		}
 
