@@ -137,31 +137,31 @@ namespace RealSpace3D
         {
             // Indices 5 and 6 are cleared before the branch as well as inside it, so they are zero
             // whichever branch runs.
-            spAudio.SetSpatializerFloat(5, 0.0f);
-            spAudio.SetSpatializerFloat(6, 0.0f);
+            spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+            spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
             // Unlike SetRealSpace3DRunning, this method never updates _bRealSpace3DIsRunning, so
             // GetRealSpace3DRunning does not reflect calls made here.
             if ( bFlag == true)
             {
                 // Index 0 always carries this source's ID; it is rewritten in every branch so the
                 // value matches _fSoundSourceID even if the ID changed since the last call.
-                spAudio.SetSpatializerFloat(0,  _fSoundSourceID );
-                spAudio.SetSpatializerFloat(2, 1.0f);
-                spAudio.SetSpatializerFloat(5, 0.0f);
-                spAudio.SetSpatializerFloat(6, 0.0f);
-                spAudio.SetSpatializerFloat(8, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex,  _fSoundSourceID );
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsRunning, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsComboRunning, 0.0f);
                 // Index 1 is written last in every spatializer and ambisonic setter, after the
                 // other values for that mode are in place; keep that order when adding writes.
-                spAudio.SetSpatializerFloat(1, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 1.0f);
             }
             else
             {
-                spAudio.SetSpatializerFloat(0, _fSoundSourceID);
-                spAudio.SetSpatializerFloat(2, 0.0f);
-                spAudio.SetSpatializerFloat(5, 0.0f);
-                spAudio.SetSpatializerFloat(6, 0.0f);
-                spAudio.SetSpatializerFloat(8, 0.0f);
-                spAudio.SetSpatializerFloat(1, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex, _fSoundSourceID);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 0.0f);
             }
         }
 
@@ -171,21 +171,21 @@ namespace RealSpace3D
             {
                 // Ambisonic playback uses the decoder parameters rather than the spatializer ones,
                 // so the ID must have been set through SetSoundSourceID_Ambisonic.
-                spAudio.SetAmbisonicDecoderFloat(0, _fSoundSourceID);
-                spAudio.SetAmbisonicDecoderFloat(5, 1.0f);
-                spAudio.SetAmbisonicDecoderFloat(2, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(6, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(8, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(1, 1.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIndex, _fSoundSourceID);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIsRunning, 1.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpace3DIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceComboIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Play3DSound, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Bypass, 1.0f);
             }
             else
             {
-                spAudio.SetAmbisonicDecoderFloat(0, _fSoundSourceID);
-                spAudio.SetAmbisonicDecoderFloat(5, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(6, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(8, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(2, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(1, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIndex, _fSoundSourceID);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceComboIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Play3DSound, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpace3DIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Bypass, 0.0f);
             }
         }
 
@@ -195,21 +195,21 @@ namespace RealSpace3D
             {
                 // The combo path sets 6 and clears 5; SetRealSpaceAmbisonicsRunning does the
                 // reverse, so the two ambisonic modes never leave both flags at 1.
-                spAudio.SetAmbisonicDecoderFloat(0, _fSoundSourceID);
-                spAudio.SetAmbisonicDecoderFloat(6, 1.0f);
-                spAudio.SetAmbisonicDecoderFloat(5, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(8, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(2, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(1, 1.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIndex, _fSoundSourceID);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceComboIsRunning, 1.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Play3DSound, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpace3DIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Bypass, 1.0f);
             }
             else
             {
-                spAudio.SetAmbisonicDecoderFloat(0, _fSoundSourceID);
-                spAudio.SetAmbisonicDecoderFloat(5, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(6, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(8, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(2, 0.0f);
-                spAudio.SetAmbisonicDecoderFloat(1, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIndex, _fSoundSourceID);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceComboIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Play3DSound, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpace3DIsRunning, 0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.Bypass, 0.0f);
             }
         }
 
@@ -218,9 +218,9 @@ namespace RealSpace3D
             // Index 7 is only written here, so the combo type persists across calls to the running
             // setters.
             if( bFlag )
-                spAudio.SetAmbisonicDecoderFloat(7, 1.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsComboMode, 1.0f);
             else
-                spAudio.SetAmbisonicDecoderFloat(7,  0.0f);
+                spAudio.SetAmbisonicDecoderFloat((int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsComboMode,  0.0f);
         }
 
         internal void SetRealSpace3DComboRunning(bool bFlag)
@@ -230,30 +230,30 @@ namespace RealSpace3D
                 // The combo mode sets index 8 and clears index 2, while plain running sets 2 and
                 // clears 8; each mode clears the other's flag so only one of them is ever set at a
                 // time.
-                spAudio.SetSpatializerFloat(0, _fSoundSourceID);
-                spAudio.SetSpatializerFloat(2, 0.0f);
-                spAudio.SetSpatializerFloat(8, 1.0f);
-                spAudio.SetSpatializerFloat(5, 0.0f);
-                spAudio.SetSpatializerFloat(6, 0.0f);
-                spAudio.SetSpatializerFloat(1, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex, _fSoundSourceID);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsComboRunning, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 1.0f);
             }
             else
             {
-                spAudio.SetSpatializerFloat(0, _fSoundSourceID);
-                spAudio.SetSpatializerFloat(2, 0.0f);
-                spAudio.SetSpatializerFloat(8, 0.0f);
-                spAudio.SetSpatializerFloat(5, 0.0f);
-                spAudio.SetSpatializerFloat(6, 0.0f);
-                spAudio.SetSpatializerFloat(1, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex, _fSoundSourceID);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 0.0f);
             }
         }
 
         internal void SetRealSpace3DComboType(bool bFlag)
         {
             if (bFlag == true)
-                spAudio.SetSpatializerFloat(7, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceComboMode, 1.0f);
             else
-                spAudio.SetSpatializerFloat(7, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceComboMode, 0.0f);
         }
 
         internal void SetRealSpace3DRunning(bool bFlag)
@@ -263,21 +263,21 @@ namespace RealSpace3D
             _bRealSpace3DIsRunning = bFlag;
             if ( bFlag == true )
             {
-                spAudio.SetSpatializerFloat(0, _fSoundSourceID );
-                spAudio.SetSpatializerFloat(2, 1.0f);
-                spAudio.SetSpatializerFloat(5, 0.0f);
-                spAudio.SetSpatializerFloat(6, 0.0f);
-                spAudio.SetSpatializerFloat(8, 0.0f);
-                spAudio.SetSpatializerFloat(1, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex, _fSoundSourceID );
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsRunning, 1.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 1.0f);
             }
             else
             {
-                spAudio.SetSpatializerFloat(0, _fSoundSourceID);
-                spAudio.SetSpatializerFloat(2, 0.0f);
-                spAudio.SetSpatializerFloat(5, 0.0f);
-                spAudio.SetSpatializerFloat(6, 0.0f);
-                spAudio.SetSpatializerFloat(8, 0.0f);
-                spAudio.SetSpatializerFloat(1, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex, _fSoundSourceID);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Play3DSound, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsAmbisonicComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIsComboRunning, 0.0f);
+                spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 0.0f);
             }
         }
 
@@ -293,13 +293,13 @@ namespace RealSpace3D
             _fSoundSourceID = UnityEngine.Random.Range(0.0f, 1.0f);
             // The new ID is pushed to the decoder right away so index 0 matches _fSoundSourceID
             // before any running setter is called.
-            spAudio.SetAmbisonicDecoderFloat( 0, _fSoundSourceID);
+            spAudio.SetAmbisonicDecoderFloat( (int)RealSpaceAmbisonicsProcessParams.RealSpaceAmbisonicsIndex, _fSoundSourceID);
         }
 
         internal void SetSoundSourceID_Spatializer()
         {
             _fSoundSourceID = UnityEngine.Random.Range(0.0f, 1.0f);
-            spAudio.SetSpatializerFloat(0, _fSoundSourceID);
+            spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.RealSpaceIndex, _fSoundSourceID);
         }
 
         internal unsafe void SetSoundSourcePtr(float fSoundSourceID, void* pSoundSourcePtr)
