@@ -2646,12 +2646,12 @@ namespace RealSpace3D
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_WARNING, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " the RS3D AudioListener does not have a transfrorm.");
                 return false;
             }
-			var fListenerPos = this.theAudioListener.transform.position;
-			var fPos = this.transform.position;
+			var v3ListenerPos = this.theAudioListener.transform.position;
+			var v3SourcePos = this.transform.position;
 
-			var fMag = (fListenerPos - fPos);
+			var v3ToListener = (v3ListenerPos - v3SourcePos);
 
-			if (fMag.magnitude < this.fSoundRange_MaxDist + 0.5f)
+			if (v3ToListener.magnitude < this.fSoundRange_MaxDist + 0.5f)
                 return true;
             return false;
         }
@@ -3448,7 +3448,7 @@ namespace RealSpace3D
         private void HandleResetFXReverb(int nIndex)
         {
             // Sends spatializer parameter 1 the value 1 on every step while in this state.
-            this.rs3dSoundProcessor[0].spAudio.SetSpatializerFloat(1, 1);
+            this.rs3dSoundProcessor[0].spAudio.SetSpatializerFloat((int)RealSpaceProcessParams.Bypass, 1);
         }
 
 
@@ -3567,7 +3567,7 @@ namespace RealSpace3D
         /// data goes at the start and zeros follow. The original clip is saved so DoDestroy can
         /// restore it.
         /// </summary>
-        private void SetFXReverbAudioClip(int nIDoOncendex)
+        private void SetFXReverbAudioClip(int nIndex)
         {
             AudioClip AC = null;
             float[] data1 = null;
@@ -3637,16 +3637,16 @@ namespace RealSpace3D
                 //-----------------------
                 // Check for Ambisonics to ensure we're not using virtualrooms with Boxcollider setup
                 //
-                bool bAmbisonicsBidocsPresent = false;
+                bool bNoAmbisonics = false;
                 // Only spatialized, non-ambisonic sources get a rigidbody and trigger collider,
                 // since only they track rooms.
                 if (this.theSoundOptions[0].bPlayAmbisonics == false && this.theSoundOptions[0].bCombineAmbisonics == false) // We don't need these unless using room tracking
                 {
-                    bAmbisonicsBidocsPresent = true;
+                    bNoAmbisonics = true;
                 }
                 //
                 //---------------
-                if (bAmbisonicsBidocsPresent == true)
+                if (bNoAmbisonics == true)
                 { 
 					// Check for rigid body
 					this.theRigidBody = gameObject.GetComponent<Rigidbody>();
@@ -3669,7 +3669,7 @@ namespace RealSpace3D
                     if (bLoggingOn && theLogHandler != null)
                         theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_INTERNAL, true, "AudioSource: ", this.sSourceName, " has no collider. Adding one.");
                     this.bOurBoxCollider = true;
-						this.theBoxCollider = gameObject.AddComponent<BoxCollider>() as BoxCollider; // This should only need, isTrigger set and size set
+						this.theBoxCollider = gameObject.AddComponent<BoxCollider>(); // This should only need, isTrigger set and size set
 						this.theBoxCollider.isTrigger = true; // We need these settings to index off for entering, in or out of rooms.
 						this.theBoxCollider.size = theColliderSize;
 						this.theBoxCollider.hideFlags = HideFlags.HideInInspector;
@@ -4281,7 +4281,7 @@ namespace RealSpace3D
                 }
 
 			    // 100 is the success value passed back through rs3d_StartSoundSource.
-			    return (100);
+			    return (int) RealSpace3D_StatusCodes.vsSTATUS.kSUCCESS;
 			}
 		}
 
@@ -4327,7 +4327,6 @@ namespace RealSpace3D
                 theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioSource_SpatialParams: ", sSourceName, " enabling occluder: ", theOccluder.name, " (", theOccluder.GetTag(), ")");
             if (GetOccluderCenter_TaskComplete() == true && this.GetSetupOccluders_TaskComplete() == true)
             {
-                // Activate before SetOccluderCenter, as the existing comment warns.
                 theOccluder.SetActive(this._sSoundSourceTag, 1);   // Do this first or SetOccluderCenter fails!
                 this.SetOccluderCenter();
                 this.SetupOccluder(theOccluder);
@@ -4361,10 +4360,10 @@ namespace RealSpace3D
 
                 // Matches on a tag containing the given tag, not an exact match, and takes the
                 // first hit.
-                var x = this.theOccludersList.Find(occluder => occluder.GetTag().Contains(sOccluderTag));
-                if (x == null || x.isActiveAndEnabled == false)
+                var theOccluder = this.theOccludersList.Find(occluder => occluder.GetTag().Contains(sOccluderTag));
+                if (theOccluder == null || theOccluder.isActiveAndEnabled == false)
                     return; // We don't do stuff with not enabled occluders
-                this.AssignOccluderStrength(sOccluderTag, x.GetStrength());
+                this.AssignOccluderStrength(sOccluderTag, theOccluder.GetStrength());
             }
             return; // we don't care if play isn't pressed...
         }
