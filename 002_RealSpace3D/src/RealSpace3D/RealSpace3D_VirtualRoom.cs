@@ -570,13 +570,13 @@ namespace RealSpace3D
 
 				RealSpace3D_Occluder[] theOccluders = transform.GetComponentsInChildren<RealSpace3D_Occluder>();
 
-				foreach (RealSpace3D_Occluder theTheOccluder in theOccluders)
+				foreach (RealSpace3D_Occluder theOccluder in theOccluders)
 				{
 					// A negative _wallID marks an occluder not bound to a wall, so it is not
 					// tracked.
-					if ((int)theTheOccluder._wallID > -1)
-						if (!theOccludersList.Contains(theTheOccluder))
-							theOccludersList.Add(theTheOccluder);
+					if ((int)theOccluder._wallID > -1)
+						if (!theOccludersList.Contains(theOccluder))
+							theOccludersList.Add(theOccluder);
 				}
 			}
 
