@@ -200,7 +200,7 @@ namespace RealSpace3D
 					theBoxCollider = gameObject.AddComponent<BoxCollider>();
 				}
 				else
-					theBoxCollider = _theVirtualRoom.GetComponent<BoxCollider>() as BoxCollider;
+					theBoxCollider = _theVirtualRoom.GetComponent<BoxCollider>();
 
 				theBoxCollider.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector;
 				// The collider must be a trigger so that sources pass through and raise OnTrigger
@@ -353,7 +353,7 @@ namespace RealSpace3D
 				// first, and the spatial-parameters type is checked only if it is absent.
 				if (other.gameObject.layer == LayerMask.NameToLayer("RS3D_Audio"))
 				{
-					RealSpace3D_AudioSource theSource = other.GetComponent<RealSpace3D_AudioSource>() as RealSpace3D_AudioSource;
+					RealSpace3D_AudioSource theSource = other.GetComponent<RealSpace3D_AudioSource>();
 
 					if (theSource)
 					{
@@ -393,7 +393,7 @@ namespace RealSpace3D
 
 				if (other.gameObject.layer == LayerMask.NameToLayer("RS3D_Audio"))
 				{
-					RealSpace3D_AudioSource_SpatialParameters theSource = other.GetComponent<RealSpace3D_AudioSource_SpatialParameters>() as RealSpace3D_AudioSource_SpatialParameters;
+					RealSpace3D_AudioSource_SpatialParameters theSource = other.GetComponent<RealSpace3D_AudioSource_SpatialParameters>();
 
 					if(theSource)
 					{
@@ -429,7 +429,7 @@ namespace RealSpace3D
 			{
 				if (other.gameObject.layer == LayerMask.NameToLayer("RS3D_Audio"))
 				{
-					RealSpace3D_AudioSource theSource = other.GetComponent<RealSpace3D_AudioSource>() as RealSpace3D_AudioSource;
+					RealSpace3D_AudioSource theSource = other.GetComponent<RealSpace3D_AudioSource>();
 
 					if (theSource)
 					{
@@ -457,7 +457,7 @@ namespace RealSpace3D
 
 				if (other.gameObject.layer == LayerMask.NameToLayer("RS3D_Audio"))
 				{
-					RealSpace3D_AudioSource_SpatialParameters theSource = other.GetComponent<RealSpace3D_AudioSource_SpatialParameters>() as RealSpace3D_AudioSource_SpatialParameters;
+					RealSpace3D_AudioSource_SpatialParameters theSource = other.GetComponent<RealSpace3D_AudioSource_SpatialParameters>();
 
 					if (theSource)
 					{
@@ -484,7 +484,7 @@ namespace RealSpace3D
 			{
 				if (other.gameObject.layer == LayerMask.NameToLayer("RS3D_Audio"))
 				{
-					RealSpace3D_AudioSource theSource = other.GetComponent<RealSpace3D_AudioSource>() as RealSpace3D_AudioSource;
+					RealSpace3D_AudioSource theSource = other.GetComponent<RealSpace3D_AudioSource>();
 
 					if (theSource)
 					{
@@ -522,7 +522,7 @@ namespace RealSpace3D
 
 				if(other.gameObject.layer == LayerMask.NameToLayer("RS3D_Audio"))
 				{
-					RealSpace3D_AudioSource_SpatialParameters theSource = other.GetComponent<RealSpace3D_AudioSource_SpatialParameters>() as RealSpace3D_AudioSource_SpatialParameters;
+					RealSpace3D_AudioSource_SpatialParameters theSource = other.GetComponent<RealSpace3D_AudioSource_SpatialParameters>();
 
 					if (theSource)
 					{
