@@ -1703,9 +1703,7 @@ namespace RealSpace3D
 
 			public Vector3[] rs3d_GetVirtualRoomVertices()
 			{
-				Vector3[] vertices = GetBoxColliderVertices(_theVirtualRoom, false);
-
-				return vertices;
+				return GetBoxColliderVertices(_theVirtualRoom, false);
 			}
 
 			/// <summary>
