@@ -133,9 +133,9 @@ namespace RealSpace3D
 				float side_3 = ( _v1 - _v3).magnitude; 
 
 				float semi_perimeter = ( side_1 + side_2 + side_3 ) / 2f;  
-				float squared_area = (float)Math.Sqrt( (double)(semi_perimeter*(semi_perimeter-side_1)*(semi_perimeter-side_2)*(semi_perimeter-side_3)) );
+				float area = (float)Math.Sqrt( (double)(semi_perimeter*(semi_perimeter-side_1)*(semi_perimeter-side_2)*(semi_perimeter-side_3)) );
 
-				return squared_area;
+				return area;
 			}
 
 			// compute the centroid 
