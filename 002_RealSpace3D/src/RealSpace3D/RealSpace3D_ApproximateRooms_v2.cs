@@ -710,7 +710,7 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
 					Vector3 sum = new Vector3(0f,0f,0f);
 					for (int j = 0; j < pts.Count; j++)
 					{
-						if (pts [j].w == (int)i)
+						if (pts [j].w == i)
 						{
 							k++;
 							Vector3 sum_new = sum;
