@@ -133,9 +133,9 @@ namespace RealSpace3D
 				float side_3 = ( _v1 - _v3).magnitude; 
 
 				float semi_perimeter = ( side_1 + side_2 + side_3 ) / 2f;  
-				float squared_area = (float)Math.Sqrt( (double)(semi_perimeter*(semi_perimeter-side_1)*(semi_perimeter-side_2)*(semi_perimeter-side_3)) );
+				float area = (float)Math.Sqrt( (double)(semi_perimeter*(semi_perimeter-side_1)*(semi_perimeter-side_2)*(semi_perimeter-side_3)) );
 
-				return squared_area;
+				return area;
 			}
 
 			// compute the centroid 
@@ -710,7 +710,7 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
 					Vector3 sum = new Vector3(0f,0f,0f);
 					for (int j = 0; j < pts.Count; j++)
 					{
-						if (pts [j].w == (int)i)
+						if (pts [j].w == i)
 						{
 							k++;
 							Vector3 sum_new = sum;
