@@ -958,15 +958,15 @@ namespace RealSpace3DXMLDrone
             for (int i = 0; i < sFiles.Length; i++) 
                 CopyFromResourcesIntoPersistent(sPath, sFiles[i], eCOPYTYPE.eTEXT);
 
-            sRCFile = sPath + sFiles[0]; sPresetFile = sPath + sFiles[1];
-            sURCFile = sPath + sFiles[2]; sUPresetFile = sPath + sFiles[3];
-            sHRTFFile = sPath + sFiles[4]; sExposedHRTFFile = sPath + sFiles[5];
-            sPreviousPresetsFile = sPath + sFiles[6];
+            sRCFile = sPath + sFiles[(int)eFILE_ENTRIES.eRCFile]; sPresetFile = sPath + sFiles[(int)eFILE_ENTRIES.ePresetFile];
+            sURCFile = sPath + sFiles[(int)eFILE_ENTRIES.eURCFile]; sUPresetFile = sPath + sFiles[(int)eFILE_ENTRIES.eUPresetFile];
+            sHRTFFile = sPath + sFiles[(int)eFILE_ENTRIES.eHRTFFile]; sExposedHRTFFile = sPath + sFiles[(int)eFILE_ENTRIES.eExposedHRTFFile];
+            sPreviousPresetsFile = sPath + sFiles[(int)eFILE_ENTRIES.ePrevPresetFile];
 
             //temp files; RC means Reflection Coefficients.
-            sURCFile_Temp = sPath + sFiles[2] + "-temp";
+            sURCFile_Temp = sPath + sFiles[(int)eFILE_ENTRIES.eURCFile] + "-temp";
             // The temp files share the user file names with "-temp" added.
-            sUPresetFile_Temp = sPath + sFiles[3] + "-temp";
+            sUPresetFile_Temp = sPath + sFiles[(int)eFILE_ENTRIES.eUPresetFile] + "-temp";
             sOG_URCFile = sPath + "og-urc-temp"; sOG_PresetsFile = sPath + "og-up-temp";
 
             MoveHRTFs();
