@@ -607,12 +607,12 @@ namespace RealSpace3DXMLDrone
         {
             // The slots are left wall, right wall, front wall, back wall, ceiling, floor. A wall
             // name not in the material list gives -1.
-            nPresetIndexes[0] = GetMaterialIndex(_virtualRoomPresets[nIndex].LeftWall);
-            nPresetIndexes[1] = GetMaterialIndex(_virtualRoomPresets[nIndex].RightWall);
-            nPresetIndexes[2] = GetMaterialIndex(_virtualRoomPresets[nIndex].FrontWall);
-            nPresetIndexes[3] = GetMaterialIndex(_virtualRoomPresets[nIndex].BackWall);
-            nPresetIndexes[4] = GetMaterialIndex(_virtualRoomPresets[nIndex].Ceiling);
-            nPresetIndexes[5] = GetMaterialIndex(_virtualRoomPresets[nIndex].Floor);
+            nPresetIndexes[(int)eWALLS.LEFTWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].LeftWall);
+            nPresetIndexes[(int)eWALLS.RIGHTWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].RightWall);
+            nPresetIndexes[(int)eWALLS.FRONTWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].FrontWall);
+            nPresetIndexes[(int)eWALLS.BACKWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].BackWall);
+            nPresetIndexes[(int)eWALLS.CEILING] = GetMaterialIndex(_virtualRoomPresets[nIndex].Ceiling);
+            nPresetIndexes[(int)eWALLS.FLOOR] = GetMaterialIndex(_virtualRoomPresets[nIndex].Floor);
 
             // The caller receives the shared buffer, not a copy, so the next call overwrites the
             // array the caller holds. The buffer exists only after ReadVirtualRoomPresets.
