@@ -820,7 +820,7 @@ namespace RealSpace3D
 					else
 					{
 						nLoggingOn = _xmlDrone.GetPlayerPrefInt("RS3D_LogOn");
-						if (nLoggingOn == -1) nLoggingOn = 0;
+						if (nLoggingOn == (int)ePLAYERPREF_ERRORS.eKEY_DOESNT_EXIST) nLoggingOn = 0;
 					}
 
 					sLogFile = theLogHandler.GetLogFile();

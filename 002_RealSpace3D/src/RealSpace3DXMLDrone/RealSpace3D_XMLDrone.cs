@@ -560,7 +560,7 @@ namespace RealSpace3DXMLDrone
         {
             // -1 means the key is missing. SetupVirtualRoomUserData treats it like 1.
             if (PlayerPrefs.HasKey(sKey)) return PlayerPrefs.GetInt(sKey);
-            else return -1;
+            else return (int)ePLAYERPREF_ERRORS.eKEY_DOESNT_EXIST;
         }
 
         //----------
@@ -995,7 +995,7 @@ namespace RealSpace3DXMLDrone
                 // resource-folder user files are taken as the baseline, saved to the og temp
                 // files, and the flag is set to 0. Later editor starts reload that baseline, so
                 // WriteUser* can tell whether the resource-folder copy changed after loading.
-                if (nDoOnce == 1 || nDoOnce == -1)
+                if (nDoOnce == 1 || nDoOnce == (int)ePLAYERPREF_ERRORS.eKEY_DOESNT_EXIST)
                 {
                     _OG_reflectionCoeffients = new List<RealSpace3D_ReflectionCoefficients>();
                     ReadUserModifiedReflectionCoefficients(out _OG_reflectionCoeffients, sResourceFolder_URCFile);
