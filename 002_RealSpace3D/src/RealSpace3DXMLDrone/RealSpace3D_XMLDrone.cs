@@ -493,17 +493,17 @@ namespace RealSpace3DXMLDrone
                     }
 
                     //didn't find anything yet; decompose and search
-                    string[] sss;
-                    DecomposeRCMaterialName(i, out sss);
+                    string[] sNameParts;
+                    DecomposeRCMaterialName(i, out sNameParts);
 
-                    for (int k = 0; k < sss.Length; k++)
+                    for (int k = 0; k < sNameParts.Length; k++)
                     {
                         // This reverse check is case-sensitive. Name parts of three characters or
                         // fewer, including the empty parts left by consecutive delimiters, never
                         // count as a match.
-                        if (ssIn[j].Contains(sss[k]))
+                        if (ssIn[j].Contains(sNameParts[k]))
                         {
-                            if (sss[k].Length > 3)
+                            if (sNameParts[k].Length > 3)
                                 return _reflectionCoeffients[i].Coefficient;
                         }
                     }//k loop
