@@ -493,17 +493,17 @@ namespace RealSpace3DXMLDrone
                     }
 
                     //didn't find anything yet; decompose and search
-                    string[] sss;
-                    DecomposeRCMaterialName(i, out sss);
+                    string[] sNameParts;
+                    DecomposeRCMaterialName(i, out sNameParts);
 
-                    for (int k = 0; k < sss.Length; k++)
+                    for (int k = 0; k < sNameParts.Length; k++)
                     {
                         // This reverse check is case-sensitive. Name parts of three characters or
                         // fewer, including the empty parts left by consecutive delimiters, never
                         // count as a match.
-                        if (ssIn[j].Contains(sss[k]))
+                        if (ssIn[j].Contains(sNameParts[k]))
                         {
-                            if (sss[k].Length > 3)
+                            if (sNameParts[k].Length > 3)
                                 return _reflectionCoeffients[i].Coefficient;
                         }
                     }//k loop
@@ -560,7 +560,7 @@ namespace RealSpace3DXMLDrone
         {
             // -1 means the key is missing. SetupVirtualRoomUserData treats it like 1.
             if (PlayerPrefs.HasKey(sKey)) return PlayerPrefs.GetInt(sKey);
-            else return -1;
+            else return (int)ePLAYERPREF_ERRORS.eKEY_DOESNT_EXIST;
         }
 
         //----------
@@ -607,12 +607,12 @@ namespace RealSpace3DXMLDrone
         {
             // The slots are left wall, right wall, front wall, back wall, ceiling, floor. A wall
             // name not in the material list gives -1.
-            nPresetIndexes[0] = GetMaterialIndex(_virtualRoomPresets[nIndex].LeftWall);
-            nPresetIndexes[1] = GetMaterialIndex(_virtualRoomPresets[nIndex].RightWall);
-            nPresetIndexes[2] = GetMaterialIndex(_virtualRoomPresets[nIndex].FrontWall);
-            nPresetIndexes[3] = GetMaterialIndex(_virtualRoomPresets[nIndex].BackWall);
-            nPresetIndexes[4] = GetMaterialIndex(_virtualRoomPresets[nIndex].Ceiling);
-            nPresetIndexes[5] = GetMaterialIndex(_virtualRoomPresets[nIndex].Floor);
+            nPresetIndexes[(int)eWALLS.LEFTWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].LeftWall);
+            nPresetIndexes[(int)eWALLS.RIGHTWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].RightWall);
+            nPresetIndexes[(int)eWALLS.FRONTWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].FrontWall);
+            nPresetIndexes[(int)eWALLS.BACKWALL] = GetMaterialIndex(_virtualRoomPresets[nIndex].BackWall);
+            nPresetIndexes[(int)eWALLS.CEILING] = GetMaterialIndex(_virtualRoomPresets[nIndex].Ceiling);
+            nPresetIndexes[(int)eWALLS.FLOOR] = GetMaterialIndex(_virtualRoomPresets[nIndex].Floor);
 
             // The caller receives the shared buffer, not a copy, so the next call overwrites the
             // array the caller holds. The buffer exists only after ReadVirtualRoomPresets.
@@ -958,15 +958,15 @@ namespace RealSpace3DXMLDrone
             for (int i = 0; i < sFiles.Length; i++) 
                 CopyFromResourcesIntoPersistent(sPath, sFiles[i], eCOPYTYPE.eTEXT);
 
-            sRCFile = sPath + sFiles[0]; sPresetFile = sPath + sFiles[1];
-            sURCFile = sPath + sFiles[2]; sUPresetFile = sPath + sFiles[3];
-            sHRTFFile = sPath + sFiles[4]; sExposedHRTFFile = sPath + sFiles[5];
-            sPreviousPresetsFile = sPath + sFiles[6];
+            sRCFile = sPath + sFiles[(int)eFILE_ENTRIES.eRCFile]; sPresetFile = sPath + sFiles[(int)eFILE_ENTRIES.ePresetFile];
+            sURCFile = sPath + sFiles[(int)eFILE_ENTRIES.eURCFile]; sUPresetFile = sPath + sFiles[(int)eFILE_ENTRIES.eUPresetFile];
+            sHRTFFile = sPath + sFiles[(int)eFILE_ENTRIES.eHRTFFile]; sExposedHRTFFile = sPath + sFiles[(int)eFILE_ENTRIES.eExposedHRTFFile];
+            sPreviousPresetsFile = sPath + sFiles[(int)eFILE_ENTRIES.ePrevPresetFile];
 
             //temp files; RC means Reflection Coefficients.
-            sURCFile_Temp = sPath + sFiles[2] + "-temp";
+            sURCFile_Temp = sPath + sFiles[(int)eFILE_ENTRIES.eURCFile] + "-temp";
             // The temp files share the user file names with "-temp" added.
-            sUPresetFile_Temp = sPath + sFiles[3] + "-temp";
+            sUPresetFile_Temp = sPath + sFiles[(int)eFILE_ENTRIES.eUPresetFile] + "-temp";
             sOG_URCFile = sPath + "og-urc-temp"; sOG_PresetsFile = sPath + "og-up-temp";
 
             MoveHRTFs();
@@ -995,7 +995,7 @@ namespace RealSpace3DXMLDrone
                 // resource-folder user files are taken as the baseline, saved to the og temp
                 // files, and the flag is set to 0. Later editor starts reload that baseline, so
                 // WriteUser* can tell whether the resource-folder copy changed after loading.
-                if (nDoOnce == 1 || nDoOnce == -1)
+                if (nDoOnce == 1 || nDoOnce == (int)ePLAYERPREF_ERRORS.eKEY_DOESNT_EXIST)
                 {
                     _OG_reflectionCoeffients = new List<RealSpace3D_ReflectionCoefficients>();
                     ReadUserModifiedReflectionCoefficients(out _OG_reflectionCoeffients, sResourceFolder_URCFile);
