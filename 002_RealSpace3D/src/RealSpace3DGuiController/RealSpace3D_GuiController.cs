@@ -172,7 +172,7 @@ namespace RealSpace3DGuiController
                 Debug.LogWarning(sMethodName + " warning: " + e.Message);
             }
             // -1 means failure, so a dialog result of -1 cannot be told apart from a failed call.
-            return (int)-1;
+            return -1;
         }
         ///////////////////////////////////////////////
     }  // end class
