@@ -252,7 +252,7 @@ namespace RealSpace3DPlatformSwitcher
             // Set up the file/path in the iOS build location
             string sSearchString = "ENABLE_BITCODE = YES;";
 
-            string sYES = "NO";
+            string sNO = "NO";
 
 
             string sUnityUnityAppController_Path = sBuildLocation + "/project.pbxproj";
@@ -278,10 +278,10 @@ namespace RealSpace3DPlatformSwitcher
                     // becomes "ENABLE_BITCODE = NO;", and the line gets one character shorter.
                     nStartIndexYES = s.IndexOf("YES");
                     StringBuilder sb = new StringBuilder(s);
-                    // Removing exactly 3 characters matches the length of "YES". Inserting sYES
+                    // Removing exactly 3 characters matches the length of "YES". Inserting sNO
                     // then writes "NO" at the same position.
                     sb.Remove(nStartIndexYES, 3);
-                    sb.Insert(nStartIndexYES, sYES);
+                    sb.Insert(nStartIndexYES, sNO);
                     sNewFile.Add(sb.ToString());
                 }
                 else
