@@ -128,13 +128,13 @@ namespace RealSpace3DLoggerHandler {
             {
                // Combined logging needs sLogFile, which SetLogFile only sets when RS3D_LogOn is 1.
                // Otherwise the path is null and FileStream throws.
-               using (FileStream file1 = new FileStream(sLogFile, FileMode.Append, FileAccess.Write, FileShare.Write))
+               using (FileStream theLogFileStream = new FileStream(sLogFile, FileMode.Append, FileAccess.Write, FileShare.Write))
                // *Write and Append used.  no need to initialize file
                // *if file doesn't exit, it will create
                {
-                  // Disposing the StreamWriter also closes file1. theTextWriter keeps the disposed
-                  // writer afterwards.
-                  using (theTextWriter = new StreamWriter(file1))
+                  // Disposing the StreamWriter also closes theLogFileStream. theTextWriter keeps
+                  // the disposed writer afterwards.
+                  using (theTextWriter = new StreamWriter(theLogFileStream))
                   {
                      theTextWriter.WriteLine(FormatIt(sMessage.ToString()));
                      theTextWriter.Flush();
