@@ -233,8 +233,8 @@ namespace RealSpace3DEditor
 			EditorGUILayout.BeginVertical ();
 			
 			EditorGUILayout.Space();
-			_theTarget.bShowVirtualRoom = (bool)EditorGUILayout.Toggle (new GUIContent("Reveal Virtual Room:", "Reveal the virtual room"), _theTarget.bShowVirtualRoom);
-			_theTarget.bShowVirtualRoomGuides = (bool)EditorGUILayout.Toggle (new GUIContent("Reveal Reflection Shading:", "Reveal Reflection Shading"), _theTarget.bShowVirtualRoomGuides);
+			_theTarget.bShowVirtualRoom = EditorGUILayout.Toggle (new GUIContent("Reveal Virtual Room:", "Reveal the virtual room"), _theTarget.bShowVirtualRoom);
+			_theTarget.bShowVirtualRoomGuides = EditorGUILayout.Toggle (new GUIContent("Reveal Reflection Shading:", "Reveal Reflection Shading"), _theTarget.bShowVirtualRoomGuides);
 			_theTarget.nVirtualRoomColor = EditorGUILayout.Popup ("Virtual Room Color", _theTarget.nVirtualRoomColor, sVirtualRoomColors, GUILayout.Width(250));
 			EditorGUILayout.Space ();
 			
@@ -317,7 +317,7 @@ namespace RealSpace3DEditor
 			
 			//show presets
 			EditorGUILayout.Space();
-			_theTarget.bShowRoomReflections = (bool)EditorGUILayout.Foldout (_theTarget.bShowRoomReflections, new GUIContent("Room Reflection Coefficients", "The foldout must be open for preset changes to take effect when edit play mode is running."));
+			_theTarget.bShowRoomReflections = EditorGUILayout.Foldout (_theTarget.bShowRoomReflections, new GUIContent("Room Reflection Coefficients", "The foldout must be open for preset changes to take effect when edit play mode is running."));
 			// Selection.activeObject guards against drawing while nothing is selected. The foldout
 			// must also be open, as its tooltip says.
 			if (_theTarget.bShowRoomReflections && Selection.activeObject) {
@@ -348,7 +348,7 @@ namespace RealSpace3DEditor
 			//- -------------------------------------------------------------------------------
 			//- advance settings
 			EditorGUILayout.Space();
-			_theTarget.bShowAdvance = (bool)EditorGUILayout.Foldout (_theTarget.bShowAdvance, new GUIContent("Advanced"));
+			_theTarget.bShowAdvance = EditorGUILayout.Foldout (_theTarget.bShowAdvance, new GUIContent("Advanced"));
 			if(_theTarget.bShowAdvance && Selection.activeObject)
 			{
 				EditorGUIUtility.labelWidth = 140.0f;
@@ -356,12 +356,12 @@ namespace RealSpace3DEditor
 				// 1..4 and 1..32.
 				_theTarget.nEarlyReflectionOrder = (int)EditorGUILayout.Slider (new GUIContent("Early Reflection Order", "[1 - 4]"), (float)_theTarget.nEarlyReflectionOrder, 1, 4);
 				_theTarget.nLateReflectionOrder = (int)EditorGUILayout.Slider (new GUIContent("Late Reflection Order", "[1 - 32]"), (float)_theTarget.nLateReflectionOrder, 1, 32);
-				_theTarget.fReverbLength = (float)EditorGUILayout.Slider(new GUIContent("Reverb Length in s", "[0.0 - 2.0]"), (float)_theTarget.fReverbLength, 0, 2.0f);
+				_theTarget.fReverbLength = EditorGUILayout.Slider(new GUIContent("Reverb Length in s", "[0.0 - 2.0]"), _theTarget.fReverbLength, 0, 2.0f);
 				MarkDirty();
 			}
 			//- BEGIN OCCLUSION --------------------------------------------------------------
 			EditorGUILayout.Space();
-			_theTarget.bShowOccludersOptions = (bool)EditorGUILayout.Foldout (_theTarget.bShowOccludersOptions, new GUIContent("Manage Occluders"));
+			_theTarget.bShowOccludersOptions = EditorGUILayout.Foldout (_theTarget.bShowOccludersOptions, new GUIContent("Manage Occluders"));
 			if (_theTarget.bShowOccludersOptions && Selection.activeObject) {
 
 				// Occluder controls are locked while the room object is inactive in the hierarchy.
@@ -372,52 +372,52 @@ namespace RealSpace3DEditor
 					DisableEntry_WhenEditMode ();
 				}
 
-				_theTarget.bShowOccluders = (bool)EditorGUILayout.Toggle (new GUIContent("Reveal All Occluders:", "Occluders are still active, just shows or hides."), _theTarget.bShowOccluders);
+				_theTarget.bShowOccluders = EditorGUILayout.Toggle (new GUIContent("Reveal All Occluders:", "Occluders are still active, just shows or hides."), _theTarget.bShowOccluders);
 				EditorGUILayout.Space();
 				
 				// Left Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eLEFT, (bool)EditorGUILayout.Toggle (new GUIContent("Left Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eLEFT)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eLEFT, EditorGUILayout.Toggle (new GUIContent("Left Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eLEFT)));
 				EditorGUILayout.Space();
 				// Integer division snaps the value down to a multiple of 25. For example 60 / 25 =
 				// 2 gives 50, 49 gives 25, and 100 stays 100. The stored strength is always 25,
 				// 50, 75 or 100.
-				_theTarget.nLeftTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nLeftTransmissionStrength, 25, 100) / 25));
+				_theTarget.nLeftTransmissionStrength = 25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nLeftTransmissionStrength, 25, 100) / 25);
 				EditorGUILayout.EndHorizontal ();
 				
 				// Right Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eRIGHT, (bool)EditorGUILayout.Toggle (new GUIContent("Right Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eRIGHT)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eRIGHT, EditorGUILayout.Toggle (new GUIContent("Right Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eRIGHT)));
 				EditorGUILayout.Space();
-				_theTarget.nRightTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nRightTransmissionStrength, 25, 100) / 25));
+				_theTarget.nRightTransmissionStrength = 25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nRightTransmissionStrength, 25, 100) / 25);
 				EditorGUILayout.EndHorizontal ();
 				
 				// Front Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eFRONT, (bool)EditorGUILayout.Toggle (new GUIContent("Front Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFRONT)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eFRONT, EditorGUILayout.Toggle (new GUIContent("Front Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFRONT)));
 				EditorGUILayout.Space();
-				_theTarget.nFrontTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nFrontTransmissionStrength, 25, 100) / 25));
+				_theTarget.nFrontTransmissionStrength = 25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nFrontTransmissionStrength, 25, 100) / 25);
 				EditorGUILayout.EndHorizontal ();
 				
 				// Back Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eBACK, (bool)EditorGUILayout.Toggle (new GUIContent("Back Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eBACK)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eBACK, EditorGUILayout.Toggle (new GUIContent("Back Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eBACK)));
 				EditorGUILayout.Space();
-				_theTarget.nBackTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nBackTransmissionStrength, 25, 100) / 25));
+				_theTarget.nBackTransmissionStrength = 25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nBackTransmissionStrength, 25, 100) / 25);
 				EditorGUILayout.EndHorizontal ();
 				
 				// Ceiling Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eCEILING, (bool)EditorGUILayout.Toggle (new GUIContent("Ceiling Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eCEILING, EditorGUILayout.Toggle (new GUIContent("Ceiling Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eCEILING)));
 				EditorGUILayout.Space();
-				_theTarget.nCeilingTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nCeilingTransmissionStrength, 25, 100) / 25));
+				_theTarget.nCeilingTransmissionStrength = 25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nCeilingTransmissionStrength, 25, 100) / 25);
 				EditorGUILayout.EndHorizontal ();
 				
 				// Floor Occluder
 				EditorGUILayout.BeginHorizontal ();
-				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eFLOOR, (bool)EditorGUILayout.Toggle (new GUIContent("Floor Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFLOOR)));
+				_theTarget.SetToggleActive(RealSpace3D.eWALL_ID.eFLOOR, EditorGUILayout.Toggle (new GUIContent("Floor Occluder Enabled", "Enable or Disable occluder."), _theTarget.GetToggleActive(RealSpace3D.eWALL_ID.eFLOOR)));
 				EditorGUILayout.Space();
-				_theTarget.nFloorTransmissionStrength = (int)(25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nFloorTransmissionStrength, 25, 100) / 25));
+				_theTarget.nFloorTransmissionStrength = 25 * (EditorGUILayout.IntSlider(new GUIContent("Percent Absorbed", "25 - 100"), _theTarget.nFloorTransmissionStrength, 25, 100) / 25);
 				EditorGUILayout.EndHorizontal ();
 
 				EnableEntry_WhenApplicationPlaying();
@@ -433,7 +433,7 @@ namespace RealSpace3DEditor
 			if(!_theTarget.GetAutoGen ()) {
 				DisableEntry_WhenEditMode();
 			}
-			_theTarget.bLock = (bool)EditorGUILayout.Toggle (new GUIContent("Lock Auto-Gen", "Do not delete virtual room."), _theTarget.bLock);
+			_theTarget.bLock = EditorGUILayout.Toggle (new GUIContent("Lock Auto-Gen", "Do not delete virtual room."), _theTarget.bLock);
 			if(!_theTarget.GetAutoGen()) {
 				EnableEntry_WhenEditMode();
 			}
