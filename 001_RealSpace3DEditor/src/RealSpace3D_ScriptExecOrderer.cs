@@ -12,9 +12,9 @@ namespace RealSpace3DEditor
 	{
 		static RealSpace3D_ScriptExecOrderer()
 		{
-			string AS_name = typeof(RealSpace3D.RealSpace3D_AudioListener).Name;
+			string AL_name = typeof(RealSpace3D.RealSpace3D_AudioListener).Name;
 			string RS3DVR_name = typeof(RealSpace3D.RealSpace3D_VirtualRoom).Name;
-			string AS_name2 = typeof(RealSpace3D.RealSpace3D_AudioSource).Name;
+			string AS_name = typeof(RealSpace3D.RealSpace3D_AudioSource).Name;
 			string SS_name = typeof(RealSpace3D.RealSpace3D_AudioSource_SpatialParameters).Name;
 			string RS3DO_name = typeof(RealSpace3D.RealSpace3D_Occluder).Name;
 			// Matches scripts by class name only; resulting order is listener, virtual room,
@@ -23,7 +23,7 @@ namespace RealSpace3DEditor
 			{
 				// Setting only on mismatch avoids reimporting a script whose order is already
 				// right.
-				if (me.name == AS_name && MonoImporter.GetExecutionOrder(me) != -900)
+				if (me.name == AL_name && MonoImporter.GetExecutionOrder(me) != -900)
 				{
 					MonoImporter.SetExecutionOrder(me, -900);
 				}
@@ -31,7 +31,7 @@ namespace RealSpace3DEditor
 				{
 					MonoImporter.SetExecutionOrder(me, -800);
 				}
-				if (me.name == AS_name2 && MonoImporter.GetExecutionOrder(me) != -700)
+				if (me.name == AS_name && MonoImporter.GetExecutionOrder(me) != -700)
 				{
 					MonoImporter.SetExecutionOrder(me, -700);
 				}
