@@ -77,7 +77,7 @@ namespace RealSpace3DEditor
 		int nRCToDelete;
 		int nRS3DCustomMaterials;
 		int nRS3DCustomPresets;
-		int nPrevVirtualRoomColor = 7;
+		int nPrevVirtualRoomColor = (int)RealSpace3D.RealSpace3D_VirtualRoom.eRS3DCOLOR.eRED;
 		int[] nMaterialIndexs = new int[6];
 		string sPrevRoomType;
 		string sResetText = "Select or Enter New Name";
