@@ -537,9 +537,9 @@ namespace RealSpace3DEditor
 						EditorGUILayout.BeginHorizontal();
 
 						//fx reverb
-						bool bFalse = DisableEntry_ForAmbisonics(i);
+						bool bAmbiOnOff = DisableEntry_ForAmbisonics(i);
 
-						if (bFalse == false)
+						if (bAmbiOnOff == false)
 						{
 							DisableEntry();
 						}
@@ -554,9 +554,9 @@ namespace RealSpace3DEditor
 						EditorGUILayout.BeginVertical();
 
 						//doppler damper
-						bFalse = DisableEntry_ForAmbisonics(i);
+						bAmbiOnOff = DisableEntry_ForAmbisonics(i);
 						
-						if (bFalse == false)
+						if (bAmbiOnOff == false)
 						{
 							EnableEntry();
 						}
@@ -564,18 +564,18 @@ namespace RealSpace3DEditor
 						_theTarget.theSoundOptions[i].bDopplerDamper = EditorGUILayout.Toggle(new GUIContent("Smooth Doppler", "Improves pure or near-pure tones doppler."), _theTarget.theSoundOptions[i].bDopplerDamper);
 
 						//sound quality
-						bFalse = DisableEntry_ForAmbisonics(i);
+						bAmbiOnOff = DisableEntry_ForAmbisonics(i);
 
-						if (bFalse == false)
+						if (bAmbiOnOff == false)
 						{
 							DisableEntry();
 						}
 
 						_theTarget.theSoundOptions[i].bUseHRTFInterpolation = EditorGUILayout.Toggle(new GUIContent("HRTF Interpolator", "Smoother sound quality."), _theTarget.theSoundOptions[i].bUseHRTFInterpolation);
 
-						bFalse = DisableEntry_ForAmbisonics(i);
+						bAmbiOnOff = DisableEntry_ForAmbisonics(i);
 
-						if (bFalse == false)
+						if (bAmbiOnOff == false)
 						{
 							EnableEntry();
 						}
