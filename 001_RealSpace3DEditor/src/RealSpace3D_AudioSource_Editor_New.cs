@@ -204,7 +204,7 @@ namespace RealSpace3DEditor
                             {
                                 EditorGUIUtility.labelWidth = 120;
                                 _theTarget.theSoundOptions[i].bCombineAmbisonics = EditorGUILayout.Toggle(new GUIContent("Combine Ambisonics", "Combines All Flagged Ambisonics Into One."), _theTarget.theSoundOptions[i].bCombineAmbisonics);
-                                // Marks this slot as a combine input. The checkAmbisonic count
+                                // Marks this slot as a combine input. The nOutputs count
                                 // below only counts slots where this is false.
                                 _theTarget.theSoundOptions[i].bCombineAmbisonicsType_Input = true;
                             }
@@ -363,7 +363,7 @@ namespace RealSpace3DEditor
 
                 MarkDirty();
                 
-                int checkAmbisonic = 0;
+                int nOutputs = 0;
                 for (int i = 0; i < _theTarget.nShownClips; i++)
                 {
                     // bAudioClipEntered reflects the last clip drawn in the first loop.
@@ -387,9 +387,9 @@ namespace RealSpace3DEditor
                         }
 
                         if (_theTarget.theSoundOptions[i].bCombineAmbisonicsType_Input == false)
-                            checkAmbisonic++;
+                            nOutputs++;
 
-                        if (checkAmbisonic < 2)
+                        if (nOutputs < 2)
                         {
                             bWarnOnce_MultiOutput = true;
                         }
