@@ -158,7 +158,7 @@ namespace RealSpace3DEditor
                             // rs3d_GetTime is queried per frame here.
                             if (_theTarget.gameObject.activeSelf)
                             {
-                                _theTarget.sAudioClipPath = AssetDatabase.GetAssetPath(_theTarget.rsAudioClip) as string;
+                                _theTarget.sAudioClipPath = AssetDatabase.GetAssetPath(_theTarget.rsAudioClip);
 
                                 // Example: a 3725.4 s clip gives 1 h 2 m 5 s and displays as
                                 // 01:02:05.
