@@ -59,8 +59,8 @@ namespace RealSpace3DEditor
             
             // A temporary host object for the BVH builder. It is destroyed once the rooms are
             // exported.
-            GameObject gameObj1 = new GameObject();
-            RealSpace3D_ApproximateRooms_v2 rs3d_approximateRooms = gameObj1.AddComponent<RealSpace3D_ApproximateRooms_v2>();
+            GameObject theHostGO = new GameObject();
+            RealSpace3D_ApproximateRooms_v2 rs3d_approximateRooms = theHostGO.AddComponent<RealSpace3D_ApproximateRooms_v2>();
             rs3d_approximateRooms.buildBVH(fLevelDetail);
 
             nTotalRoomsGenerated = 0;
@@ -70,7 +70,7 @@ namespace RealSpace3DEditor
 
             // Selects the generated rooms before the helper object is removed.
             Selection.activeObject = RS3D_Rooms;
-            DestroyImmediate(gameObj1);
+            DestroyImmediate(theHostGO);
 
 
             //-----------
