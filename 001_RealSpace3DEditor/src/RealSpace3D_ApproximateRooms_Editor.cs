@@ -85,8 +85,7 @@ namespace RealSpace3DEditor
             else if (nTotalRoomsGenerated > 0 && Application.isPlaying == false)
             {
                 // Marks the scene dirty so the generated rooms get saved.
-                Scene sceneTmp = SceneManager.GetActiveScene();
-                EditorSceneManager.MarkSceneDirty(sceneTmp);
+                EditorSceneManager.MarkSceneDirty(SceneManager.GetActiveScene());
             }
         }
 
