@@ -2579,8 +2579,8 @@ namespace RealSpace3D
         theLogHandler.rs3d_Log(vsLOGTYPE.kLOGTYPE_LOG, true,
           "RS3D_AudioSource: ", sSourceName, " ValidateStartSoundSource completed.");
 
-      // Success returns 100, not kSUCCESS, so callers get 100 cast to vsSTATUS.
-      return 100;
+      // 100 is the success value passed back through rs3d_StartSoundSource.
+      return (int) RealSpace3D_StatusCodes.vsSTATUS.kSUCCESS;
     }
 
     //Handle occluders

@@ -3637,16 +3637,16 @@ namespace RealSpace3D
                 //-----------------------
                 // Check for Ambisonics to ensure we're not using virtualrooms with Boxcollider setup
                 //
-                bool bNoAmbisonics = false;
+                bool bRegularSourcePresent = false;
                 // Only spatialized, non-ambisonic sources get a rigidbody and trigger collider,
                 // since only they track rooms.
                 if (this.theSoundOptions[0].bPlayAmbisonics == false && this.theSoundOptions[0].bCombineAmbisonics == false) // We don't need these unless using room tracking
                 {
-                    bNoAmbisonics = true;
+                    bRegularSourcePresent = true;
                 }
                 //
                 //---------------
-                if (bNoAmbisonics == true)
+                if (bRegularSourcePresent == true)
                 { 
 					// Check for rigid body
 					this.theRigidBody = gameObject.GetComponent<Rigidbody>();

@@ -326,15 +326,14 @@ namespace RealSpace3D
             _theSwitcher = RealSpace3DPlatformSwitcher.RealSpace3D_PlatformSwitcher.Instance;
             // Distances are widened from float to double for the engine. The result is returned
             // unchanged, so callers must check the status themselves.
-            RealSpace3D_StatusCodes.vsSTATUS sSuccess = _theSwitcher.SetSoundSource(   _sSoundSourceTag,
-                                                                                        (double)fSoundRange_MinDist,
-                                                                                        (double)fSoundRange_MaxDist,
-                                                                                        bFastSpatialization,
-                                                                                        bDopplerDamper,
-                                                                                        bUseHRTFInterpolation,
-                                                                                        sVirtualRoomID,
-                                                                                        bShowRT60);
-            return sSuccess;
+            return _theSwitcher.SetSoundSource(   _sSoundSourceTag,
+                                                   (double)fSoundRange_MinDist,
+                                                   (double)fSoundRange_MaxDist,
+                                                   bFastSpatialization,
+                                                   bDopplerDamper,
+                                                   bUseHRTFInterpolation,
+                                                   sVirtualRoomID,
+                                                   bShowRT60);
         }
 
         internal RealSpace3D_StatusCodes.vsSTATUS StartSoundSource(
@@ -345,11 +344,10 @@ namespace RealSpace3D
         {
             // The source is looked up by tag, so SetSoundSourceTag must have been called first;
             // with a null tag the engine receives null.
-            RealSpace3D_StatusCodes.vsSTATUS sSuccess = _theSwitcher.SetSoundSource(   _sSoundSourceTag,
-                                                                                        nAmbisonicsType,
-                                                                                        (double)fSoundRange_MinDist,
-                                                                                        (double)fSoundRange_MaxDist);
-            return sSuccess;
+            return _theSwitcher.SetSoundSource(   _sSoundSourceTag,
+                                                   nAmbisonicsType,
+                                                   (double)fSoundRange_MinDist,
+                                                   (double)fSoundRange_MaxDist);
         }
 
         internal void SetVirtualRoomID(string sVirtualRoomID)
