@@ -19,30 +19,30 @@ namespace RealSpace3D
         //------------------------------------------------------------------------------------------------
         //------------------------------------------------------------------------------------------------
         private void CleanupVroomPrefabs() {
-            RealSpace3D_XMLDrone xr = RealSpace3D_XMLDrone.Instance;
-            if(previousPresets == null) xr.ReadPreviousPresets(out previousPresets);
+            RealSpace3D_XMLDrone theXMLDrone = RealSpace3D_XMLDrone.Instance;
+            if(previousPresets == null) theXMLDrone.ReadPreviousPresets(out previousPresets);
 
             List<GameObject> listOfStuffToDestroy = new List<GameObject>();
-            RealSpace3D_VirtualRoom roo;
+            RealSpace3D_VirtualRoom theRoom;
             bool bRenamedLockedRoom = false;
             foreach(GameObject go in GameObject.FindObjectsOfType<GameObject>()){
                 if (go.name.Contains("RS3D_VirtualRoom")) {
-                    roo = go.GetComponent<RealSpace3D_VirtualRoom>();
-                    if (roo.GetAutoGen()==true) {
+                    theRoom = go.GetComponent<RealSpace3D_VirtualRoom>();
+                    if (theRoom.GetAutoGen()==true) {
                         //IF IT'S LOCKED, WE DON'T DO NOTHIN. JUST NAME IT "lock"...
-                        if (roo.GetLock()==true) {
-                            string newName = roo.rs3d_GetRoomName();
+                        if (theRoom.GetLock()==true) {
+                            string newName = theRoom.rs3d_GetRoomName();
                             if(newName.Contains("lock") == false) {
                                 bRenamedLockedRoom = true;
                                 newName += "_lock";
-                                roo.rs3d_SetRoomName(newName);
+                                theRoom.rs3d_SetRoomName(newName);
                             }
                         } else {
-                            RealSpace3D_Occluder[] theOccluders = roo.GetComponentsInChildren<RealSpace3D_Occluder>();
+                            RealSpace3D_Occluder[] theOccluders = theRoom.GetComponentsInChildren<RealSpace3D_Occluder>();
                             foreach(RealSpace3D_Occluder occ in theOccluders) {
                                 DestroyImmediate(occ);
                             }
-                            DestroyImmediate(roo);
+                            DestroyImmediate(theRoom);
                             listOfStuffToDestroy.Add(go);
                         }
                     }
@@ -59,7 +59,7 @@ namespace RealSpace3D
             if(previousPresets != null) {
                 for(int i=0; i<previousPresets.Count;i++) {
                     if(previousPresets[i].StartsWith(sceneObj.name)) {
-                        xr.RemovePreset(previousPresets[i]);
+                        theXMLDrone.RemovePreset(previousPresets[i]);
                     }
                 }
             }
@@ -418,29 +418,29 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                             virtRoom.SetAutoGen(true);
 
                             // -------------------------------
-                            Vector3[] co = virtRoom.rs3d_GetVirtualRoomVertices();
-                            RealSpace3DMiscDrone.RealSpace3D_MiscDrone xyz = RealSpace3D_MiscDrone.Instance;
+                            Vector3[] vertices = virtRoom.rs3d_GetVirtualRoomVertices();
+                            RealSpace3DMiscDrone.RealSpace3D_MiscDrone theMiscDrone = RealSpace3D_MiscDrone.Instance;
 
                             string wallNameStr = "_Room_" + num_rooms.ToString();
                             string fullNameStr = "";
                             GameObject newWall;
                             fullNameStr = wallNameStr + "_backwall";
-                            newWall = xyz.CreateOccluder(co[5], co[4], co[6], co[7], fullNameStr, eWALL_ID.eBACK);
+                            newWall = theMiscDrone.CreateOccluder(vertices[5], vertices[4], vertices[6], vertices[7], fullNameStr, eWALL_ID.eBACK);
                             newWall.transform.parent = go.transform;
                             fullNameStr = wallNameStr + "_frontwall";
-                            newWall = xyz.CreateOccluder(co[0], co[1], co[3], co[2], fullNameStr, eWALL_ID.eFRONT);
+                            newWall = theMiscDrone.CreateOccluder(vertices[0], vertices[1], vertices[3], vertices[2], fullNameStr, eWALL_ID.eFRONT);
                             newWall.transform.parent = go.transform;
                             fullNameStr = wallNameStr + "_leftwall";
-                            newWall = xyz.CreateOccluder(co[1], co[5], co[7], co[3], fullNameStr, eWALL_ID.eLEFT);
+                            newWall = theMiscDrone.CreateOccluder(vertices[1], vertices[5], vertices[7], vertices[3], fullNameStr, eWALL_ID.eLEFT);
                             newWall.transform.parent = go.transform;
                             fullNameStr = wallNameStr + "_rightwall";
-                            newWall = xyz.CreateOccluder(co[0], co[4], co[6], co[2], fullNameStr, eWALL_ID.eRIGHT);
+                            newWall = theMiscDrone.CreateOccluder(vertices[0], vertices[4], vertices[6], vertices[2], fullNameStr, eWALL_ID.eRIGHT);
                             newWall.transform.parent = go.transform;
                             fullNameStr = wallNameStr + "_ceiling";
-                            newWall = xyz.CreateOccluder(co[1], co[0], co[4], co[5], fullNameStr, eWALL_ID.eCEILING);
+                            newWall = theMiscDrone.CreateOccluder(vertices[1], vertices[0], vertices[4], vertices[5], fullNameStr, eWALL_ID.eCEILING);
                             newWall.transform.parent = go.transform;
                             fullNameStr = wallNameStr + "_floor";
-                            newWall = xyz.CreateOccluder(co[2], co[3], co[7], co[6], fullNameStr, eWALL_ID.eFLOOR);
+                            newWall = theMiscDrone.CreateOccluder(vertices[2], vertices[3], vertices[7], vertices[6], fullNameStr, eWALL_ID.eFLOOR);
                             newWall.transform.parent = go.transform;
 
 
@@ -479,49 +479,49 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
 
                             wallNameStr = "Room_";
 
-                            RealSpace3D_XMLDrone xt = RealSpace3D_XMLDrone.Instance;
-                            xt.GetReflectionMaterialsArray(out presetArray);
+                            RealSpace3D_XMLDrone theXMLDrone = RealSpace3D_XMLDrone.Instance;
+                            theXMLDrone.GetReflectionMaterialsArray(out presetArray);
 
-                            foreach (Renderer test in materials_reflection_manager.material_renderer) {
-                                if (test == null || test.sharedMaterial == null) {
+                            foreach (Renderer rend in materials_reflection_manager.material_renderer) {
+                                if (rend == null || rend.sharedMaterial == null) {
                                     continue;
                                 }
 
                                 //only the first matching material per wall is taken
-                                if ((leftWallBounds.Contains(test.transform.position) || leftWallBounds.Contains(test.transform.localPosition))) {
-                                    if (!leftChk && Array.IndexOf(presetArray, test.sharedMaterial.name) > -1) {
-                                        leftStr = test.sharedMaterial.name;
+                                if ((leftWallBounds.Contains(rend.transform.position) || leftWallBounds.Contains(rend.transform.localPosition))) {
+                                    if (!leftChk && Array.IndexOf(presetArray, rend.sharedMaterial.name) > -1) {
+                                        leftStr = rend.sharedMaterial.name;
                                         leftChk = true;
                                     }
                                 }
-                                if ((rightWallBounds.Contains(test.transform.position) || rightWallBounds.Contains(test.transform.localPosition))) {
-                                    if (!rightChk && Array.IndexOf(presetArray, test.sharedMaterial.name) > -1) {
-                                        rightStr = test.sharedMaterial.name;
+                                if ((rightWallBounds.Contains(rend.transform.position) || rightWallBounds.Contains(rend.transform.localPosition))) {
+                                    if (!rightChk && Array.IndexOf(presetArray, rend.sharedMaterial.name) > -1) {
+                                        rightStr = rend.sharedMaterial.name;
                                         rightChk = true;
                                     }
                                 }
-                                if ((frontWallBounds.Contains(test.transform.position) || frontWallBounds.Contains(test.transform.localPosition))) {
-                                    if (!frontChk && Array.IndexOf(presetArray, test.sharedMaterial.name) > -1) {
-                                        frontStr = test.sharedMaterial.name;
+                                if ((frontWallBounds.Contains(rend.transform.position) || frontWallBounds.Contains(rend.transform.localPosition))) {
+                                    if (!frontChk && Array.IndexOf(presetArray, rend.sharedMaterial.name) > -1) {
+                                        frontStr = rend.sharedMaterial.name;
                                         frontChk = true;
 
                                     }
                                 }
-                                if ((backWallBounds.Contains(test.transform.position) || backWallBounds.Contains(test.transform.localPosition))) {
-                                    if (!backChk && Array.IndexOf(presetArray, test.sharedMaterial.name) > -1) {
-                                        backStr = test.sharedMaterial.name;
+                                if ((backWallBounds.Contains(rend.transform.position) || backWallBounds.Contains(rend.transform.localPosition))) {
+                                    if (!backChk && Array.IndexOf(presetArray, rend.sharedMaterial.name) > -1) {
+                                        backStr = rend.sharedMaterial.name;
                                         backChk = true;
                                     }
                                 }
-                                if ((floorBounds.Contains(test.transform.position) || floorBounds.Contains(test.transform.localPosition))) {
-                                    if (!floorChk && Array.IndexOf(presetArray, test.sharedMaterial.name) > -1) {
-                                        floorStr = test.sharedMaterial.name;
+                                if ((floorBounds.Contains(rend.transform.position) || floorBounds.Contains(rend.transform.localPosition))) {
+                                    if (!floorChk && Array.IndexOf(presetArray, rend.sharedMaterial.name) > -1) {
+                                        floorStr = rend.sharedMaterial.name;
                                         floorChk = true;
                                     }
                                 }
-                                if ((ceilingBounds.Contains(test.transform.position) || ceilingBounds.Contains(test.transform.localPosition))) {
-                                    if (!ceilingChk && Array.IndexOf(presetArray, test.sharedMaterial.name) > -1) {
-                                        ceilingStr = test.sharedMaterial.name;
+                                if ((ceilingBounds.Contains(rend.transform.position) || ceilingBounds.Contains(rend.transform.localPosition))) {
+                                    if (!ceilingChk && Array.IndexOf(presetArray, rend.sharedMaterial.name) > -1) {
+                                        ceilingStr = rend.sharedMaterial.name;
                                         ceilingChk = true;
                                     }
                                 }
@@ -532,8 +532,8 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                             }
 
                             string newPresetName = activeLevel.name + "_"+wallNameStr + num_rooms.ToString();
-                            xt.AddPreset(newPresetName, leftStr, rightStr, frontStr, backStr, ceilingStr, floorStr, true);
-                            newPresetName = xt.GetVirtualRoom_Name(xt.GetVirtualRoom_NumPresets() - 1);
+                            theXMLDrone.AddPreset(newPresetName, leftStr, rightStr, frontStr, backStr, ceilingStr, floorStr, true);
+                            newPresetName = theXMLDrone.GetVirtualRoom_Name(theXMLDrone.GetVirtualRoom_NumPresets() - 1);
                             virtRoom.SetRoomPreset(newPresetName);
 
 							// save this preset for when we re-init the occluders
@@ -962,16 +962,16 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
             materials_reflection_manager.setMaterialCoefficientDictionary (material_dictionary);
             materials_reflection_manager.setMaterialRenderer (materialRenderer);
 
-            RealSpace3D_XMLDrone xr = RealSpace3D_XMLDrone.Instance;
+            RealSpace3D_XMLDrone theXMLDrone = RealSpace3D_XMLDrone.Instance;
             bool bSaveTheDamnXML = true;
             foreach (KeyValuePair<string, float> kv in material_dictionary) {
-                float reflectionValue = xr.FindApproximateReflectionCoefficient(kv.Key);
-                xr.AddReflectionCoefficient(kv.Key, reflectionValue, bSaveTheDamnXML);
+                float reflectionValue = theXMLDrone.FindApproximateReflectionCoefficient(kv.Key);
+                theXMLDrone.AddReflectionCoefficient(kv.Key, reflectionValue, bSaveTheDamnXML);
             }
             foreach (Renderer rend in materialRenderer) {
                 if (rend.sharedMaterial == null) continue;
-                float reflectionValue = xr.FindApproximateReflectionCoefficient(rend.sharedMaterial.name);
-                xr.AddReflectionCoefficient(rend.sharedMaterial.name, reflectionValue, bSaveTheDamnXML);
+                float reflectionValue = theXMLDrone.FindApproximateReflectionCoefficient(rend.sharedMaterial.name);
+                theXMLDrone.AddReflectionCoefficient(rend.sharedMaterial.name, reflectionValue, bSaveTheDamnXML);
             }
         }
 	
@@ -983,8 +983,8 @@ Debug.Log("RS3D: BVH->VROOM attempted creation of a Virtual Room-prefab that is 
                 nNumRoomsGenerated = room_BVH.exportBVH2RS3DRooms( 0, min_depth_draw, max_depth_draw, bDontIncludeWorld, transform, nNumRoomsGenerated, new Color(0f,1f,1f), new Color(1f,1f,1f), materials_reflection_manager, out tmpGameObject);
 
                 // save this preset for when we re-init the occluders
-                RealSpace3D_XMLDrone xr = RealSpace3D_XMLDrone.Instance;
-                xr.StashPreviousPresets(previousPresets);
+                RealSpace3D_XMLDrone theXMLDrone = RealSpace3D_XMLDrone.Instance;
+                theXMLDrone.StashPreviousPresets(previousPresets);
 
                 theFirstVroomPrefab = tmpGameObject;
                 return nNumRoomsGenerated;
