@@ -130,16 +130,16 @@ namespace RealSpace3DEditor
                     // With the microphone on, this pair sets GUI.enabled to false and then back to
                     // true around the field.
                     DisableMicInUse(_theTarget, i);
-                    string tmp_rsAudioClip = string.Empty;
+                    string sAudioClipName = string.Empty;
                     if (_theTarget.rsAudioClip == null) 
                     {
-                        tmp_rsAudioClip = string.Empty;
+                        sAudioClipName = string.Empty;
                     }
                     else 
                     {
-                        tmp_rsAudioClip = _theTarget.rsAudioClip.name;
+                        sAudioClipName = _theTarget.rsAudioClip.name;
                     }
-                    EditorGUILayout.TextField(new GUIContent("Audio Clip: ", "Audio clip selected."), tmp_rsAudioClip, GUILayout.Width(350));
+                    EditorGUILayout.TextField(new GUIContent("Audio Clip: ", "Audio clip selected."), sAudioClipName, GUILayout.Width(350));
                     EnableMicInUse(_theTarget, i);
                     GUI.enabled = true;
 
