@@ -2126,7 +2126,7 @@ namespace RealSpace3D
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_WARNING, true, "RS3D_AudioSource: ", sSourceName, " is not active or enabled.");
                 // Error results are sentinels: -98 when inactive, -97 when not playing, -96 for a
                 // bad index.
-                return (double)-98.0f;
+                return -98.0d;
             }
             if (Application.isPlaying == false )
 	    	 {
@@ -2134,7 +2134,7 @@ namespace RealSpace3D
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_WARNING, true, "RS3D_AudioSource::rs3d_QuerySoundSourceRT60Value - ", this.sSourceName, " can only return value if RS3D Audio is running.");
 				else
 					UnityEngine.Debug.LogWarning("RS3D_AudioSource::rs3d_QuerySoundSourceRT60Value - " + this.sSourceName + " can only return value if RS3D Audio is running.");
-				return (double)-97.0f;
+				return -97.0d;
 	    	}
 
             if (this.IsIndexGood(nIndex, "rs3d_QuerySoundSourceRT60Value") == true)
@@ -2143,7 +2143,7 @@ namespace RealSpace3D
                     theLogHandler.rs3d_Log(RealSpace3DLoggerHandler.vsLOGTYPE.kLOGTYPE_LOG, true, "RS3D_AudioSource: ", this.sSourceName, " rs3d_QuerySoundSourceRT60Value called.");
                 return this.rs3dSoundProcessor[0].QuerySoundSourceRT60Value();
             }
-        return (double)-96.0f;
+        return -96.0d;
 	    }
 
         public double rs3d_QuerySoundSourceRT60Value(string sClipName)
